@@ -1,0 +1,65 @@
+using ValsaNo.Helpers;
+using ValsaNo.Helpers.CustomLayouts;
+using ValsaNo.Models;
+using ValsaNo.ViewModels;
+using ValsaNo.Views.Ordering;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ValsaNo.Views.Loyalty
+{
+    public partial class BeerProfilePage : ZENVARIXLoyaltyContentPage<BeerProfileViewModel>
+    {
+        #region LoadDataTemplate
+
+        internal object LoadDataTemplate ()
+        {
+            StackLayout ret = new StackLayout {
+                Spacing = (double) App.Current.Resources[ "Spacing0x" ]
+            } ;
+            ret.SetBinding ( VisualElement.BackgroundColorProperty , new Binding ( "BgColor" ) ) ;
+
+            TapGestureRecognizer tap = new TapGestureRecognizer ( ) ;
+            tap.SetBinding ( TapGestureRecognizer.CommandProperty , new Binding ( "BindingContext.ViewStyleCommand" , source: BeerProfile ) ) ;
+            tap.SetBinding ( TapGestureRecognizer.CommandParameterProperty , new Binding ( "." ) ) ;
+            ret.GestureRecognizers.Add ( tap ) ;
+
+            var s2 = new StackLayout {
+                Style = (Style) Application.Current.Resources[ "SectionHeader" ],
+                Padding = (Thickness) Application.Current.Resources[ "Spacing0x" ]
+            } ;
+            {
+                Label l1 = new Label {
+                    Style = (Style) Application.Current.Resources[ "SectionHeaderTitle" ] ,
+                    FontFamily = (string) Application.Current.Resources[ "RobotoMedium" ] ,
+                    FontSize = (double) Application.Current.Resources[ "FontSizeBody" ] ,
+                    VerticalOptions = LayoutOptions.Center
+                } ;
+                l1.SetBinding ( Label.TextColorProperty , new Binding ( "TextColor" ) ) ;
+                l1.SetBinding ( Label.TextProperty , new Binding ( "style" ) ) ;
+                s2.Children.Add ( l1 ) ;
+
+                Label icon = new Label {
+                    Style = (Style) Application.Current.Resources[ "CellActionArrow" ] ,
+                    HorizontalOptions = LayoutOptions.EndAndExpand ,
+                    VerticalOptions = LayoutOptions.CenterAndExpand ,
+                    FontSize = (double) Application.Current.Resources[ "FontSizeBody" ] ,
+                    Margin = (Thickness) Application.Current.Resources[ "Spacing1x" ]
+                } ;
+                icon.SetBinding ( Label.TextColorProperty , new Binding ( "TextColor" ) ) ;
+                s2.Children.Add ( icon ) ;
+            }
+            ret.Children.Add ( s2 ) ;
+
+            BoxView bv1 = new BoxView {
+                Style = (Style) Application.Current.Resources[ "SectionHeaderUnderline" ]
+            } ;
+            bv1.SetDynamicResource ( BoxView.ColorProperty , "BgOverlay2" ) ;
+            ret.Children.Add ( bv1 ) ;
+
+            return ret ;
+        }
+
+        #endregion
+    }
+}

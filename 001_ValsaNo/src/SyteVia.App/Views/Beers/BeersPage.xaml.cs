@@ -1,0 +1,90 @@
+using System.Linq;
+using Syncfusion.SfMaskedEdit.XForms;
+using ValsaNo.CustomRenderers;
+using ValsaNo.Models;
+using ValsaNo.ViewModels;
+using ValsaNo.Views.Restaurants;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ValsaNo.Views.Beers
+{
+    public partial class BeersPage : ZENVARIXLocationContentPage<BeersViewModel, Beer, ListBeer>
+    {
+        private sealed partial class FilterHeaderTemplate
+        {
+            internal object LoadDataTemplate()
+            {
+                var findABeerPage = parentValues.OfType<BeersPage>().FirstOrDefault();
+
+                object FindResource(string key)
+                {
+                    foreach (var parent in parentValues)
+                    {
+                        if (parent is VisualElement element && element.Resources != null && element.Resources.TryGetValue(key, out var value))
+                            return value;
+                    }
+                    if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out var appValue))
+                        return appValue;
+                    return null;
+                }
+
+                var getLocationTapGesture = new TapGestureRecognizer();
+                getLocationTapGesture.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("filterTapped"));
+                getLocationTapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("BindingContext.RightSideFilters", source: findABeerPage));
+
+                var getLocation = new StackLayout()
+                {
+                    Spacing = 0,
+                    HorizontalOptions = LayoutOptions.Fill,
+                    GestureRecognizers = { getLocationTapGesture }
+                };
+                getLocation.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsAvailable"));
+
+
+                var headerCell = new StackLayout() { Style = (Style)FindResource("SectionHeader"), Margin = new Thickness(0), Padding = (Thickness)FindResource("sectionHeaderMargin"), Spacing = 0 };
+                headerCell.SetBinding(VisualElement.BackgroundColorProperty, new Binding("BgColor"));
+                headerCell.Children.Add(new Label
+                {
+                    Style = (Style)FindResource("SectionHeaderTitle"),
+                    VerticalOptions = LayoutOptions.Center,
+                }.Invoke(c => c.SetBinding(Label.TextProperty, new Binding("name"))).Invoke(c => c.SetBinding(Label.TextColorProperty, new Binding("TextColor"))));
+
+                var headerUnderlineCell = new Frame
+                {
+                    Style = (Style)FindResource("BorderedFrame"),
+                    Margin = (Thickness)FindResource("smallEndMargin"),
+                    HeightRequest = (double)FindResource("Spacing4x"),
+                    CornerRadius = 4,
+                    HorizontalOptions = LayoutOptions.EndAndExpand,
+                    Padding = (Thickness)FindResource("smallHorizontalPadding"),
+                    Content = new Label
+                    {
+                        Style = (Style)FindResource("SectionBodyText"),
+                        HorizontalOptions = LayoutOptions.Center,
+                        VerticalOptions = LayoutOptions.Center,
+                    }.Invoke(c => c.SetDynamicResource(Label.TextColorProperty, "Accent"))
+                    .Invoke(c => c.SetBinding(Label.TextProperty, new Binding("selectedOptionCount"))),
+                }.Invoke(c => c.SetDynamicResource(Frame.BorderColorProperty, "Accent"))
+                .Invoke(c => c.SetBinding(VisualElement.IsVisibleProperty, new Binding("isActive")));
+
+                headerCell.Children.Add(headerUnderlineCell);
+                headerCell.Children.Add(new Label
+                {
+                    Style = (Style)FindResource("CellActionArrow"),
+                    HorizontalOptions = LayoutOptions.End,
+                    FontSize = (double)FindResource("FontSizeL"),
+                }.Invoke(c => c.SetBinding(Label.TextColorProperty, new Binding("TitleColor"))));
+
+
+                getLocation.Children.Add(headerCell);
+                var cellTopBorder = new BoxView() { Style = (Style)FindResource("SectionHeaderUnderline") };
+                cellTopBorder.SetDynamicResource(BoxView.ColorProperty, "Accent");
+                getLocation.Children.Add(cellTopBorder);
+
+                return getLocation;
+
+            }
+        }
+    }
+}

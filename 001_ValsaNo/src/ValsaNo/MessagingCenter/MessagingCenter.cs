@@ -1,0 +1,9 @@
+namespace ValsaNo
+{
+    public enum Message
+    {
+        LoyaltyProfileUpdated,
+        LoyaltyUserLoggedOut,
+        ShakeGestureTriggered
+    }
+}

@@ -1,0 +1,11 @@
+namespace ValsaNo.Models.ApiResponse
+{
+    /// <summary>
+    /// User message Title and body. Allows for localized strings
+    /// </summary>
+    public struct UserMessage
+    {
+        public string messageTitle;
+        public string messageBody;
+    }
+}

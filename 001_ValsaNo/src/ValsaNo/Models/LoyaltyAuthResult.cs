@@ -1,0 +1,12 @@
+namespace ValsaNo
+{
+    public enum LoyaltyAuthResult
+    {
+        Pending,
+        AccountUpgradeRequired,
+        InvalidCredentials,
+        None,
+        Success,
+        Unknown
+    }
+}

@@ -1,0 +1,8 @@
+namespace ValsaNo.Themes
+{
+    public enum ZENVARIXThemes
+    {
+        Light,
+        Dark
+    }
+}

@@ -1,0 +1,8 @@
+namespace ValsaNo.Views.Beers
+{
+    public enum BeersPageMode
+    {
+        FindABeer,
+        SubList
+    }
+}

@@ -1,0 +1,8 @@
+namespace ValsaNo.Views.Food
+{
+    public enum FoodPageMode
+    {
+        StoreFood,
+        SubList
+    }
+}

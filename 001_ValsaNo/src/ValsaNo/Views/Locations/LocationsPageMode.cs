@@ -1,0 +1,8 @@
+namespace ValsaNo.Views.Locations
+{
+    public enum LocationsPageMode
+    {
+        Browser,
+        Picker
+    }
+}

@@ -1,0 +1,41 @@
+using ValsaNo.Views;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Xamarin.Essentials;
+using ValsaNo.Cache;
+using ValsaNo.Models;
+using ValsaNo.ViewModels;
+using ValsaNo.CustomControls;
+using ValsaNo.Utilities;
+
+namespace ValsaNo.Views.Loyalty
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class BeerProfilePage : ZENVARIXLoyaltyContentPage<BeerProfileViewModel>
+    {
+        private DataTemplate CreateDotTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var dot = new Frame
+                {
+                    HorizontalOptions = LayoutOptions.Center,
+                    HasShadow = false,
+                    CornerRadius = 5f,
+                    WidthRequest = FindDoubleResource("Spacing2x"),
+                    HeightRequest = FindDoubleResource("Spacing2x"),
+                    Padding = new Thickness(1d)
+                };
+                dot.SetBinding(VisualElement.BackgroundColorProperty, "DotColor");
+                return dot;
+            });
+        }
+
+        private double FindDoubleResource(string key)
+        {
+            if (Resources != null && Resources.TryGetValue(key, out var value))
+                return (double)value;
+            return (double)Application.Current.Resources[key];
+        }
+	}
+}

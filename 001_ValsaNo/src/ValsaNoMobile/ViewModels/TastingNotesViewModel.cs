@@ -1,0 +1,56 @@
+using System;
+using Microsoft.AppCenter.Analytics;
+using Microsoft.AppCenter.Crashes;
+using System.Threading.Tasks;
+using ValsaNo.Models;
+
+namespace ValsaNo.ViewModels
+{
+    public class TastingNotesViewModel : BaseViewModel
+    {
+        Beer Beer;
+
+        private string header;
+        public string Header
+        {
+            get { return this.header; }
+            set { SetProperty(ref this.header, value); }
+        }
+
+        private string notes = "";
+        public string Notes
+        {
+            get { return this.notes; }
+            set { SetProperty(ref this.notes, value); }
+        }
+
+        public TastingNotesViewModel(Beer beer)
+        {
+            Beer = beer;
+            Header = $"Notes for {beer.beerName}";
+            IsBusy = true;
+            getNotes(beer.beerId);
+        }
+
+        private async void getNotes(int beerId)
+        {
+            var tastingNote = await loyaltyService.GetTastingNote(beerId);
+            Notes = tastingNote?.notes ?? string.Empty;
+            IsBusy = false;
+        }
+
+        public async Task<bool> saveNote(string note) 
+        {
+            try
+            {
+                await loyaltyService.PutTastingNote(Beer.beerId, note);
+            }
+            catch
+            {
+                return false;
+            }
+
+            return true;
+        }
+    }
+}

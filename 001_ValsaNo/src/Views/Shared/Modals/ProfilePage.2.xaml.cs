@@ -1,0 +1,26 @@
+using System;
+using System.Globalization;
+
+using Syncfusion.XForms.MaskedEdit;
+using Xamarin.Forms;
+
+namespace ValsaNo.Views.Shared.Modals
+{
+    public partial class ProfilePage : ZENVARIXContentPage
+    {
+        private static bool IsPhoneComplete(VisualElement input)
+        {
+            return ((input as SfMaskedEdit)?.Value as string ?? string.Empty).Length == 10;
+        }
+
+        private static bool IsOfAge(VisualElement input)
+        {
+            DateTime birthDate;
+            if (DateTime.TryParseExact((input as SfMaskedEdit)?.Value as string, "MM/dd/yyyy", new CultureInfo("en-US"), DateTimeStyles.None, out birthDate))
+            {
+                return birthDate < DateTime.Now.AddYears(-18);
+            }
+            return false;
+        }
+    }
+}

@@ -1,0 +1,58 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using ValsaNo.Controls;
+
+namespace ValsaNo.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MenuPage : ZENVARIXContentPage
+    {
+        private DataTemplate MenuItemTemplate()
+        {
+            DataTemplate dataTemplate = new DataTemplate(() =>
+            {
+                Label textLabel = new Label
+                {
+                    Style = (Style)App.Current.Resources["menuItemStyle"],
+                    VerticalOptions = LayoutOptions.CenterAndExpand
+                };
+
+                textLabel.SetBinding(Label.TextProperty, "Title");
+                textLabel.SetBinding(Label.TextColorProperty, "TextColor");
+
+                StackLayout contentView = new StackLayout
+                {
+                    Margin = (Thickness)Resources["menuMargins"],
+                    Children = {
+                        textLabel,
+                    },
+                    VerticalOptions = LayoutOptions.Fill,
+                    HorizontalOptions = LayoutOptions.Fill,
+                    Padding = new Thickness(0),
+                    Spacing = 0
+                };
+
+                contentView.SetBinding(Element.AutomationIdProperty, "AutomationId");
+                contentView.SetBinding(StackLayout.BackgroundColorProperty, "BgColor");
+
+                BoxView underline = new BoxView
+                  {
+                      Style = (Style)Resources["SectionHeaderUnderline"],
+                  };
+
+                underline.SetDynamicResource(BoxView.ColorProperty, "BgOverlay2");
+
+                contentView.Children.Add(underline);
+
+                var cell = new ViewCell
+                {
+                    View = contentView
+                };
+
+                return cell;
+            });
+
+            return dataTemplate;
+        }
+    }
+}

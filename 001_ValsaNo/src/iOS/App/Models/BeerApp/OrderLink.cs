@@ -1,0 +1,7 @@
+namespace ValsaNo.Models
+{
+    public class OrderLink
+    {
+        public string orderURL { get; set; }
+    }
+}
