@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
-using ValsaNo.Helpers;
 using ValsaNo.Models.BeerMetadata;
 using Xamarin.Forms;
 
@@ -48,7 +48,7 @@ namespace ValsaNo.Models.BeerFilterDefinitions
             //this setup here was put in place because this will be executed within a constructor which does not support async function calls...
             try
             {
-                List<BeerOrigin> origins = beerMetadataService.GetOrigins(false).GetAwaiter().GetResult();
+                IEnumerable<BeerOrigin> origins = beerMetadataService.GetOrigins(false).GetAwaiter().GetResult();
 
                 foreach (BeerOrigin origin in origins)
                 {
@@ -62,7 +62,7 @@ namespace ValsaNo.Models.BeerFilterDefinitions
             {
             }
 
-            filterOptions.OrderBy(fo => fo.id >= 0).ThenByDescending(fo => fo.name);
+            filterOptions = new ObservableCollection<BeerFilterOption>(filterOptions.OrderBy(fo => fo.id >= 0).ThenByDescending(fo => fo.name));
         }
     }
 

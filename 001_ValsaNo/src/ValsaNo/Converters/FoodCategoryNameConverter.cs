@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using ValsaNo.Resources.Resx;
 using Xamarin.Forms;
 
 namespace ValsaNo.Converters

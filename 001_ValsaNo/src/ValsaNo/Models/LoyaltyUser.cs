@@ -1,5 +1,3 @@
-using ValsaNo.Models.LoyaltyActions;
-
 namespace ValsaNo
 {
     public enum PreferenceKeyLoyaltyMember

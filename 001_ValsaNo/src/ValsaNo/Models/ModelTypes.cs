@@ -1,7 +1,5 @@
 using MonkeyCache.SQLite;
 using Newtonsoft.Json;
-using SQLite;
-using ValsaNo.Helpers;
 using ValsaNo.Models.BeerFilterDefinitions;
 using ValsaNo.Themes;
 using ValsaNo.ViewModels;
@@ -22,7 +20,11 @@ namespace ValsaNo.Models
         GiftCards,
         Support,
         Login,
-        ReferAFriend
+        ReferAFriend,
+        Account,
+        Challenge,
+        MyZENVARIXAccount,
+        Rating
     }
 
     public enum ModalItemType
@@ -45,7 +47,11 @@ namespace ValsaNo.Models
         OTHER,
         BADGE,
         RWRD,
-        INFO
+        INFO,
+        Survey,
+        TreasureHunt,
+        ScavengerHunt,
+        URL
     }
 
     public enum MarketingTileType
@@ -56,7 +62,12 @@ namespace ValsaNo.Models
         Delivery,
         Popup,
         Static,
-        Other
+        Other,
+        Link,
+        Ordering,
+        DailyGiveaway,
+        Leaderboard,
+        EventCalendar
     }
 
     /// <summary>

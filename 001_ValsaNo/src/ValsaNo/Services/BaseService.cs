@@ -15,7 +15,6 @@ using Xamarin.Essentials;
 using ValsaNo.Models;
 using ValsaNo.Views.Shared.Modals;
 using System.Runtime.InteropServices;
-using ValsaNo.Infrastructure.Processes;
 
 namespace ValsaNo.Services {
     public abstract class BaseService<TService>
@@ -327,8 +326,8 @@ namespace ValsaNo.Services {
                 CacheDetails = new ServiceCacheDetails() {
                     FromCache = false,
                     CacheKey = cacheName,
-                    CacheExpiration = DateTime.Now.AddMinutes(cacheMinutes),
-                    CacheTime = DateTime.Now
+                    CacheExpiration = DateTime.UtcNow.AddMinutes(cacheMinutes),
+                    CacheTime = DateTime.UtcNow
                 },
             };
 

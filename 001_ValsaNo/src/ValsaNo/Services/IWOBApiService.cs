@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
 using ValsaNo.Models;
-using ValsaNo.Models.LoyaltyActions;
 
 namespace ValsaNo.Services
 {

@@ -132,7 +132,7 @@ namespace ValsaNo
             // block while config load completes
             do { Thread.Sleep(100); } while (!_configLoadTask.IsCompleted);
 
-            if (_configLoadTask.IsCompleted && !_configLoadTask.IsFaulted)
+            if (_configLoadTask.Result)
             {
                 SyncfusionLicenseProvider.RegisterLicense(App.Configuration.SyncFusionLicenseKey);
             }
@@ -142,6 +142,7 @@ namespace ValsaNo
             DependencyService.Register<StoreService>();
             DependencyService.Register<LoyaltyService>();
             DependencyService.Register<LoyaltyMetadataService>();
+            DependencyService.Register<ConfigurationService>();
 
             // create shake detector for new launcher beer feature
             ShakeDetector detector = new ShakeDetector();
@@ -220,6 +221,7 @@ namespace ValsaNo
                 // user has changed store id, refresh the tile count for the new store
                 // this will either make a network call (because a store has been set this install) or get it from the device cache
                 MainTabBar _ux = App.Current.MainPage as MainTabBar;
+                if (_ux == null) return;
                 TapTileService _ts = new TapTileService();
 
                 _ts.GetTapTileCount(tileRefresh: true);
@@ -269,23 +271,21 @@ namespace ValsaNo
             // check distance on physical devices only
             if (DeviceInfo.DeviceType != DeviceType.Virtual)
             {
-                LocationDetector.CheckLocation();
+                LocationDetector.CheckLocation(750);
             }
         }
 
         public static void SetCurrentStore(Store store)
         {
-            if (store != null && store.isCurrentStore == true)
-            {
-                // this shouldn't happen. the sameness is checked during people setting the store
-                return;
-            }
+            // the sameness is checked during people setting the store: the same store only refreshes its saved details
+            bool sameStore = store != null && store.isCurrentStore == true;
 
             Preferences.Set("CurrentStoreID", store?.storeId ?? -1, "CurrentStore");
             Preferences.Set("CurrentStoreName", store?.storeName ?? "PriveNo", "CurrentStore");
             Preferences.Set("CurrentStorePrices", store?.displayPrices ?? true, "CurrentStore");
             Preferences.Set("CurrentStoreLegal", store?.legalText ?? null, "CurrentStore");
             Preferences.Set("CurrentStoreCache", JsonConvert.SerializeObject(store), "CurrentStore");
+            if (sameStore) return;
 
             StoreService store_service = DependencyService.Get<StoreService>() ?? new StoreService();
             MessagingCenter.Send(store_service, "LocationChanged", store);

@@ -11,6 +11,7 @@ namespace ValsaNo.ViewModels
     public enum PopupType
     {
         Loading,
-        Message
+        Message,
+        ConfirmationDialog
     }
 }

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using ValsaNo.Resources.Resx;
 using Xamarin.Forms;
 
 namespace ValsaNo.Models.BeerFilterDefinitions
@@ -32,7 +31,8 @@ namespace ValsaNo.Models.BeerFilterDefinitions
     {
         all,
         drafts,
-        bottles
+        bottles,
+        none
     }
 
     public enum NewLastType

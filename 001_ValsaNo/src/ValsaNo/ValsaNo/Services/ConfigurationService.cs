@@ -17,11 +17,11 @@ namespace ValsaNo.Services
         /// <returns>async list of marketing panels.</returns>
         public async Task<IEnumerable<MarketingTile>> GetMarketingTilesAsync(bool forceRefresh = false)
         {
-            return await ApiRequestAsync<IEnumerable<MarketingTile>>(serviceClient.GetService().GetMarketingTiles(), "MarketingTiles", cacheDuration: 30, forceRefresh: forceRefresh);
+            return await ApiRequestAsync<IEnumerable<MarketingTile>>(serviceClient.GetService().GetMarketingTiles(), "MarketingTiles", cacheMinutes: 30, forceRefresh: forceRefresh);
         }
         public async Task<IEnumerable<AppAlert>> GetAlertsAsync(bool forceRefresh = false)
         {
-            return await ApiRequestAsync<IEnumerable<AppAlert>>(serviceClient.GetService().GetAlerts(), "AppAlerts", cacheDuration: 30, forceRefresh: forceRefresh);
+            return await ApiRequestAsync<IEnumerable<AppAlert>>(serviceClient.GetService().GetAlerts(), "AppAlerts", cacheMinutes: 30, forceRefresh: forceRefresh);
         }
     }
 }

@@ -99,7 +99,7 @@ namespace ValsaNo.Services
         public async Task<LoyaltyLeaderboards> GetLeaderboardsAsync(bool forceRefresh = false)
         {
             return await ApiRequestAsync<LoyaltyLeaderboards>(serviceClient.GetService().GetLeaderboards(App.currentStoreId),
-                $"Leaderboards{App.currentStoreId}", cachePayload: UserAuthority.Current.Token?.cardNumber, forceRefresh: forceRefresh );
+                $"Leaderboards{App.currentStoreId}", cacheKeyId: UserAuthority.Current.Token?.cardNumber, forceRefresh: forceRefresh );
         }
 
         public async Task<TastingNotes> GetTastingNote(int beerId)
@@ -180,7 +180,7 @@ namespace ValsaNo.Services
         {
             try
             {
-                await ApiRequestAsync<TastingNotes>(serviceClient.GetService(Fusillade.Priority.Speculative).GetTastingNote(beerId), "TastingNotes", $"{UserAuthority.Current.Token?.cardNumber }{beerId}", cacheDuration: 30, skipCacheRead: true);
+                await ApiRequestAsync<TastingNotes>(serviceClient.GetService(Fusillade.Priority.Speculative).GetTastingNote(beerId), "TastingNotes", $"{UserAuthority.Current.Token?.cardNumber }{beerId}", cacheMinutes: 30, forceRefresh: true);
             }
             catch { }
         }

@@ -25,7 +25,7 @@ namespace ValsaNo.Services
                     var currentStore = storesResult.FirstOrDefault(s => s.id == App.currentStoreId);
 
                     // Only update the cached stored if we successfully got a new value...
-                    App.SetCurrentStore(currentStore);
+                    if (currentStore != null) App.SetCurrentStore(currentStore);
                 }
 
                 return storesResult;

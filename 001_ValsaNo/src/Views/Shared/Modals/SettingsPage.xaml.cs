@@ -80,7 +80,7 @@ namespace ValsaNo.Views.Shared.Modals
             else { //dark
                 Xamarin.Forms.Application.Current.Resources.MergedDictionaries.Add(new ValsaNo.Themes.ZENVARIXDark());
             }
-            MessagingCenter.Send(Xamarin.Forms.Application.Current, "AppThemeChanged", (e.Value ? ValsaNo.Themes.ZENVARIXThemes.light : ValsaNo.Themes.ZENVARIXThemes.dark));
+            MessagingCenter.Send(Xamarin.Forms.Application.Current, "AppThemeChanged", (e.Value ? ValsaNo.Themes.ZENVARIXThemes.Light : ValsaNo.Themes.ZENVARIXThemes.Dark));
 
             return;
         }
