@@ -46,28 +46,7 @@ namespace ValsaNo.Views.CheckIn
                 HideCode();
             };
 
-            viewModel.LocationChangedCommand = new Command<Store>((store) =>
-            {
-                Device.BeginInvokeOnMainThread(() =>
-                {
-                    if (store != null)
-                    {
-                        currentLocation.Text = store?.storeName ?? "Unavailable";
-                        locationLoading.IsVisible = false;
-                        currentLocation.IsVisible = true;
-                        checkInButton.Text = "CHECK IN";
-                        checkInButton.IsVisible = true;
-                    }
-                    else
-                    {
-                        currentLocation.Text = "Unavailable";
-                        locationLoading.IsVisible = false;
-                        currentLocation.IsVisible = true;
-                        checkInButton.Text = "CHOOSE LOCATION";
-                        checkInButton.IsVisible = true;
-                    }
-                });
-            });
+            viewModel.LocationChangedCommand = new Command<Store>(SetLocationName);
         }
 
         protected override void OnAppearing()
@@ -201,12 +180,7 @@ namespace ValsaNo.Views.CheckIn
                 App.SetCurrentStore(result);
             } else
             {
-                currentLocation.Text = "Unavailable";
-                checkInButton.Text = "CHOOSE LOCATION";
-
-                locationLoading.IsVisible = false;
-                currentLocation.IsVisible = true;
-                checkInButton.IsVisible = true;
+                SetLocationName(null);
             }
         }
 

@@ -1,6 +1,6 @@
 // The platform's part of ValsaNo, as the Android activity is on a phone: it starts Forms and the app,
 // and prints the page on screen after each step. Lines on standard input act as a finger would:
-//   tap <text> | type <placeholder>=<text> | back | rotate landscape|portrait | shake | sleep | resume | dump | quit
+//   menu | tap <text> | type <placeholder or n>=<text> | back | rotate landscape|portrait | shake | sleep | resume | dump | quit
 using System;
 using System.Linq;
 using System.Numerics;
@@ -41,13 +41,14 @@ namespace ValsaNo.Host
                         string[] kv = arg.Split(new[] { '=' }, 2);
                         if (!Screen.Type(kv[0], kv.Length > 1 ? kv[1] : "")) Console.WriteLine($"no entry '{kv[0]}'");
                         break;
+                    case "menu": ((MasterDetailPage)app.MainPage).IsPresented = true; break;
                     case "back": Back(); break;
                     case "rotate": DeviceDisplay.SetOrientation(arg == "landscape" ? DisplayOrientation.Landscape : DisplayOrientation.Portrait); break;
                     case "shake": Accelerometer.Raise(new Vector3(3, 3, 3)); break;
                     case "sleep": app.SendSleep(); break;
                     case "resume": app.SendResume(); break;
                     case "dump": break;
-                    default: Console.WriteLine("tap <text> | type <placeholder>=<text> | back | rotate landscape|portrait | shake | sleep | resume | dump | quit"); continue;
+                    default: Console.WriteLine("menu | tap <text> | type <placeholder or n>=<text> | back | rotate landscape|portrait | shake | sleep | resume | dump | quit"); continue;
                 }
                 Settle();
                 Console.WriteLine(Screen.Dump());

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Rg.Plugins.Popup.Services;
+using Syncfusion.DataSource.Extensions;
 using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
 
@@ -31,8 +32,8 @@ namespace ValsaNo.Host
             var text = new StringBuilder();
             Page page = Current;
             if (page == null) return "(nothing on screen)";
-            text.AppendLine($"== {page.Title ?? page.GetType().Name} ==");
-            foreach (Element row in Rows(page)) text.AppendLine(Line(row));
+            text.AppendLine($"== {(string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title)} ==");
+            foreach (string line in Rows(page).Select(Line).Where(l => !string.IsNullOrWhiteSpace(l) && l != "- ")) text.AppendLine(line);
             return text.ToString();
         }
 
@@ -103,6 +104,7 @@ namespace ValsaNo.Host
                     case ImageButton ib: ib.SendClicked(); return true;
                     case Switch s: s.IsToggled = !s.IsToggled; return true;
                     case Cell c when c.Parent is ListView lv: lv.SendItemTapped(c.BindingContext); return true;
+                    case View row when row.Parent is SfListView sf && row.BindingContext is GroupResult group: sf.TapGroupHeader(group); return true;
                     case View row when row.Parent is SfListView sf: sf.TapItem(row.BindingContext); return true;
                     case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
                         view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
@@ -112,10 +114,12 @@ namespace ValsaNo.Host
             return false;
         }
 
-        // Types into the entry whose placeholder holds the words.
+        // Types into the entry whose placeholder holds the words, or the n-th entry on screen (from 1).
         public static bool Type(string placeholder, string text)
         {
-            InputView entry = All(Current).OfType<InputView>().FirstOrDefault(i => (i as Entry)?.Placeholder?.IndexOf(placeholder, StringComparison.OrdinalIgnoreCase) >= 0);
+            var entries = All(Current).OfType<InputView>().Where(i => i.IsVisible).ToList();
+            InputView entry = int.TryParse(placeholder, out int n) ? entries.ElementAtOrDefault(n - 1)
+                : entries.FirstOrDefault(i => (i as Entry)?.Placeholder?.IndexOf(placeholder, StringComparison.OrdinalIgnoreCase) >= 0);
             if (entry == null) return false;
             entry.Text = text;
             return true;

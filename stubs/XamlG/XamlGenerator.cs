@@ -52,7 +52,7 @@ namespace XamlG
             if (existing == null) sb.Append(" : ").Append(TypeName(root, comp));
             sb.Append("\n    {\n");
             var names = new List<(string Name, string Type)>();
-            foreach (var el in root.Descendants())
+            foreach (var el in root.DescendantsAndSelf())
             {
                 var n = (string)el.Attributes().FirstOrDefault(a => IsX(a.Name.Namespace) && a.Name.LocalName == "Name");
                 if (n == null || el.Ancestors().Any(a => a.Name.LocalName == "DataTemplate" || a.Name.LocalName == "ControlTemplate")) continue;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
+using Rg.Plugins.Popup.Services;
 using Microsoft.AspNetCore.Builder;
 using Newtonsoft.Json.Linq;
 using ValsaNo.Host;
@@ -27,8 +28,43 @@ namespace ValsaNo.Tests
             MessagingCenter.ClearSubscribers();
             Server = CellarServer.Start(EndPoint);
             UserAuthority.Current.LogoutAsync();
+            PopupNavigation.Instance.PopAllAsync();
+            Xamarin.Forms.Page.Alerts.Clear();
             App = HostStart.Start();
             return Task.CompletedTask;
+        }
+
+        // Opens the side menu and taps an item, as a finger would, then waits for the page to show.
+        protected async Task<string> Menu(string item, string expect = null)
+        {
+            ((MasterDetailPage)App.MainPage).IsPresented = true;
+            Assert.True(Screen.Tap(item), $"menu shows no '{item}'");
+            return await Shows(expect ?? item);
+        }
+
+        // Taps what shows the words and waits until the screen shows what is expected.
+        protected async Task<string> Tap(string words, string expect)
+        {
+            Assert.True(Screen.Tap(words), $"nothing on screen shows '{words}'\n{Screen.Dump()}");
+            return await Shows(expect);
+        }
+
+        // Waits (up to 15 s) until the screen dump holds the text; returns the dump.
+        protected static async Task<string> Shows(string text)
+        {
+            string dump = "";
+            for (int i = 0; i < 150; i++)
+            {
+                dump = Screen.Dump();
+                if (dump.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0) return dump;
+                await Task.Delay(100);
+            }
+            throw new Xunit.Sdk.XunitException($"screen never showed '{text}':\n{dump}");
+        }
+
+        protected async Task SignIn(string user = "jane@zenvarix.example", string password = "Hoppy2024!")
+        {
+            Assert.Equal(LoyaltyAuthResult.Success, await UserAuthority.Current.LoginAsync(user, password));
         }
 
         public virtual async Task DisposeAsync()

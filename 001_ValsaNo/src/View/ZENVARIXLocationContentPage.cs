@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using ValsaNo.Helpers;
 using ValsaNo.Models;
 using ValsaNo.ViewModels;
 using ValsaNo.Views.Locations;

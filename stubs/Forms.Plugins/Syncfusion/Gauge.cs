@@ -19,7 +19,7 @@ namespace Syncfusion.SfGauge.XForms
         public ObservableCollection<Scale> Scales { get => (ObservableCollection<Scale>)GetValue(ScalesProperty); set => SetValue(ScalesProperty, value); }
         public ObservableCollection<GaugeAnnotation> Annotations { get => (ObservableCollection<GaugeAnnotation>)GetValue(AnnotationsProperty); set => SetValue(AnnotationsProperty, value); }
 
-        public override IEnumerable<Element> LogicalChildren => Scales.Cast<Element>().Concat(Annotations);
+        public override IEnumerable<Element> LogicalChildren => (Scales ?? new ObservableCollection<Scale>()).Cast<Element>().Concat(Annotations ?? new ObservableCollection<GaugeAnnotation>());
 
         T Adopt<T>(INotifyCollectionChanged old, T now) where T : class
         {

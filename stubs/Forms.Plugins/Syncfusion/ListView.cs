@@ -108,8 +108,9 @@ namespace Syncfusion.ListView.XForms
         {
             if (group == null || !AllowGroupExpandCollapse) return;
             var args = new GroupExpandCollapseChangingEventArgs(group);
-            (group.IsExpand ? GroupCollapsing : GroupExpanding)?.Invoke(this, args);
-            if (!args.Cancel) SetExpand(group, !group.IsExpand);
+            bool expand = !group.IsExpand;
+            (expand ? GroupExpanding : GroupCollapsing)?.Invoke(this, args);
+            if (!args.Cancel) SetExpand(group, expand);
         }
 
         // A finger on an item: selects it as SelectionMode says, raising SelectionChanging (cancellable) then SelectionChanged.

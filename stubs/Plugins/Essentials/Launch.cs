@@ -11,6 +11,11 @@ namespace Xamarin.Essentials
         public FeatureNotSupportedException(string message) : base(message) { }
     }
 
+    public class PermissionException : UnauthorizedAccessException
+    {
+        public PermissionException(string message) : base(message) { }
+    }
+
     public enum BrowserLaunchMode { SystemPreferred, External }
 
     public static class Browser

@@ -85,7 +85,13 @@ namespace Xamarin.Forms
         }
     }
 
-    public class ListView : View
+    // The list views' common base: ListView is an ItemsView of cells.
+    public abstract class ItemsView<TVisual> : View where TVisual : BindableObject
+    {
+        public static readonly BindableProperty ItemsSourceProperty = ListView.ItemsSourceProperty;
+    }
+
+    public class ListView : ItemsView<Cell>
     {
         public static readonly BindableProperty ItemsSourceProperty = Bp.Create<ListView, IEnumerable>(nameof(ItemsSource), changed: (l, o, n) => l.Rebuild());
         public static readonly BindableProperty ItemTemplateProperty = Bp.Create<ListView, DataTemplate>(nameof(ItemTemplate), changed: (l, o, n) => l.Rebuild());

@@ -96,6 +96,7 @@ namespace Xamarin.Forms
 
         public Type TargetType { get; }
         public Style BasedOn { get; set; }
+        public string Class { get; set; }
         public IList<Setter> Setters { get; } = new List<Setter>();
 
         IEnumerable<Setter> AllSetters => (BasedOn?.AllSetters ?? Enumerable.Empty<Setter>()).Concat(Setters);

@@ -40,7 +40,9 @@ namespace Xamarin.Forms.Xaml
 
         sealed class Ctx
         {
-            public object Root; public string File; public List<object> Stack; public INameScope Scope;
+            public object Root; public string File; public List<object> Stack; public INameScope Scope; public Ctx Outer;
+            // x:Reference inside a template also finds the names of the scopes around it.
+            public object FindByName(string name) => Scope.FindByName(name) ?? Outer?.FindByName(name);
         }
 
         static bool IsX(XNamespace ns) => ns == X2009 || ns == X2006;
@@ -156,7 +158,7 @@ namespace Xamarin.Forms.Xaml
                 var tpl = Activator.CreateInstance(ElementType(el, ctx), new Func<object>(() =>
                 {
                     if (content == null) return null;
-                    var inner = new Ctx { Root = ctx.Root, File = ctx.File, Stack = saved.ToList(), Scope = new NameScope() };
+                    var inner = new Ctx { Root = ctx.Root, File = ctx.File, Stack = saved.ToList(), Scope = new NameScope(), Outer = ctx };
                     var o = Build(content, inner);
                     if (o is BindableObject b) NameScope.SetNameScope(b, inner.Scope);
                     return o;
@@ -400,7 +402,8 @@ namespace Xamarin.Forms.Xaml
         {
             for (; t != null; t = t.GetTypeInfo().BaseType)
             {
-                var m = t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).FirstOrDefault(x => x.Name == name);
+                var m = t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .Where(x => x.Name == name).OrderByDescending(x => x.GetParameters().Length == 2).FirstOrDefault(); // the (sender, args) overload
                 if (m != null) return m;
             }
             return null;
@@ -472,7 +475,7 @@ namespace Xamarin.Forms.Xaml
                     return (st.GetProperty(mn, sf) ?? throw Error(ctx, li, $"No static member {member}")).GetValue(null);
                 case "Null": return null;
                 case "Type": return ResolveTypeName(First("TypeName"), el, ctx);
-                case "Reference": return ctx.Scope.FindByName(First("Name")) ?? throw Error(ctx, li, $"x:Reference {First("Name")} not found");
+                case "Reference": return ctx.FindByName(First("Name")) ?? throw Error(ctx, li, $"x:Reference {First("Name")} not found");
                 case "OnPlatform":
                 case "OnIdiom":
                     var pick = ext.EndsWith("OnPlatform") ? Device.RuntimePlatform : "Phone";

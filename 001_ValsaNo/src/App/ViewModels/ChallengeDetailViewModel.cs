@@ -36,7 +36,9 @@ namespace ValsaNo.ViewModels
         {
             List<Scale> localScales = new List<Scale>();
 
-            int intervalSize = 360 / Challenge.progressTotal;
+            if (Challenge.progressTotal <= 0) return localScales;
+
+            double intervalSize = 360.0 / Challenge.progressTotal;
             for (int i = 0; i < Challenge.progressTotal; i++)
             {
                 Color color = Challenge.progress > i ? (Color)Application.Current.Resources["Accent"] : (Color)Application.Current.Resources["BgOverlay2"];

@@ -1,11 +1,9 @@
 using System;
 using ValsaNo.Models;
 using ValsaNo.ViewModels;
-using ValsaNo.Types;
 
 using Xamarin.Forms;
-using ValsaNo.InterfaceDefinitions;
-using ValsaNo.HelperClasses;
+using Xamarin.Forms.Xaml;
 
 namespace ValsaNo.Views.Food
 {

@@ -116,7 +116,7 @@ namespace ValsaNo.Views
                         MenuPages.Add(menuItem, GetPage(new Views.Home.HomePage()));
                         break;
                     case MenuItemType.Locations:
-                        MenuPages.Add(menuItem, GetPage(new Views.Locations.LocationsPage(LocationsPageMode.Browser, callToActionText: "SET AS CURRENT STORE")));
+                        MenuPages.Add(menuItem, GetPage(new Views.Locations.LocationsPage(LocationsPageMode.Browser, buttonText: "SET AS CURRENT STORE")));
                         break;
                     case MenuItemType.Events:
                         MenuPages.Add(menuItem, GetPage(new Views.Events.EventsPage()));
@@ -144,7 +144,7 @@ namespace ValsaNo.Views
                         MenuPages.Add(menuItem, GetPage(new Views.Loyalty.BeerProfilePage()));
                         break;
                     case MenuItemType.Support:
-                        MenuPages.Add(menuItem, GetPage(new Views.Support.CustomerSupportPage()));
+                        MenuPages.Add(menuItem, GetPage(new Views.Support.FAQPage()));
                         break;
                     case MenuItemType.Cocktails:
                         MenuPages.Add(menuItem, GetPage(new Views.Alcohol.AlcoholPage()));

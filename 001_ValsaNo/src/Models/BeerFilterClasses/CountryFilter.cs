@@ -62,7 +62,7 @@ namespace ValsaNo.Models.BeerFilterDefinitions
             {
             }
 
-            filterOptions = new ObservableCollection<BeerFilterOption>(filterOptions.OrderBy(fo => fo.id >= 0).ThenByDescending(fo => fo.name));
+            filterOptions = new ObservableCollection<BeerFilterOption>(filterOptions.OrderBy(fo => fo.id >= 0).ThenBy(fo => fo.name));
         }
     }
 

@@ -114,7 +114,7 @@ namespace ValsaNo.Models.BeerFilterDefinitions
             }
             else
             {
-                toReturn = !beer.complete;
+                toReturn = !beer.tried;
                 //if they are not tried we need to switch off the loyalty packages
                 foreach (Package package in beer.StorePackages.Where(sp => beer.LoyaltyPackages.Select(lp => lp.packageId).Contains(sp.packageId)))
                 {

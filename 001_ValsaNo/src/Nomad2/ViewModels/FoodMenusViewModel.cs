@@ -69,6 +69,9 @@ namespace ValsaNo.ViewModels
                 {
                     displayCollection = new System.Collections.ObjectModel.ObservableCollection<FoodMenu>(foodMenus);
                     OnPropertyChanged(nameof(displayCollection));
+                    OnPropertyChanged(nameof(displayCount));
+                    OnPropertyChanged(nameof(listEmpty));
+                    OnPropertyChanged(nameof(NoResultsLanguage));
                 });
             }
             else

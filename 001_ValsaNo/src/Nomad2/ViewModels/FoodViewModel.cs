@@ -62,7 +62,7 @@ namespace ValsaNo.ViewModels
 
         protected override async Task<IEnumerable<FoodItem>> ExecuteLoadCollectionCommand(bool forceRefresh = false)
         {
-            if (!forceRefresh) // if we're coming back after having already loaded and are not updating
+            if (!forceRefresh || !IsLocationFood) // coming back after having already loaded, or a sub list that no store menu holds
             {
                 return baseCollection;
             }
@@ -138,6 +138,10 @@ namespace ValsaNo.ViewModels
                     }
                     await ListView.FadeTo(1, 200, Easing.CubicIn);
                 });
+            }
+            else if (IsLocationFood)
+            {
+                Device.BeginInvokeOnMainThread(() => ListView.CollapseAll()); // a reload regroups the list: keep one group open at a time
             }
 
             OnPropertyChanged(nameof(displayCount));

@@ -1,4 +1,3 @@
-using Newtonsoft.Json;
 using Syncfusion.SfGauge.XForms;
 using System;
 using System.Collections.ObjectModel;
@@ -160,10 +159,10 @@ namespace ValsaNo.Converters
 
         static GaugeAnnotation getNewAnnotation(GaugeAnnotation sourceAnnotation, string title, double angle)
         {
-            // create a true deep clone of the annotation's label
-            GaugeAnnotation a = JsonConvert.DeserializeObject<GaugeAnnotation>(JsonConvert.SerializeObject(sourceAnnotation));
-            a.Angle = angle;
-            a.View = JsonConvert.DeserializeObject<Label>(JsonConvert.SerializeObject(sourceAnnotation.View as Label));
+            // create a copy of the annotation and its label
+            GaugeAnnotation a = new GaugeAnnotation { Offset = sourceAnnotation.Offset, Angle = angle };
+            Label source = sourceAnnotation.View as Label;
+            a.View = source == null ? null : new Label { FontSize = source.FontSize, FontFamily = source.FontFamily, HorizontalTextAlignment = source.HorizontalTextAlignment, VerticalTextAlignment = source.VerticalTextAlignment };
             Label label = a.View as Label;
             if (label != null)
             {

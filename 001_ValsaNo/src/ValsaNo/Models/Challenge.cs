@@ -13,7 +13,7 @@ namespace ValsaNo.Models
         public int progress { get; set; }
         public int progressTotal { get; set; }
         public int progressCount { get; set; }  // times completed
-        public List<ChallengeItem> items { get; set; } = new List<ChallengeItem>();
+        public List<ChallengeItem> challengeItems { get; set; } = new List<ChallengeItem>();
     }
 
     /// <summary>

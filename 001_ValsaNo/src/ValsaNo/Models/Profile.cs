@@ -19,7 +19,7 @@ namespace ValsaNo.Models
         public string phoneNumber { get; set; }
         public int homeStoreId { get; set; }
         public string password { get; set; }
-        public DateTime birthday { get; set; }
+        public DateTime? birthday { get; set; }
     }
 
     /// <summary>
@@ -35,7 +35,7 @@ namespace ValsaNo.Models
         public int? homeStoreId { get; set; }
         public string password { get; set; }
         public string referalCode { get; set; }
-        public DateTime birthday { get; set; }
+        public DateTime? birthday { get; set; }
     }
 
     /// <summary>

@@ -51,7 +51,7 @@ namespace ValsaNo.ViewModels
         public ObservableCollection<LoyaltyChallenge> challengeCollection { get; set; }
         public ObservableCollection<LoyaltyHistoryBeer> beerCollection { get; set; }
 
-        public ObservableCollection<BeerMetadata.StyleString> styleCollection { get; set; }
+        public ObservableCollection<Models.BeerMetadata.StyleString> styleCollection { get; set; }
         public ObservableCollection<LoyaltyLeaderboard> leaderboardCollection { get; set; }
         public ObservableCollection<LeaderboardPageIndicator> pageIndicators { get; set; }
 
@@ -209,7 +209,7 @@ namespace ValsaNo.ViewModels
             badgeCollection = new ObservableCollection<LoyaltyBadge>();
             challengeCollection = new ObservableCollection<LoyaltyChallenge>();
             beerCollection = new ObservableCollection<LoyaltyHistoryBeer>();
-            styleCollection = new ObservableCollection<BeerMetadata.StyleString>();
+            styleCollection = new ObservableCollection<Models.BeerMetadata.StyleString>();
 
             MainLayout = layout;
 
@@ -234,12 +234,12 @@ namespace ValsaNo.ViewModels
         {
             this.profile = p;
             FullName = p?.fullName;
-            Beers = p?.zenvarixBeers.Split('|')[0] ?? "0";
+            Beers = p?.zenvarixBeers?.Split('|')[0] ?? "0";
             HomeStore = p?.homeStoreName;
             VisitedStores = p?.visitedStores?.Count.ToString() ?? "0";
             MemberSince = $"Member Since: {p?.anniversary.ToString("MM/dd/yyyy")}";
             Badges = p?.badges?.Where(b => b.levels?.Count() > 0)?.Count().ToString() ?? "0";
-            cardNumber = p.cardNumber;
+            cardNumber = p?.cardNumber;
             visitedStoreList = p?.visitedStores?.OrderBy(s => s.storeName)?.Select(s => s.storeName);
 
             var methodList = new List<Task>()
@@ -410,7 +410,7 @@ namespace ValsaNo.ViewModels
                     {
                         foreach (var style in groupedBeers)
                         {
-                            styleCollection.Add(new BeerMetadata.StyleString(style));
+                            styleCollection.Add(new Models.BeerMetadata.StyleString(style));
                         }
                     }
                 }

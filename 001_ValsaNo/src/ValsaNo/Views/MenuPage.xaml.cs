@@ -19,6 +19,7 @@ namespace ValsaNo.Views
         public MenuPage()
         {
             InitializeComponent();
+            listViewMenu.ItemTemplate = MenuItemTemplate();
             BindingContext = viewModel = new MenuViewModel();
         }
 

@@ -14,7 +14,6 @@ using ValsaNo.Views;
 using ValsaNo.Views.Beers;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using static ValsaNo.Methods.Helpers;
 
 namespace ValsaNo.ViewModels
 {
@@ -318,7 +317,7 @@ namespace ValsaNo.ViewModels
 
             // final message now to send the new collection to the list view
             buildDisplayList(filteredList);
-            Preferences.Set(PreferenceBeerFilters.Filters.ToString(), JsonConvert.SerializeObject(FilterCollection.GetFilterData()), PreferenceKeyShareName.FindABeer.ToString());
+            if (isFindABeer) Preferences.Set(PreferenceBeerFilters.Filters.ToString(), JsonConvert.SerializeObject(FilterCollection.GetFilterData()), PreferenceKeyShareName.FindABeer.ToString());
         }
 
         public async Task UpdateBeerRatings()

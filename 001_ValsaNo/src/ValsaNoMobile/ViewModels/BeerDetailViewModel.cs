@@ -96,14 +96,15 @@ namespace ValsaNo.ViewModels
         {
             if (this.Mode == BeerDetailsMode.RandomBeer)
             {
-                Beer = await getRandomBeer();
+                Beer = Beer ?? await getRandomBeer();
 
                 if(Beer != null)
                 {
-                    LoadingText = "Unable to load beer details at this time, please try again later.";
                     PreloadTastingNote();
                     IsInitialized = true;
                 }
+                else
+                    LoadingText = "Unable to load beer details at this time, please try again later.";
 
                 MessagingCenter.Subscribe<ShakeDetector, Vector3>(this, "ShakeGestureTriggered", async (sender, accels) =>
                 {
@@ -164,7 +165,7 @@ namespace ValsaNo.ViewModels
                                                "\n\n Instead here's a random beer from the whole inventory of the store.");
                         });
                     }
-                    else
+                    else if (notTriedBeers.Any())
                     {
                         beers = notTriedBeers;
                     }

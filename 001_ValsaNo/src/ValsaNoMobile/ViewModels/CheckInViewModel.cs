@@ -55,7 +55,7 @@ namespace ValsaNo.ViewModels
 
         public string ExpirationString
         {
-            get { return "Check In code expires in " + (DateTime.Now - expiration.AddMinutes(-1)).ToString(@"h\:mm\:ss"); }
+            get { return "Check In code expires in " + (expiration.AddMinutes(-1) - DateTime.Now).ToString(@"h\:mm\:ss"); }
         }
 
         private bool timerActive = false;

@@ -1,4 +1,3 @@
-using ValsaNo.Helpers;
 using ValsaNo.Models;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;

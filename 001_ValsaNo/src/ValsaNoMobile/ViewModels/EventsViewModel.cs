@@ -55,9 +55,9 @@ namespace ValsaNo.ViewModels
             if (events != null)
             {
                 var dayEvents = events.Where(e => e.date >= DateTime.Now.Date)  //Hide old events
-                                        .Select(e => e.date)                    //distinct dates
+                                        .Select(e => e.date.Date)               //distinct days
                                         .Distinct()
-                                        .Select(e => new GroupedEvent(events.Where(ev => ev.date == e))
+                                        .Select(e => new GroupedEvent(events.Where(ev => ev.date.Date == e))
                                         {
                                             date = e,
                                             dayString = e.ToString("dddd"),
@@ -70,11 +70,10 @@ namespace ValsaNo.ViewModels
                 {
                     displayCollection = new ObservableCollection<GroupedEvent>(dayEvents);
                     OnPropertyChanged("displayCollection");
+                    OnPropertyChanged("displayCount");
+                    OnPropertyChanged("listEmpty");
+                    OnPropertyChanged("NoResultsLanguage");
                 });
-
-                OnPropertyChanged("displayCount");
-                OnPropertyChanged("listEmpty");
-                OnPropertyChanged("NoResultsLanguage");
             }
         }
     }

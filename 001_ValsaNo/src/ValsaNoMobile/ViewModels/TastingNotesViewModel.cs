@@ -34,8 +34,12 @@ namespace ValsaNo.ViewModels
 
         private async void getNotes(int beerId)
         {
-            var tastingNote = await loyaltyService.GetTastingNote(beerId);
-            Notes = tastingNote?.notes ?? string.Empty;
+            try
+            {
+                var tastingNote = await loyaltyService.GetTastingNote(beerId);
+                Notes = tastingNote?.notes ?? string.Empty;
+            }
+            catch { }
             IsBusy = false;
         }
 

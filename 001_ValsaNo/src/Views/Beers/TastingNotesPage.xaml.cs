@@ -31,6 +31,7 @@ namespace ValsaNo.Views.Beers
             if (!await viewModel.saveNote(noteEditor.Text))
             {
                 await DisplayPopup("We are unable to save the tasting note at this time, please try again later.", "Ok");
+                return;
             }
             
             if (Navigation.ModalStack.Count > 0)

@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ValsaNo.Views.Challenges
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChallengeDetailPage : ZENVARIXContentPage
     {
         public ChallengeDetailPage ()
@@ -33,7 +32,7 @@ namespace ValsaNo.Views.Challenges
 
             var rowLayout = new StackLayout {
                 Orientation = StackOrientation.Horizontal,
-                Padding = LookupResource<Thickness> ("Spacing0x")
+                Padding = new Thickness (LookupResource<double> ("Spacing0x"))
             };
             rowLayout.SetBinding (VisualElement.BackgroundColorProperty, "BgColor");
 

@@ -15,11 +15,9 @@ using ValsaNo.Views.Loyalty;
 using ValsaNo.Views.Shared.Modals;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ValsaNo.Views.Challenges
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChallengeDetailPage : ZENVARIXContentPage
     {
         async Task ChallengeItemSelected(ChallengeItem item)
@@ -108,7 +106,7 @@ namespace ValsaNo.Views.Challenges
             }
             else
             {
-                highlightElement(listItem: item, showFloater: true, transitions: nonBlockingTask != null ? new List<Task> { nonBlockingTask } : null);
+                highlightElement(listItem: item, transition: nonBlockingTask != null ? new List<Task> { nonBlockingTask } : null);
             }
         }
     }

@@ -8,13 +8,10 @@ using ValsaNo.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ValsaNo.Endpoints.MasterApp;
 using Polly;
 using Refit;
 using Microsoft.AppCenter.Analytics;
-using ValsaNo.Utils;
 using Rg.Plugins.Popup.Extensions;
-using ValsaNo.ViewModels.CheckIn;
 
 namespace ValsaNo.Views.CheckIn 
 {

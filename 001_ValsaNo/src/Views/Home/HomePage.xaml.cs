@@ -2,17 +2,13 @@ using System;
 using System.Collections.Generic;
 
 using ValsaNo.Models;
-using ValsaNo.Helpers;
 using ValsaNo.Views.Shared;
 using ValsaNo.Views.Beers;
-using ValsaNo.Views.Stores;
 using ValsaNo.Views.Locations;
-using ValsaNo.Views.Challenges;
 
+using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.Forms.Shapes;
 using Xamarin.Forms.Xaml;
-using Xamarin.Forms.Internals;
 using ValsaNo.Views.Shared.Modals;
 
 using Microsoft.AppCenter.Crashes;
@@ -20,7 +16,6 @@ using Newtonsoft.Json.Linq;
 
 namespace ValsaNo.Views.Home
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HomePage : ZENVARIXContentPage
     {
         async void marketingTile_Tapped(MarketingTile tile)
@@ -37,7 +32,7 @@ namespace ValsaNo.Views.Home
                                     await(Application.Current.MainPage as MainPage).NavigateFromMenu(MenuItemType.Beer);
                                     (((Application.Current.MainPage as MainPage).Detail as NavigationPage)
                                         .CurrentPage as BeersPage)
-                                        ?.SetPackageFilter(BeerFilterDefinitions.BeerPackageGroup.drafts);
+                                        ?.SetPackageFilter(Models.BeerFilterDefinitions.BeerPackageGroup.drafts);
                                 }));
                             else
                             {
@@ -48,7 +43,7 @@ namespace ValsaNo.Views.Home
                                             await ((Application.Current.MainPage as MainPage).NavigateFromMenu(MenuItemType.Beer));
                                             (((Application.Current.MainPage as MainPage).Detail as NavigationPage)
                                                 .CurrentPage as BeersPage)
-                                                ?.SetPackageFilter(BeerFilterDefinitions.BeerPackageGroup.drafts);
+                                                ?.SetPackageFilter(Models.BeerFilterDefinitions.BeerPackageGroup.drafts);
                                         });
                                     }));
                                 highlightElement(null, null, null, null, tile, 150, true, null, () => Device.BeginInvokeOnMainThread(async () => {
@@ -61,13 +56,13 @@ namespace ValsaNo.Views.Home
                         break;
                     case MarketingTileType.Rating:
                         highlightElement(null, null, null, null, tile, 150, true, null, ()=> Device.BeginInvokeOnMainThread(async () => {
-                            await(Application.Current.MainPage as MainPage).NavigateFromMenu(MenuItemType.Rating);
+                            await(Application.Current.MainPage as MainPage).NavigateFromMenu(MenuItemType.BeerProfile);
                         }));
                         break;
                     case MarketingTileType.Delivery:
                         highlightElement(null, null, null, null, tile, 150, true, null, ()=> Device.BeginInvokeOnMainThread(() =>
                         {
-                            (this as HomePage)?.ShowDelivery();
+                            ShowDelivery(App.currentStoreCache?.deliveryServices);
                         }));
                         break;
                     case MarketingTileType.Popup:
@@ -87,7 +82,7 @@ namespace ValsaNo.Views.Home
                                     }));
                             }
                         }
-                        catch (Exception er) { Device.BeginInvokeOnMainThread(MarketingTiles); Crashes.TrackError(er, new Dictionary<string, string> { { "ErrorLocation", "ValsaNo.Views.HomePage.marketingTile_Tapped" }, { "TileType", tile.type.ToString() } }); }
+                        catch (Exception er) { Device.BeginInvokeOnMainThread(async () => await viewModel.UpdateLists(true)); Crashes.TrackError(er, new Dictionary<string, string> { { "ErrorLocation", "ValsaNo.Views.HomePage.marketingTile_Tapped" }, { "TileType", tile.type.ToString() } }); }
                         break;
                     case MarketingTileType.Static:
                         break;
@@ -106,13 +101,43 @@ namespace ValsaNo.Views.Home
                     case MarketingTileType.Challenge:
                         if (UserAuthority.Current?.IsLoggedIn == true)
                             highlightElement(null, null, null, null, tile, 150, true, null, () => Device.BeginInvokeOnMainThread(async () => {
-                                await (Application.Current.MainPage as MainPage).NavigateFromMenu(MenuItemType.Challenge);
+                                await (Application.Current.MainPage as MainPage).NavigateFromMenu(MenuItemType.BeerProfile);
                             }));
                         else
-                            await DisplayPopup("You must be logged in to see your personal challenge progress.\n\nWould you like to sign in now?", "NOT NOW", "YES PLEASE", null, () => Device.BeginInvokeOnMainThread(async () => {
-                                await (Application.Current.MainPage as MainPage).NavigateFromMenu(MenuItemType.MyZENVARIXAccount);
-                                _ = UserAuthority.Current.PromptLogIn();
-                            }));
+                            await DisplayPopup("You must be logged in to see your personal challenge progress.\n\nWould you like to sign in now?", "NOT NOW", "YES PLEASE", null, () =>
+                                PresentPage(new LoginPage(() => marketingTile_Tapped(tile)), true, new HighlightableElementModel { runParallel = false }));
+                        break;
+                    case MarketingTileType.Link:
+                        var link = tile.referenceObject as string;
+                        if (!String.IsNullOrWhiteSpace(link))
+                            highlightElement(null, null, null, null, tile, 150, true, null, () => Device.BeginInvokeOnMainThread(async () => await Browser.OpenAsync(link)));
+                        break;
+                    case MarketingTileType.Ordering:
+                        highlightElement(null, null, null, null, tile, 150, true, null, () => Device.BeginInvokeOnMainThread(async () =>
+                        {
+                            var currentStore = App.currentStoreCache;
+                            if (currentStore == null || currentStore.id == -1 || !currentStore.hasOrdering)
+                                await DisplayPopup("Online Ordering is not currently available at this location.");
+                            else if (currentStore.hasDelivery && currentStore.hasWebOrdering)
+                                await DisplayPopup(new PopupConfig
+                                {
+                                    title = "Would you like to have your order delivered?",
+                                    message = "",
+                                    buttonText = "I'LL PICK UP",
+                                    acceptText = "YES PLEASE!",
+                                    callback = DisplayOrdering,
+                                    acceptCalback = () => ShowDelivery(currentStore.deliveryServices)
+                                });
+                            else if (currentStore.hasDelivery)
+                                ShowDelivery(currentStore.deliveryServices);
+                            else
+                                DisplayOrdering();
+                        }));
+                        break;
+                    case MarketingTileType.DailyGiveaway:
+                    case MarketingTileType.Leaderboard:
+                    case MarketingTileType.EventCalendar:
+                        await DisplayPopup("Coming Soon!");
                         break;
                 }
             }

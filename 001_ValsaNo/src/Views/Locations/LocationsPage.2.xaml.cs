@@ -40,7 +40,7 @@ namespace ValsaNo.Views.Locations
                     {
                         return;
                     }
-                    if (pageMode == LocationsPageMode.Browse)
+                    if (pageMode == LocationsPageMode.Browser)
                     {
                         await Navigation.PushAsync(new LocationDetailPage(new LocationDetailViewModel(storeMap)));
                     }

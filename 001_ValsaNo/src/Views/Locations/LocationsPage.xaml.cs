@@ -11,7 +11,6 @@ using ValsaNo.ViewModels;
 using ValsaNo.Models;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using ValsaNo.Helpers;
 
 namespace ValsaNo.Views.Locations
 {
@@ -86,7 +85,7 @@ namespace ValsaNo.Views.Locations
                 });
             }
 
-            PropertyChanged += LocationsPage_PropertyChanged;
+            viewModel.PropertyChanged += LocationsPage_PropertyChanged;
 
         }
 
@@ -211,34 +210,6 @@ namespace ValsaNo.Views.Locations
             catch (ArgumentException)
             {
             }
-        }
-
-        //Opens location detail page
-        protected async void map_onInfoWindowClicked(object sender, InfoWindowClickedEventArgs args)
-        {
-            try
-            {
-                foreach (Pin pin in map.Pins)
-                {
-                    if (pin.InfoWindow.BindingContext is Store store)
-                    {
-                        if (args.Pin.StableId.Equals(pin.StableId))
-                        {
-                            if (pageMode == LocationsPageMode.Browser)
-                            {
-                                PresentPage(new LocationDetailPage(new LocationDetailViewModel(store)));
-                            }
-                            else
-                            {
-                                viewModel.SelectStoreCommand?.Execute(store);
-
-                                dismissAsModal();
-                            }
-                        }
-                    }
-                }
-            }
-            catch { }
         }
 
         //Change current store to selected store

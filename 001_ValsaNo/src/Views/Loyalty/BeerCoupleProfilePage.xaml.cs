@@ -1,6 +1,5 @@
 using FFImageLoading.Svg.Forms;
 using Syncfusion.SfGauge.XForms;
-using ValsaNo.Helpers;
 using ValsaNo.Models;
 using ValsaNo.ViewModels;
 using Xamarin.Essentials;
@@ -13,16 +12,5 @@ namespace ValsaNo.Views.Loyalty
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BeerCoupleProfilePage : ZENVARIXLoyaltyContentPage<BeerCoupleProfileViewModel>
     {
-        protected override void OnBindingContextChanged()
-        {
-        }
-
-        protected override async void OnAppearing()
-        {
-        }
-
-        private async void BeerResultPage_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
-        {
-        }
     }
 }

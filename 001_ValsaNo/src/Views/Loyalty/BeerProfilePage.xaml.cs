@@ -1,22 +1,11 @@
 using ValsaNo.ViewModels;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ValsaNo.Views.Loyalty
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class BeerProfilePage : ZENVARIXLoyaltyContentPage<BeerProfileViewModel>
 	{
-		public BeerProfilePage()
-		{
-			Initialize();
-
-			BeerProfile.ItemsSource = this.ViewModel.Profile;
-
-			this.ViewModel.PropertyChanged += ViewModel_PropertyChanged;
-		}
-
-		DataTemplate LoadDataTemplate()
+		DataTemplate LoadChallengeTemplate()
 		{
 			return new DataTemplate(() =>
 			{
@@ -35,7 +24,7 @@ namespace ValsaNo.Views.Loyalty
 
 				mainStack.GestureRecognizers.Add(tapGestureRecognizer);
 
-				var headerRowStackLayout = new StackLayout { Style = (Style)App.Current.Resources["SectionHeader"], Padding = (Thickness)App.Current.Resources["Spacing0_5x"] };
+				var headerRowStackLayout = new StackLayout { Style = (Style)App.Current.Resources["SectionHeader"], Padding = new Thickness((double)App.Current.Resources["Spacing0_5x"]) };
 				var beerName = new Label() { Style = (Style)App.Current.Resources["SectionHeaderTitle"], FontFamily = (string)App.Current.Resources["RobotoMedium"], FontSize = (double)App.Current.Resources["FontSizeBody"] };
 				beerName.SetBinding(Label.TextColorProperty, new Binding("TextColor"));
 				beerName.SetBinding(Label.TextProperty, new Binding("challengeName"));
@@ -54,14 +43,6 @@ namespace ValsaNo.Views.Loyalty
 
 				return mainStack;
 			});
-		}
-
-		void ViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
-		{
-			if (e.PropertyName == "Profile")
-			{
-				BeerProfile.ItemsSource = this.ViewModel.Profile;
-			}
 		}
 	}
 }

@@ -110,7 +110,7 @@ namespace ValsaNo.ViewModels
         public AlcoholDetailViewModel(AlcoholItem alcohol = null)
         {
             AlcoholItem = alcohol;
-            this.Title = AlcoholItem.name;
+            this.Title = AlcoholItem?.name;
         }
 
 

@@ -56,6 +56,16 @@ namespace ValsaNo.ViewModels
     }
 
     /// <summary>
+    /// What the badge detail shows after loading its contributing items
+    /// </summary>
+    public enum BadgeProfileWidgetState
+    {
+        Loaded,
+        NoNetwork,
+        Error
+    }
+
+    /// <summary>
     /// Class to display a badge with progress and badge item details.
     /// </summary>
     public class BadgeDetailViewModel : BaseViewModel
@@ -69,11 +79,32 @@ namespace ValsaNo.ViewModels
         /// </summary>
         public dynamic items { get; set; }
 
+        private BadgeProfileWidgetState state = BadgeProfileWidgetState.Loaded;
+        private ApiResponseException error;
+
+        /// <summary>
+        /// Load state of the contributing items
+        /// </summary>
+        public BadgeProfileWidgetState widgetState
+        {
+            get { return state; }
+            set { SetProperty(ref state, value); }
+        }
+
+        /// <summary>
+        /// The server's answer when the contributing items could not be loaded
+        /// </summary>
+        internal ApiResponseException errorModel
+        {
+            get { return error; }
+            set { SetProperty(ref error, value); widgetState = value == null ? BadgeProfileWidgetState.Loaded : BadgeProfileWidgetState.Error; }
+        }
+
         public BadgeDetailViewModel(LoyaltyBadge badge = null)
         {
             this.badge = badge;
-            this.Title = badge.badgeTitle;
-            if (!string.IsNullOrWhiteSpace(badge.listType))
+            this.Title = badge?.badgeTitle;
+            if (!string.IsNullOrWhiteSpace(badge?.listType))
             {
                 preloadItems();
             }

@@ -9,7 +9,6 @@ using Microsoft.AppCenter.Analytics;
 using Microsoft.CSharp.RuntimeBinder;
 using ValsaNo.Models;
 using ValsaNo.Sensors;
-using ValsaNo.Services.Loyalty;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

@@ -12,6 +12,8 @@ namespace ValsaNo.Views.Beers
         /// </summary>
         private sealed partial class PurchaseItemTemplate
         {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 var grid = new Grid

@@ -1,11 +1,7 @@
 using System.Linq;
-using Syncfusion.SfMaskedEdit.XForms;
-using ValsaNo.CustomRenderers;
 using ValsaNo.Models;
 using ValsaNo.ViewModels;
-using ValsaNo.Views.Restaurants;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ValsaNo.Views.Beers
 {
@@ -13,6 +9,8 @@ namespace ValsaNo.Views.Beers
     {
         private sealed partial class FilterHeaderTemplate
         {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 var findABeerPage = parentValues.OfType<BeersPage>().FirstOrDefault();

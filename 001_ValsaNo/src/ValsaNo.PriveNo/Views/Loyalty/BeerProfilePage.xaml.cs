@@ -1,11 +1,8 @@
-using ValsaNo.DataObjects;
 using ValsaNo.ViewModels;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ValsaNo.Views.Loyalty
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class BeerProfilePage : ZENVARIXLoyaltyContentPage<BeerProfileViewModel>
 	{
 		private DataTemplate CreateBeerSectionHeaderTemplate()
@@ -25,7 +22,7 @@ namespace ValsaNo.Views.Loyalty
 				{
 					Style = FindResource<Style>("SectionHeader"),
 					VerticalOptions = LayoutOptions.Center,
-					Padding = FindResource<Thickness>("Spacing0_5x")
+					Padding = new Thickness(FindResource<double>("Spacing0_5x"))
 				};
 
 				var title = new Label

@@ -228,7 +228,7 @@ namespace ValsaNo.ViewModels
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     await DisplayPopup("Unable to load your rewards at this time due to an unexpected network error, please try again later.", () => {
-                        if (cardNumber != UserAuthority.Current?.Token?.cardNumber)
+                        if (cardNumber != UserAuthority.Current?.Token?.cardFormatted)
                             Device.BeginInvokeOnMainThread(async () => await ((MainPage)Application.Current.MainPage).NavigateFromMenu(MenuItemType.Home));
                     });
                 });
@@ -240,7 +240,7 @@ namespace ValsaNo.ViewModels
                 {
                     await DisplayPopup("An unexpected error occured while trying to load your rewards, please try again later.", () =>
                     {
-                        if (cardNumber != UserAuthority.Current?.Token?.cardNumber)
+                        if (cardNumber != UserAuthority.Current?.Token?.cardFormatted)
                             Device.BeginInvokeOnMainThread(async () => await ((MainPage)Application.Current.MainPage).NavigateFromMenu(MenuItemType.Home));
                     });
                 });

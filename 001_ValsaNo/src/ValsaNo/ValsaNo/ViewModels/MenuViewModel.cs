@@ -48,6 +48,7 @@ namespace ValsaNo.ViewModels
             MessagingCenter.Subscribe<UserAuthority>(this, "LoyaltyUserLoggedIn", (sender) => UpdateProfile());
 
             MessagingCenter.Subscribe<UserAuthority>(this, "LoyaltyUserLoggedOut", (sender) => {
+                FullName = CardNumber = string.Empty;
                 OnPropertyChanged("loggedIn");
             });
 

@@ -2,11 +2,9 @@ using ValsaNo.Converters;
 using ValsaNo.Models;
 using ValsaNo.ViewModels;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ValsaNo.Views.Alcohol
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AlcoholPage : ZENVARIXLocationContentPage<AlcoholViewModel, AlcoholItem, AlcoholItem>
     {
         private object FindResource(string key)
@@ -25,7 +23,7 @@ namespace ValsaNo.Views.Alcohol
                 Direction = FlexDirection.Column,
                 Margin = (Thickness)FindResource("alcoholHeaderMargin")
             };
-            headerLayout.Resources.Add("getAlcoholCategoryName", new FoodCategoryNameConverter());
+            headerLayout.Resources.Add("getAlcoholCategoryName", new AlcoholCategoryNameConverter());
             headerLayout.Resources.Add("invertBool", new InvertBooleanConverter());
 
             var titleRow = new StackLayout

@@ -1,4 +1,3 @@
-using ValsaNo.Controls;
 using ValsaNo.ViewModels;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
@@ -9,6 +8,12 @@ namespace ValsaNo.Views.Beers
 {
     public partial class BeerDetailPage : ZENVARIXContentPage
     {
+        private void setupLists()
+        {
+            BindableLayout.SetItemTemplate(packageList, CreatePackageTemplate());
+            BindableLayout.SetItemTemplate(purchaseList, new DataTemplate(() => new PurchaseItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate()));
+        }
+
         private DataTemplate CreatePackageTemplate()
         {
             return new DataTemplate(() =>

@@ -16,6 +16,7 @@ namespace ValsaNo.Views.Beers
 		public BeerDetailPage (BeerDetailViewModel viewModel)
 		{
 			InitializeComponent ();
+			setupLists();
 
             BindingContext = this.viewModel = viewModel;
 		}
@@ -23,6 +24,7 @@ namespace ValsaNo.Views.Beers
 		public BeerDetailPage()
 		{
 			InitializeComponent();
+			setupLists();
 			viewModel = new BeerDetailViewModel();
             BindingContext = viewModel;
 
@@ -56,7 +58,7 @@ namespace ValsaNo.Views.Beers
 		    if (UserAuthority.Current.IsLoggedIn)
 		        PresentPage(new TastingNotesPage(viewModel.Beer), true, new HighlightableElementModel { buttons = new System.Collections.Generic.List<Button> { sender as Button } });
 		    else
-		        highlightElement(buttons: sender as Button, tasks: new System.Collections.Generic.List<System.Threading.Tasks.Task> { PromptForLogin() });
+		        highlightElement(button: sender as Button, transition: new System.Collections.Generic.List<System.Threading.Tasks.Task> { PromptForLogin() });
 
 
 		}
@@ -67,7 +69,7 @@ namespace ValsaNo.Views.Beers
 			return Task.Run(() =>
 			{
 				Device.BeginInvokeOnMainThread (async () => {
-				await DisplayPopup ("You must be signed in with your rewards account to view saved tasting notes.\n\n Sign in Now?", "NOT NOW", "SURE!", goBack:() =>
+				await DisplayPopup ("You must be signed in with your rewards account to view saved tasting notes.\n\n Sign in Now?", "NOT NOW", "SURE!", acceptCallback:() =>
 					{
 						PresentPage (new LoginPage (), true);
 					});
@@ -102,7 +104,7 @@ namespace ValsaNo.Views.Beers
 				}
 				else
 				{
-					await DisplayPopup("You must be signed in with your rewards account to save beer ratings\n\n Sign in Now?", "NOT NOW", "SURE!", goBack: () =>
+					await DisplayPopup("You must be signed in with your rewards account to save beer ratings\n\n Sign in Now?", "NOT NOW", "SURE!", acceptCallback: () =>
 					{ PresentPage(new LoginPage(), true); });
 				}
         }

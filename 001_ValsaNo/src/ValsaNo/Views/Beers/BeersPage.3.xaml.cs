@@ -4,21 +4,13 @@ namespace ValsaNo.Views.Beers {
     using System;
     using FFImageLoading.Cache;
     using FFImageLoading.Forms;
-    using ValsaNo.Helpers;
     using ValsaNo.Models;
     using ValsaNo.Services;
     using ValsaNo.ViewModels;
     using Xamarin.Forms;
-    using Xamarin.Forms.Xaml;
     using Xamarin.Essentials;
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BeersPage : ZENVARIXLocationContentPage<BeersViewModel, Beer, ListBeer> {
-
-        public BeersPage() : base(true) {
-            this.observeTaskNotifier();
-            this.InitializeComponent();
-        }
 
         private object findResource(string key) {
             if (this.Resources != null && this.Resources.TryGetValue(key, out var value)) {

@@ -32,6 +32,9 @@ namespace ValsaNo.Views.Beers
         public BeersPage(BeersPageMode pageMode = BeersPageMode.FindABeer, string title = null, IEnumerable<Beer> beerList = null, IEnumerable<BeerFilterType> avalableFilters = null)
         {
             InitializeComponent();
+            listViewBeers.ItemTemplate = new DataTemplate(createBeerCell);
+            filterList.ItemTemplate = new DataTemplate(() => new ViewCell { View = (View)new FilterHeaderTemplate { parentValues = new object[] { this } }.LoadDataTemplate() });
+            filterOptionsList.ItemTemplate = createBeerItemTemplate();
 
             BindingContext = new BeersViewModel(pageMode, title, beerList, avalableFilters, listViewBeers);
             ViewModel.FilterToolbarItem = filterBeersToggle;
@@ -155,7 +158,7 @@ namespace ValsaNo.Views.Beers
         {
             var packageCommand = new Command<BeerPackageGroup>((packageGroup) =>
             {
-                PackageFilterTapped(packageGroup);
+                SetPackageFilter(packageGroup);
             });
 
             packageFilter_all.GestureRecognizers.Add(new TapGestureRecognizer()

@@ -3,16 +3,12 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using FFImageLoading.Forms;
 using ValsaNo.Services;
-using ValsaNo.Views.General;
 
-using ValsaNo.Helpers;
-using ValsaNo.Models.Data;
 using ValsaNo.ViewModels;
 using Xamarin.Essentials;
 
 namespace ValsaNo.Views.Challenges
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ChallengeDetailPage : ZENVARIXContentPage
 	{
 		public DataTemplate LoadDataTemplate()
@@ -26,7 +22,7 @@ namespace ValsaNo.Views.Challenges
 					BorderColor = (Color)Application.Current.Resources["BgOverlay2"],
 					Padding = 1,
 					BackgroundColor = (Color)Application.Current.Resources["BgOverlay2"],
-					Margin = (Thickness)Application.Current.Resources["Spacing1x"],
+					Margin = new Thickness((double)Application.Current.Resources["Spacing1x"]),
 					HasShadow = false
 				};
 

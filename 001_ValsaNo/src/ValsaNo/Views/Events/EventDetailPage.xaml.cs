@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using ValsaNo.Helpers;
 using ValsaNo.Models;
 using ValsaNo.ViewModels;
 using ValsaNo.Views.Shared;
@@ -9,6 +8,7 @@ using Plugin.Calendars;
 using Plugin.Calendars.Abstractions;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
+using PermissionStatus = Plugin.Permissions.Abstractions.PermissionStatus;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -54,7 +54,7 @@ namespace ValsaNo.Views.Events
                             </style>
                         </head>
                         <body>
-                            <p>" + viewModel.CurrentEvent.description + @"</p>
+                            <p>" + viewModel.CurrentEvent?.description + @"</p>
                         </body>
                     </html>"
             };
@@ -72,7 +72,7 @@ namespace ValsaNo.Views.Events
 
         public async void calendarButton_Tapped(Object sender, EventArgs e)
         {
-            Action transition = null;
+            Func<Task> transition = null;
             Action finalAction = null;
             Event ev = viewModel.CurrentEvent;
             var res = await CrossPermissions.Current.CheckPermissionStatusAsync<CalendarPermission>();
@@ -87,7 +87,7 @@ namespace ValsaNo.Views.Events
                 var calendarEvent = new CalendarEvent
                 {
                     Name = ev.title,
-                    Location = "PriveNo " +App.currentStoreName,
+                    Location = "ZENVARIX " + App.currentStoreName,
                     AllDay = ev.duration == TimeSpan.FromDays(1).Subtract(TimeSpan.FromSeconds(1)),
                     Start = ev.startDate,
                     End = ev.startDate.Add(ev.duration),
@@ -100,16 +100,27 @@ namespace ValsaNo.Views.Events
                 if(cals.Count() == 1)
                 {
                     Plugin.Calendars.Abstractions.Calendar selectedCalendar = cals.FirstOrDefault();
+                    string failure = null;
                     transition = async () =>
                     {
-                        await CrossCalendars.Current.AddOrUpdateEventAsync(selectedCalendar, calendarEvent);
+                        try
+                        {
+                            await CrossCalendars.Current.AddOrUpdateEventAsync(selectedCalendar, calendarEvent);
+                        }
+                        catch (Exception ex)
+                        {
+                            failure = ex.Message;
+                        }
                     };
                     finalAction = () =>
                     {
 
                         Device.BeginInvokeOnMainThread(async () =>
                         {
-                            await DisplayPopup("Event Added to Calendar!", 500);
+                            if (failure == null)
+                                await DisplayPopup("Event Added to Calendar!", 500);
+                            else
+                                await DisplayPopup("Unable to add events to the selected Calendar. \n " + failure);
                         });
                     };
                 }
@@ -184,7 +195,7 @@ namespace ValsaNo.Views.Events
 
             if(transition == null)
             {
-                transition = () => {};
+                transition = () => Task.CompletedTask;
             }
             highlightElement(new HighlightableElementModel()
             {

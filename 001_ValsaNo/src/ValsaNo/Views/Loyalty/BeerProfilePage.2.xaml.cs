@@ -1,16 +1,11 @@
 using ValsaNo.Views;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
-using ValsaNo.Cache;
 using ValsaNo.Models;
 using ValsaNo.ViewModels;
-using ValsaNo.CustomControls;
-using ValsaNo.Utilities;
 
 namespace ValsaNo.Views.Loyalty
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BeerProfilePage : ZENVARIXLoyaltyContentPage<BeerProfileViewModel>
     {
         private DataTemplate CreateDotTemplate()

@@ -4,9 +4,11 @@ using Xamarin.Forms.Internals;
 
 namespace ValsaNo.Views.Loyalty {
 
-    public partial class BeerProfilePage : ValsaNo.Views.Loyalty.ZENVARIXLoyaltyContentPage<ValsaNo.ViewModels.BeerProfileViewModel> {
+    public partial class BeerProfilePage : ValsaNo.Views.ZENVARIXLoyaltyContentPage<ValsaNo.ViewModels.BeerProfileViewModel> {
 
         private sealed partial class LeaderboardTemplate {
+
+            internal object[] parentValues;
 
             internal object LoadDataTemplate() {
                 var root = new StackLayout();
@@ -16,7 +18,7 @@ namespace ValsaNo.Views.Loyalty {
                 var unavailableSection = new StackLayout();
                 unavailableSection.Style = (Style)FindResource("SectionBody");
                 unavailableSection.HorizontalOptions = LayoutOptions.Center;
-                unavailableSection.Padding = (Thickness)FindResource("Spacing3x");
+                unavailableSection.Padding = new Thickness((double)FindResource("Spacing3x"));
                 unavailableSection.SetBinding(VisualElement.IsVisibleProperty,
                     new Binding("Podium", converter: (IValueConverter)FindResource("listEmpty")));
 

@@ -1,26 +1,9 @@
 using Xamarin.Forms;
-using ValsaNo.Models;
-using Refit;
-using Xamarin.Essentials;
-using ValsaNo.EndPoints.Models;
-using ValsaNo.ViewModels.Home;
-using ValsaNo.Views.PopupPages;
-using ValsaNo.Views.Messages;
-using MonkeyCache;
-using Xamarin.Forms.Xaml;
-using ValsaNo.Helpers;
-using Microsoft.AppCenter.Crashes;
 
 namespace ValsaNo.Views.Home
 {
     public partial class HomePage : ZENVARIXContentPage
     {
-        public HomePage()
-        {
-            InitializeComponent ();
-            this.BindingContext = HomeViewModel.GetInstance();
-        }
-
         private object GetTemplateResource(string key)
         {
             if (Resources != null && Resources.TryGetValue(key, out var value))

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ValsaNo.Helpers;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -33,28 +32,28 @@ namespace ValsaNo.Views.Shared.Modals {
         }
 
         protected void ubereats_Clicked(object sender, EventArgs e) {
-            openDeliveryPage(sender as Button, deliveryServices.ContainsKey("ubereats") ? deliveryServices["ubereats"] : null);
+            openDeliveryPage(sender as VisualElement, deliveryServices.ContainsKey("ubereats") ? deliveryServices["ubereats"] : null);
         }
 
         protected void grubhub_Clicked(object sender, EventArgs e) {
-            openDeliveryPage(sender as Button, deliveryServices.ContainsKey("grubhub") ? deliveryServices["grubhub"] : null);
+            openDeliveryPage(sender as VisualElement, deliveryServices.ContainsKey("grubhub") ? deliveryServices["grubhub"] : null);
         }
 
         protected void doordash_Clicked(object sender, EventArgs e) {
-            openDeliveryPage(sender as Button, deliveryServices.ContainsKey("doordash") ? deliveryServices["doordash"] : null);
+            openDeliveryPage(sender as VisualElement, deliveryServices.ContainsKey("doordash") ? deliveryServices["doordash"] : null);
         }
 
         protected void wobdirect_Clicked(object sender, EventArgs e) {
-            openDeliveryPage(sender as Button, deliveryServices.ContainsKey("other") ? deliveryServices["other"] : null);
+            openDeliveryPage(sender as VisualElement, deliveryServices.ContainsKey("other") ? deliveryServices["other"] : null);
         }
 
-        private void openDeliveryPage(Button btn, string url) {
+        private void openDeliveryPage(VisualElement btn, string url) {
 
             if (!string.IsNullOrWhiteSpace(url)) {
 
                 highlightElement(
-                    tasks: new List<System.Threading.Tasks.Task> { Xamarin.Essentials.Browser.OpenAsync(url, BrowserLaunchMode.SystemPreferred) },
-                    button: btn);
+                    background: btn,
+                    transition: new List<System.Threading.Tasks.Task> { Xamarin.Essentials.Browser.OpenAsync(url, BrowserLaunchMode.SystemPreferred) });
             } else {
 
                 Device.BeginInvokeOnMainThread(async () => {

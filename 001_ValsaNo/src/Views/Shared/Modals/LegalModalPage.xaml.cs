@@ -12,7 +12,7 @@ using Color = Xamarin.Forms.Color;
 namespace ValsaNo.Views.Shared.Modals
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class LegalModalPage : PopupPage
+    public partial class LegalModalPage : Rg.Plugins.Popup.Pages.PopupPage
     {
         public LegalModalPage()
 		{

@@ -8,11 +8,6 @@ namespace ValsaNo.Views.Shared.Modals
 {
     public partial class ProfilePage : ZENVARIXContentPage
     {
-        private static bool IsPhoneComplete(VisualElement input)
-        {
-            return ((input as SfMaskedEdit)?.Value as string ?? string.Empty).Length == 10;
-        }
-
         private static bool IsOfAge(VisualElement input)
         {
             DateTime birthDate;

@@ -78,6 +78,7 @@ namespace ValsaNo.Views.Shared.Modals
             {
                 profileStatePicker.Items.Add(state);
             }
+            await viewModel.ForceLoadProfile();
         }
 
         void ViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -100,7 +101,7 @@ namespace ValsaNo.Views.Shared.Modals
                     {
                         formInputs.Add(
                         new EntryForm(
-                            "profileEditDOB",
+                            "profileEditDOBiOS",
                             this,
                             "Please enter your Date of Birth. (18+ required)",
                             input => (input as DatePicker).Date < DateTime.Now.AddYears(-18),
@@ -111,24 +112,10 @@ namespace ValsaNo.Views.Shared.Modals
                     {
                         formInputs.Add(
                         new EntryForm(
-                            "profileEditDOB",
+                            "profileEditDOBAndroid",
                             this,
                             "MM/DD/YYYY Please enter your Date of Birth. (18+ required)",
-                            input =>
-                            {
-                                DateTime output;
-                                if (DateTime.TryParseExact(
-                                    (input as SfMaskedEdit)?.Value as string,
-                                    "MM/dd/yyyy",
-                                    new CultureInfo("en-US"),
-                                    DateTimeStyles.None,
-                                    out output
-                                    ))
-                                {
-                                    return output < DateTime.Now.AddYears(-18);
-                                }
-                                return false;
-                            },
+                            IsOfAge,
                             eh => profileEditDOBAndroid.ValueChanged += (s, ev) => eh(s, ev), true));
                     }
                     viewModel.IsBusy = false;
@@ -269,13 +256,13 @@ namespace ValsaNo.Views.Shared.Modals
                     }
                     else
                     {
-                        newProfile.birthday = DateTime.Now;
+                        newProfile.birthday = null;
                     }
                 }
             }
             else
             {
-                newProfile.birthday = new DateTime(1900, 1, 1, 0, 0, 0);
+                newProfile.birthday = viewModel.Profile.birthday;
             }
             return newProfile;
         }

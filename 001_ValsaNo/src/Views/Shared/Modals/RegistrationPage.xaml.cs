@@ -27,28 +27,25 @@ namespace ValsaNo.Views.Shared.Modals
             regHome.Focused += homeControl_focused;
 
             formInputs = new List<EntryForm> {
-                new EntryForm("regFName", this, "Please Enter your First Name.", EntryForm.validateBasicEntry(), eh => { regFName.TextChanged += (s, e) => { eh(s, e); }; }),
-                new EntryForm("regLName", this, "Please Enter your Last Name.", EntryForm.validateBasicEntry(), eh => { regLName.TextChanged += (s, e) => { eh(s, e); }; }),
-                new EntryForm("regEmail", this, "Please Enter a valid email address", input => new EmailAddressAttribute().IsValid((input as Entry)?.Text ?? string.Empty), eh => { regEmail.TextChanged += (s, e) => { eh(s, e); }; }),
-                new EntryForm("regPhone", this, "Please Enter your phone number.", EntryForm.validateCompleteMaskedEntry(), eh => { regPhone.ValueChanged += (s, e) => { eh(s, e); }; }),
-                new EntryForm("regPW", this, "Password must be at least 8 characters long", input => (((input as Entry)?.Text ?? string.Empty).Length >= 8), eh => { regPW.TextChanged += (s, e) => { eh(s, e); }; }),
-                new EntryForm("regPWConfirm", this, "Passwords do not match", input => (input as Entry)?.Text == regPW.Text, eh => { regPWConfirm.TextChanged += (s, e) => { eh(s, e); }; }),
-                new EntryForm("regHome", this, "You must select a home store", EntryForm.validateBasicEntry(), eh => { regHome.TextChanged += (s, e) => { eh(s, e); }; })
+                new EntryForm("regFName", this, "Please Enter your First Name.", EntryForm.validateBasicEntry(), SubscribeFirstNameChanged),
+                new EntryForm("regLName", this, "Please Enter your Last Name.", EntryForm.validateBasicEntry(), SubscribeLastNameChanged),
+                new EntryForm("regEmail", this, "Please Enter a valid email address", IsValidEmail, SubscribeEmailChanged),
+                new EntryForm("regPhone", this, "Please Enter your phone number.", EntryForm.validateCompleteMaskedEntry(), SubscribePhoneChanged),
+                new EntryForm("regPW", this, "Password must be at least 8 characters long", IsValidPassword, SubscribePasswordChanged),
+                new EntryForm("regPWConfirm", this, "Passwords do not match", ValidatePasswordConfirm, SubscribePasswordConfirmChanged),
+                new EntryForm("regHome", this, "You must select a home store", EntryForm.validateBasicEntry(), SubscribeHomeChanged)
             };
 
             if (Device.RuntimePlatform == Device.iOS)
             {
-                formInputs.Add(new EntryForm("regDOB", this, "You must be at least 18 years old to register.", input => (input as DatePicker).Date < DateTime.Now.AddYears(-18), eh => { regDOBiOS.DateSelected += (s, e) => { eh(s, e); }; }, true));
+                formInputs.Add(new EntryForm("regDOBiOS", this, "You must be at least 18 years old to register.", IsValidDOB, SubscribeDOBiOSChanged, true));
             }
             else
             {
-                formInputs.Add(new EntryForm("regDOB", this, "You must be at least 18 years old to register.", input => DateTime.TryParseExact((input as Entry)?.Text ?? string.Empty, "MM/dd/yyyy", new CultureInfo("en-US"), DateTimeStyles.None, out var date) ? (date < DateTime.Now.AddYears(-18)) : false, eh => { regDOBAndroid.ValueChanged += (s, e) => { eh(s, e); }; }, true));
+                formInputs.Add(new EntryForm("regDOBAndroid", this, "You must be at least 18 years old to register.", IsValidMaskedDOB, SubscribeDOBAndroidChanged, true));
             }
             BindingContext = viewModel = new LoyaltyRegistrationViewModel();
-            viewModel.RegistrationResponseCommand = new Command<ProfileSaveResponse>(async (response) =>
-            {
-                await DisplayRegistrationResponse(response);
-            });
+            viewModel.RegistrationResponseCommand = new Command<ProfileSaveResponse>(ShowRegistrationResponse);
         }
 
         protected void homeControl_focused(object sender, System.EventArgs e)
@@ -99,7 +96,7 @@ namespace ValsaNo.Views.Shared.Modals
                 emailAddress = regEmail.Text?.Trim(),
                 phoneNumber = regPhone.Value as string,
                 homeStoreId = homeStoreId,
-                password = regPW.Text,
+                password = regPW.Text?.Trim(),
                 referalCode = regRefer.Text?.Trim()
             };
 
@@ -115,7 +112,7 @@ namespace ValsaNo.Views.Shared.Modals
                 }
                 else
                 {
-                    profile.birthday = DateTime.Now;
+                    profile.birthday = null;
                 }
             }
 

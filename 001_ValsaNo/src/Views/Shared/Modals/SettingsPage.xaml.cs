@@ -40,6 +40,8 @@ namespace ValsaNo.Views.Shared.Modals
 
             this.shakeSwitch.IsToggled = Preferences.Get(PreferenceKeySettings.ShakeGesture.ToString(), true,
                 PreferenceKeyShareName.Settings.ToString());
+            this.themeSwitch.IsToggled = Preferences.Get(PreferenceKeySettings.LightTheme.ToString(), false,
+                PreferenceKeyShareName.Settings.ToString());
 
             buildString.Text = "Brightside Taproom Mobile (" + Device.RuntimePlatform + ") v" + VersionTracking.CurrentVersion + ":" + VersionTracking.CurrentBuild;
         }
@@ -160,7 +162,7 @@ namespace ValsaNo.Views.Shared.Modals
 
         protected void buttonProfile_Clicked(object sender, EventArgs e)
         {
-            PresentPage(new ProfilePage(false), animated: true, opacityButtons: new Models.HighlightableElementModel { buttons = new System.Collections.Generic.List<Button>() { sender as Button } });
+            PresentPage(new ProfilePage(false), true, new Models.HighlightableElementModel { buttons = new System.Collections.Generic.List<Button>() { sender as Button } });
         }
 
         protected async void buttonPatchNotes_Clicked(object sender, EventArgs e)

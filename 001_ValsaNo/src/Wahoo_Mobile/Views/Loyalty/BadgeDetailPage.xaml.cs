@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Syncfusion.SfGauge.XForms;
-using ValsaNo.Views.Profile;
 using ValsaNo.Models;
 using ValsaNo.Converters;
 using ValsaNo.Views.Loyalty;
@@ -33,20 +32,6 @@ namespace ValsaNo.Views.Loyalty
             this.BindingContext = viewModel;
             GenerateBadgeCircleConverter.generateCircle(badgeProgress, badge);
 
-        }
-
-        async public void viewItems(System.Object sender, System.EventArgs e)
-        {
-            if(viewModel.badge.key.Equals("items")){
-                await Navigation.PushAsync(await GetItemsPage("food", viewModel.payload));
-            } else if (viewModel.badge.key.Equals("alcohol")){
-                await Navigation.PushAsync(await GetItemsPage("alcohol", viewModel.payload));
-            }
-        }
-
-        // Get Items based on badge type
-        private async Task<Page> GetItemsPage(string type, object itemsPayload) {
-            return new RewardsItemsPage(type, itemsPayload);
         }
 
         // Method for testing different badges, sets gauge to random value for testing

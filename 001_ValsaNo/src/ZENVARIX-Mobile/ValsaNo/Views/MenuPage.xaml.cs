@@ -1,10 +1,8 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ValsaNo.Controls;
 
 namespace ValsaNo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MenuPage : ZENVARIXContentPage
     {
         private DataTemplate MenuItemTemplate()
@@ -22,7 +20,7 @@ namespace ValsaNo.Views
 
                 StackLayout contentView = new StackLayout
                 {
-                    Margin = (Thickness)Resources["menuMargins"],
+                    Margin = (Thickness)App.Current.Resources["menuMargins"],
                     Children = {
                         textLabel,
                     },
@@ -37,7 +35,7 @@ namespace ValsaNo.Views
 
                 BoxView underline = new BoxView
                   {
-                      Style = (Style)Resources["SectionHeaderUnderline"],
+                      Style = (Style)App.Current.Resources["SectionHeaderUnderline"],
                   };
 
                 underline.SetDynamicResource(BoxView.ColorProperty, "BgOverlay2");

@@ -11,7 +11,6 @@ using Xamarin.Essentials;
 using ValsaNo.Models;
 using ValsaNo.ViewModels;
 using ValsaNo.Services;
-using ValsaNo.AppResources.Constants;
 
 
 namespace ValsaNo.Views.Alcohol
@@ -27,6 +26,8 @@ namespace ValsaNo.Views.Alcohol
         public AlcoholPage()
         {
             InitializeComponent();
+            listViewAlcohol.GroupHeaderTemplate = new DataTemplate(LoadGroupHeaderTemplate);
+            listViewAlcohol.ItemTemplate = new DataTemplate(new AlcoholItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
 
             BindingContext = viewModel = new AlcoholViewModel(listViewAlcohol);
 
@@ -52,16 +53,13 @@ namespace ValsaNo.Views.Alcohol
         {
             if (args.AddedItems.Count > 0)
             {
-                if (isTransitioning == true)
+                AlcoholItem category = args.AddedItems[0] as AlcoholItem;
+                if (isTransitioning == true || category == null)
                 {
                     return;
                 }
 
                 isTransitioning = true;
-
-                AlcoholItem category = args.AddedItems[0] as AlcoholItem;
-                if (category == null)
-                    return;
 
                 await Navigation.PushAsync(new AlcoholDetailPage(new AlcoholDetailViewModel(category)));
 

@@ -1,18 +1,13 @@
 using Plugin.Permissions.Abstractions;
 using ValsaNo.Converters;
-using ValsaNo.Helpers;
-using ValsaNo.Services.Authentication;
 using ValsaNo.Views.Locations;
-using ValsaNo.Views.Login;
 using Xamarin.Forms;
 using Xamarin.Forms.GoogleMaps;
 using Xamarin.Forms.GoogleMaps.Bindings;
 using Xamarin.Forms.Xaml;
-using ValsaNo.Utilities;
 
 namespace ValsaNo.Views.Locations
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LocationsPage : ZENVARIXContentPage
     {
         private LocationsPage BrowseLocationsPage;
@@ -24,14 +19,6 @@ namespace ValsaNo.Views.Locations
         private ScrollView noResultsPane;
         private StackLayout mapViewLocations;
         private Map map;
-
-        /// <summary>
-        /// Initializes a new instance of the <see cref="LocationsPage" /> class.
-        /// </summary>
-        public LocationsPage() : base(true, true)
-        {
-            InitializeComponent();
-        }
 
         private object FindStaticResource(string key)
         {
@@ -83,7 +70,7 @@ namespace ValsaNo.Views.Locations
                 RowSpacing = 0
             };
             grid.SetDynamicResource(BackgroundColorProperty, "Bg");
-            grid.RowDefinitions.Add(new RowDefinition { Height = (GridLength)FindStaticResource("RowHeightL") });
+            grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength((double)FindStaticResource("RowHeightL")) });
             grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
 
             var headerRow = new StackLayout
@@ -170,6 +157,7 @@ namespace ValsaNo.Views.Locations
             listViewLocationItems.SetBinding(ListView.ItemsSourceProperty, new Binding("displayCollection"));
             listViewLocationItems.SetBinding(ListView.RefreshCommandProperty, new Binding("ForceLoadCollectionCommand"));
             listViewLocationItems.SetBinding(ListView.IsRefreshingProperty, new Binding("IsBusy", BindingMode.OneWay));
+            listViewLocationItems.ItemTemplate = new DataTemplate(CreateLocationCell);
             listViewLocationItems.ItemTapped += listViewLocations_onItemSelected;
             listViewLocationItems.SetBinding(IsVisibleProperty, new Binding("listEmpty", converter: (IValueConverter)FindStaticResource("inverse")));
             listViewLocations.Children.Add(listViewLocationItems);
@@ -228,7 +216,7 @@ namespace ValsaNo.Views.Locations
                 InitialCameraUpdate = CameraUpdateFactory.NewCameraPosition(new CameraPosition(new Position(39.8283, -98.5795), 2.5, 0, 0)),
                 MyLocationEnabled = false
             };
-            map.InfoWindowClicked += map_onInfoWindowClicked;
+            map.InfoWindowClicked += Map_InfoWindowClicked;
             var pinsBehavior = new BindingPinsBehavior();
             pinsBehavior.SetBinding(BindingPinsBehavior.ValueProperty, new Binding("pinCollection"));
             map.Behaviors.Add(pinsBehavior);

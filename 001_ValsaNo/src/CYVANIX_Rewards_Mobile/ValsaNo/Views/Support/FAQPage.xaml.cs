@@ -7,7 +7,6 @@ using ValsaNo.ViewModels;
 using ValsaNo.Services;
 using MonkeyCache.SQLite;
 using ValsaNo.Models;
-using ValsaNo.Helpers;
 using FFImageLoading.Forms;
 
 namespace ValsaNo.Views.Support

@@ -10,11 +10,11 @@ namespace ValsaNo.Views.Shared.Modals
             {
                 var noteFrame = new Frame
                 {
-                    Style = (Style)GetResource("BorderedFrame"),
+                    Style = (Style)FindResource("BorderedFrame"),
                     HorizontalOptions = LayoutOptions.Fill,
-                    Padding = (Thickness)GetResource("Spacing1x"),
-                    Margin = (Thickness)GetResource("Spacing1x"),
-                    HeightRequest = (double)GetResource("ActionArrowXL")
+                    Padding = new Thickness((double)FindResource("Spacing1x")),
+                    Margin = new Thickness((double)FindResource("Spacing1x")),
+                    HeightRequest = (double)FindResource("ActionArrowXL")
                 };
                 noteFrame.SetBinding(Frame.BorderColorProperty, "TextColor");
 
@@ -26,13 +26,13 @@ namespace ValsaNo.Views.Shared.Modals
 
                 var content = new StackLayout
                 {
-                    Style = (Style)GetResource("BorderedFrameContent")
+                    Style = (Style)FindResource("BorderedFrameContent")
                 };
 
                 var versionLabel = new Label
                 {
-                    Style = (Style)GetResource("BorderedFrameText"),
-                    FontSize = (double)GetResource("FontSizeXL"),
+                    Style = (Style)FindResource("BorderedFrameText"),
+                    FontSize = (double)FindResource("FontSizeXL"),
                     VerticalOptions = LayoutOptions.Center
                 };
                 versionLabel.SetBinding(Label.TextProperty, "version");
@@ -43,13 +43,6 @@ namespace ValsaNo.Views.Shared.Modals
 
                 return new ViewCell { View = noteFrame };
             });
-        }
-
-        private object GetResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
         }
     }
 }

@@ -1,8 +1,5 @@
-using ValsaNo.Helpers;
-using ValsaNo.Helpers.CustomLayouts;
 using ValsaNo.Models;
 using ValsaNo.ViewModels;
-using ValsaNo.Views.Ordering;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -12,7 +9,7 @@ namespace ValsaNo.Views.Loyalty
     {
         #region LoadDataTemplate
 
-        internal object LoadDataTemplate ()
+        internal object LoadStyleTemplate ()
         {
             StackLayout ret = new StackLayout {
                 Spacing = (double) App.Current.Resources[ "Spacing0x" ]
@@ -26,7 +23,7 @@ namespace ValsaNo.Views.Loyalty
 
             var s2 = new StackLayout {
                 Style = (Style) Application.Current.Resources[ "SectionHeader" ],
-                Padding = (Thickness) Application.Current.Resources[ "Spacing0x" ]
+                Padding = new Thickness ( (double) Application.Current.Resources[ "Spacing0x" ] )
             } ;
             {
                 Label l1 = new Label {
@@ -44,7 +41,7 @@ namespace ValsaNo.Views.Loyalty
                     HorizontalOptions = LayoutOptions.EndAndExpand ,
                     VerticalOptions = LayoutOptions.CenterAndExpand ,
                     FontSize = (double) Application.Current.Resources[ "FontSizeBody" ] ,
-                    Margin = (Thickness) Application.Current.Resources[ "Spacing1x" ]
+                    Margin = new Thickness ( (double) Application.Current.Resources[ "Spacing1x" ] )
                 } ;
                 icon.SetBinding ( Label.TextColorProperty , new Binding ( "TextColor" ) ) ;
                 s2.Children.Add ( icon ) ;

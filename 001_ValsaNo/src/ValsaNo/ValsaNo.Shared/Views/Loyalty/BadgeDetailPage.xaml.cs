@@ -10,10 +10,10 @@ using ValsaNo.Services;
 using ValsaNo.ViewModels;
 using ValsaNo.Views.Beers;
 using ValsaNo.Views.Shared;
-using static ValsaNo.Models.BeerFilterDefinitions;
+using ValsaNo.Models.BeerFilterDefinitions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ValsaNo.Views.Shared.Modals;
+using ValsaNo.Views.Food;
 
 namespace ValsaNo.Views.Loyalty
 {
@@ -37,7 +37,7 @@ namespace ValsaNo.Views.Loyalty
         }
         else
         {
-          task = Task.Run(() => { itemsPage = GetItemsPage(type, viewModel.items); });
+          itemsPage = await GetItemsPage(type, await viewModel.getBadgeItems());
         }
       }
       catch ( WebException )
@@ -63,11 +63,11 @@ namespace ValsaNo.Views.Loyalty
 
       if ( itemsPage != null )
       {
-        PresentPage(itemsPage, false, highlightModel: new HighlightableElementModel { buttons = new List<Button> { sender as Button }, transitions = task != null ? new List<Task> { task } : null });
+        PresentPage(itemsPage, false, highlightAction: new HighlightableElementModel { buttons = new List<Button> { sender as Button }, transitions = task != null ? new List<Task> { task } : null });
       }
       else if ( task != null )
       {
-        highlightElement(button: sender as Button, transitions: new List<Task> { task });
+        highlightElement(button: sender as Button, transition: new List<Task> { task });
       }
       else
       {
@@ -86,36 +86,46 @@ namespace ValsaNo.Views.Loyalty
           IEnumerable<Beer> beerItems = ( itemsPayload as JArray )?.ToObject<IEnumerable<Beer>>();
           if ( beerItems != null && beerItems.Count() > 0 && metadata != null )
           {
-            Parallel.ForEach(beerItems, new ParallelOptions { MaxDegreeOfParallelism = 5 }, beer => { beer.setClientSideMetadata(metadata); });
+            Parallel.ForEach(beerItems, new ParallelOptions { MaxDegreeOfParallelism = 5 }, beer => { beer.populateMetadata(metadata); });
           }
-          return new BeersPage(mode: BeersPageMode.SubList,
-                               title: $"{viewModel.badge.badgeTitle} Beers",
-                               items: beerItems,
-                               availableFilters: availableFilters);
+          return new BeersPage(BeersPageMode.SubList, $"{viewModel.badge.badgeTitle} Beers", beerItems, availableFilters);
 
         case "FOOD":
           IEnumerable<FoodItem> foodItems = ( itemsPayload as JArray )?.ToObject<IEnumerable<FoodItem>>();
-          return new GenericListPage(title: $"{viewModel.badge.badgeTitle} Contributions",
-                                     items: foodItems.Select(f => new GenericListItem(list: f, title: f.foodName)),
-                                     itemTapCommand: new Command<FoodItem>(async f => await viewFoodItem(f)));
+          return new GenericListPage($"{viewModel.badge.badgeTitle} Contributions", foodItems.Select(f => new GenericListItem(list: f, title: f.foodName)),
+                                     new Command<FoodItem>(async f => await viewFoodItem(f)), false);
 
         case "KVBR":
           var beerKeyValues = ( itemsPayload as JObject )?.ToObject<Dictionary<string, IEnumerable<Beer>>>();
-          return new GenericListPage(title: $"{viewModel.badge.badgeTitle} Contributions",
-                                     items: beerKeyValues?.Select(kv => new GenericListItem(list: kv, title: kv.Key)).ToList(),
-                                     itemTapCommand: new Command<KeyValuePair<string, IEnumerable<Beer>>>(async kv => await viewBeersByStyle(kv)));
+          return new GenericListPage($"{viewModel.badge.badgeTitle} Contributions", beerKeyValues?.Select(kv => new GenericListItem(list: kv, title: kv.Key)).ToList(),
+                                     new Command<KeyValuePair<string, IEnumerable<Beer>>>(async kv => await viewBeersByStyle(kv)), false);
 
         case "KVFD":
           var foodKeyValues = ( itemsPayload as JObject )?.ToObject<Dictionary<string, IEnumerable<string>>>();
-          return new GenericListPage(title: $"{viewModel.badge.badgeTitle} Contributions",
-                                     items: foodKeyValues?.Select(kv => new GenericListItem(list: kv, title: kv.Key)).ToList(),
-                                     itemTapCommand: new Command<KeyValuePair<string, IEnumerable<FoodItem>>>(async kv => await viewFoodItemsByCourse(kv)));
+          return new GenericListPage($"{viewModel.badge.badgeTitle} Contributions", foodKeyValues?.Select(kv => new GenericListItem(list: kv, title: kv.Key)).ToList(),
+                                     new Command<KeyValuePair<string, IEnumerable<string>>>(async kv => await viewFoodItemsByCourse(kv)), false);
 
         default:
           var listItems = ( itemsPayload as JArray )?.ToObject<IEnumerable<string>>();
-          return new GenericListPage(title: $"{viewModel.badge.badgeTitle} Contributions",
-                                     items: listItems.Select(li => new GenericListItem(list: li, title: li)));
+          return new GenericListPage($"{viewModel.badge.badgeTitle} Contributions", listItems.Select(li => new GenericListItem(list: li, title: li)));
       }
+    }
+
+    async private Task viewFoodItem(FoodItem food)
+    {
+      await Navigation.PushAsync(new FoodDetailPage(new FoodDetailViewModel(food)));
+    }
+
+    async private Task viewBeersByStyle(KeyValuePair<string, IEnumerable<Beer>> styleBeers)
+    {
+      var metadata = await ( DependencyService.Get<BeerMetadataService>() ?? new BeerMetadataService() ).GetAllMedatata(false);
+      foreach ( var beer in styleBeers.Value ) beer.populateMetadata(metadata);
+      await Navigation.PushAsync(new BeersPage(BeersPageMode.SubList, $"{styleBeers.Key} Beers", styleBeers.Value, new List<BeerFilterType> { BeerFilterType.Search }));
+    }
+
+    async private Task viewFoodItemsByCourse(KeyValuePair<string, IEnumerable<string>> course)
+    {
+      await Navigation.PushAsync(new GenericListPage(course.Key, course.Value.Select(name => new GenericListItem(list: name, title: name))));
     }
   }
 }

@@ -22,7 +22,7 @@ namespace ValsaNo.ViewModels
 
         private LocationsPageMode pageMode;
 
-        public ObservableCollection<Pin> pinCollection { get; set; }
+        public ObservableCollection<Pin> pinCollection { get; set; } = new ObservableCollection<Pin>();
         public string ButtonText { get; set; }
 
         public Command SelectStoreCommand { get; set; }
@@ -58,7 +58,7 @@ namespace ValsaNo.ViewModels
         {
             IEnumerable<Store> stores = await storeService.GetStoresAsync(forceRefresh);
             
-            if(pageMode == LocationsPageMode.LocationBrowser)
+            if(pageMode == LocationsPageMode.Browser)
             {
                 //Try to download international stores
                 try
@@ -132,6 +132,7 @@ namespace ValsaNo.ViewModels
             {
                 //Set Display Collection
                 displayCollection = new ObservableCollection<Store>(stores.Where(s => s.storeId > 0).OrderBy(s => s.storeDistance).ThenBy(s => s.storeName));
+                itemsCountString = $"Displaying {displayCount} locations of {totalCount} total.";
                 OnPropertyChanged("displayCollection");
                 OnPropertyChanged("displayCount");
                 OnPropertyChanged("listEmpty");

@@ -39,4 +39,15 @@ namespace ValsaNo.ViewModels
             OnPropertyChanged("NoResultsLanguage");
         }
     }
+
+    public class GroupedLoyaltyTransactions : ObservableCollection<LoyaltyTransaction>
+    {
+        public GroupedLoyaltyTransactions(IEnumerable<LoyaltyTransaction> collection) : base(collection)
+        {
+        }
+
+        public DateTime date { get; set; }
+        public DateTime transactionDate => date;
+        public string dateString => date.ToString("dddd, MMMM d, yyyy");
+    }
 }

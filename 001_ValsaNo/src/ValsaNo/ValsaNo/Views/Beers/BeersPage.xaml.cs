@@ -6,31 +6,26 @@ namespace ValsaNo.Views.Beers
 {
     public partial class BeersPage : ZENVARIXLocationContentPage<BeersViewModel, Beer, ListBeer>
     {
-        public BeersPage()
+        private ViewCell createBeerCell()
         {
-            InitializeComponent();
-        }
-
-        protected override void DataTemplate()
-        {
+            var cellBeer = new ViewCell();
             cellBeer.View = new Grid
             {
-                RowSpacing = (double)Resources["Spacing0_5x"],
-                ColumnSpacing = (double)Resources["Spacing1_5x"],
-                BackgroundColor = cellBeer.BackgroundColor,
+                RowSpacing = (double)findResource("Spacing0_5x"),
+                ColumnSpacing = (double)findResource("Spacing1_5x"),
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 IsClippedToBounds = false,
                 ColumnDefinitions =
                 {
-                    new ColumnDefinition{Width = (GridLength)Resources["FontSizeXXL"]},
+                    new ColumnDefinition{Width = (double)findResource("FontSizeXXL")},
                     new ColumnDefinition{Width = new GridLength(1, GridUnitType.Star)}
                 },
                 RowDefinitions =
                 {
-                    new RowDefinition{Height=(GridLength)Resources["FontSizeXL"]},
-                    new RowDefinition{Height=(GridLength)Resources["Spacing3_5x"]},
-                    new RowDefinition{Height=(GridLength)Resources["Spacing3_5x"]},
-                    new RowDefinition{Height=(GridLength)Resources["Spacing3_5x"]}
+                    new RowDefinition{Height=(double)findResource("FontSizeXL")},
+                    new RowDefinition{Height=(double)findResource("Spacing3_5x")},
+                    new RowDefinition{Height=(double)findResource("Spacing3_5x")},
+                    new RowDefinition{Height=(double)findResource("Spacing3_5x")}
                 },
                 Children =
                 {
@@ -94,7 +89,7 @@ namespace ValsaNo.Views.Beers
                     .Bind(Label.TextProperty,"detailLine")
                     .Set(z=> z.SetValue(Grid.ColumnProperty,1))
                     .Set(z=> z.SetValue(Grid.RowProperty,2))
-                    .Set(z=> z.SetValue(Label.MarginProperty, (Thickness)Resources["beerDetailMargin"]))
+                    .Set(z=> z.SetValue(Label.MarginProperty, (Thickness)findResource("beerDetailMargin")))
                     .Set(z=> z.SetValue(Label.HorizontalOptionsProperty, LayoutOptions.Fill)),
                     //Package Price
                     new StackLayout{
@@ -102,47 +97,47 @@ namespace ValsaNo.Views.Beers
                     }.Set(z=>z.StyleId = "gridPackagePrice")
                     .Set(z=> z.SetValue(Grid.ColumnProperty,1))
                     .Set(z=> z.SetValue(Grid.RowProperty,3))
-                    .TranslationY((double)Resources["Spacing-0_5x"])
-                    .Spacing((double)Resources["Spacing1x"])
+                    .TranslationY((double)findResource("Spacing-0_5x"))
+                    .Spacing((double)findResource("Spacing1x"))
                     .Children(
                         new Label
                         {
                             VerticalOptions = LayoutOptions.Start
                         }.Style("SectionBodyText")
                         .Bind(Label.TextProperty,"sizeList")
-                        .Margin((Thickness)Resources["smallEndMargin"])
+                        .Margin((Thickness)findResource("smallEndMargin"))
                         .LineBreakMode(LineBreakMode.TailTruncation)
                         .TranslationY(-2),
                         //Package Price Callouts
                         new Frame
                         {
                             BackgroundColor = Color.Black,
-                        }.Style((Style)Resources["packageCalloutFrame"])
+                        }.Style((Style)findResource("packageCalloutFrame"))
                         .Bind(Frame.IsVisibleProperty,"giveBackBeer")
                         .Content(new Label{
                             Text = "ZENVARIX Gives Back!",
                             LineBreakMode = LineBreakMode.NoWrap,
-                            Style = (Style)Resources["packageCalloutFrameLabel"]
+                            Style = (Style)findResource("packageCalloutFrameLabel")
                         }),
                         new Frame
                         {
                             BackgroundColor = (Color)Application.Current.Resources["Highlight"],
-                        }.Style((Style)Resources["packageCalloutFrame"])
+                        }.Style((Style)findResource("packageCalloutFrame"))
                         .Bind(Frame.IsVisibleProperty,"isNewArrival")
                         .Content(new Label{
                             Text = "Just Tapped!",
                             LineBreakMode = LineBreakMode.NoWrap,
-                            Style = (Style)Resources["packageCalloutFrameLabel"]
+                            Style = (Style)findResource("packageCalloutFrameLabel")
                         }),
                         new Frame
                         {
                             BackgroundColor = (Color)Application.Current.Resources["HighlightAlt"],
-                        }.Style((Style)Resources["packageCalloutFrame"])
+                        }.Style((Style)findResource("packageCalloutFrame"))
                         .Bind(Frame.IsVisibleProperty,"isLastCall")
                         .Content(new Label{
                             Text = "Last Call!",
                             LineBreakMode = LineBreakMode.NoWrap,
-                            Style = (Style)Resources["packageCalloutFrameLabel"]
+                            Style = (Style)findResource("packageCalloutFrameLabel")
                         }),
                         new Label
                         {
@@ -160,17 +155,13 @@ namespace ValsaNo.Views.Beers
                     }.Set(z=> z.SetValue(Grid.ColumnProperty,2))
                     .Set(z=> z.SetValue(Grid.RowProperty,0))
                     .Set(z=> z.SetValue(Grid.RowSpanProperty,4))
-                    .Style((Style)Resources["CellActionArrow"])
+                    .Style((Style)findResource("CellActionArrow"))
                     .Set(z=> z.SetValue(Label.HorizontalOptionsProperty, LayoutOptions.Start))
-                    .Margin((Thickness)Resources["smallHorizontalPadding"])
+                    .Margin((Thickness)findResource("smallHorizontalPadding"))
                     .Text("\uF054")
                 }
             };
-        }
-
-        protected override void SetListViewItemSourceBinding()
-        {
-            ownerListView.SetBinding(Syncfusion.ListView.XForms.SfListView.ItemsSourceProperty, $"{nameof(YourOwnBrewery)}.BeersForList");
+            return cellBeer;
         }
     }
 }

@@ -2,8 +2,6 @@ using System;
 using System.Threading.Tasks;
 using ValsaNo.Models;
 using ValsaNo.ViewModels;
-using ValsaNo.ViewModels.Base;
-using ValsaNo.Views.ChallengeItems;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -19,12 +17,13 @@ namespace ValsaNo.Views.Challenges {
 
             viewModel = new ChallengeDetailViewModel(challenge);
             viewModel.ItemSelected = new Command<ChallengeItem>(async (ci) => {
-                await ItemSelected(ci);
+                await ChallengeItemSelected(ci);
             });
 
             if ((double)Application.Current.Resources["Scale"] == 1)
                 challengeTitle.FontSize = 36;
 
+            BindableLayout.SetItemTemplate(challengeItemList, new DataTemplate(LoadChallengeItemTemplate));
             this.BindingContext = viewModel;
         }
 
@@ -58,43 +57,6 @@ namespace ValsaNo.Views.Challenges {
             }
             else
                 scrollIndicator.Opacity = 0;
-        }
-
-        async Task ItemSelected(ChallengeItem item) 
-        {
-            if ((viewModel.DataState.IsDisconnected) && (item.ItemType.IsConnectedItem()))
-            {
-                MessagingCenter.Send(this, Constants.OfflineFunctionMessage);
-            }
-            else
-            {
-                switch (item.ItemType)
-                {
-                    case ChallengeItemType.Survey:
-                        OpenModalPage(new ChallengeSurveyPage(viewModel.Challenge, item.ItemId), "SurveyPage");
-                        break;
-                    case ChallengeItemType.TreasureHunt:
-                        ChallengeTreaureHuntItem game = new ChallengeTreaureHuntItem(viewModel.Challenge, item);
-                        await game.DecodeGame();
-                        OpenModalPage(new TreasuerHuntPage(game), "TreasureHunt");
-                        break;
-                    case ChallengeItemType.ScavengerHunt:
-                        ChallengeItem gameItem = await item.DecodeScavengerHuntAsync();
-                        OpenModalPage(new ScavengerHuntPage(viewModel.Challenge, gameItem), "ScavengerHunt");
-                        break;
-                    case ChallengeItemType.URL:
-                        OpenModalPage(new WebBrowserPage(item.Url, item.Title), "WebBrowserPage");
-                        break;
-                    default:
-                        bool result = await DisplayAlert("Attempt Challenge Again?", $"You have already attempted to complete this challenge. Would you like to attempt it again?", "Yes", "No");
-                        if (result && viewModel.DataState.IsConnected)
-                        {
-                            ChallengeSurveyPage newView = new ChallengeSurveyPage(viewModel.Challenge, item.ItemId);
-                            OpenModalPage(newView, "SurveyPage");
-                        }
-                        break;
-                }
-            }
         }
     }
 }

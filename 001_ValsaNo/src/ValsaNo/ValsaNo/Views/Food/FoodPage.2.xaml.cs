@@ -6,12 +6,17 @@ using ValsaNo.ViewModels;
 
 namespace ValsaNo.Views.Food
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FoodPage : ZENVARIXLocationContentPage<FoodViewModel, FoodItem, FoodItem>
     {
-        public DataTemplate LoadDataTemplate()
+        /// <summary>
+        /// Builds a food tile of the list: the dish's picture with its name and price over it
+        /// </summary>
+        private sealed class ItemTemplateLoader
         {
-            return new DataTemplate(() =>
+            internal object[] parentValues;
+            internal FoodPage root;
+
+            internal object LoadDataTemplate()
             {
                 var image = new FFImageLoading.Forms.CachedImage
                 {
@@ -27,14 +32,14 @@ namespace ValsaNo.Views.Food
 
                 var nameLabel = new Label
                 {
-                    Style = (Style)Application.Current.Resources["valueStyle"],
+                    Style = (Style)root.LookupStaticResource("valueStyle"),
                 };
                 nameLabel.SetBinding(Label.TextProperty, "foodName");
                 nameLabel.SetDynamicResource(Label.TextColorProperty, "ZENVARIXTan");
 
                 var priceLabel = new Label
                 {
-                    Style = (Style)Application.Current.Resources["valueStyle"],
+                    Style = (Style)root.LookupStaticResource("valueStyle"),
                 };
                 priceLabel.SetBinding(Label.TextProperty, "price", stringFormat: "{0:C2}");
                 priceLabel.SetDynamicResource(Label.TextColorProperty, "ZENVARIXTan");
@@ -44,7 +49,7 @@ namespace ValsaNo.Views.Food
                 {
                     VerticalOptions = LayoutOptions.End,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
-                    BackgroundColor = (Color)Application.Current.Resources["BlackTrans"],
+                    BackgroundColor = (Color)root.LookupStaticResource("BlackTrans"),
                     Spacing = 0,
                     Margin = 0,
                     TranslationY = 1,
@@ -58,10 +63,10 @@ namespace ValsaNo.Views.Food
                 var grid = new Grid
                 {
                     StyleId = "layoutMenu",
-                    Margin = (Thickness)Application.Current.Resources["Spacing1x"],
+                    Margin = new Thickness((double)root.LookupStaticResource("Spacing1x")),
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     RowSpacing = 0,
-                    HeightRequest = (double)Application.Current.Resources["Icon3x"],
+                    HeightRequest = (double)root.LookupStaticResource("Icon3x"),
                     IsClippedToBounds = true,
                     Children = {
                         image,
@@ -71,7 +76,7 @@ namespace ValsaNo.Views.Food
                 grid.SetDynamicResource(VisualElement.BackgroundColorProperty, "Bg");
 
                 return new ViewCell { View = grid };
-            });
+            }
         }
     }
 }

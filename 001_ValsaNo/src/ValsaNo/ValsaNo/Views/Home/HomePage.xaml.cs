@@ -4,10 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
-using Syncfusion.ListView.XForms;
 using ValsaNo.Models;
-using ValsaNo.Resources.Styles;
-using ValsaNo.Utilities;
 using ValsaNo.ViewModels;
 using ValsaNo.Views.Shared.Modals;
 using Xamarin.Essentials;
@@ -32,6 +29,8 @@ namespace ValsaNo.Views.Home
             viewModel.ShortcutCommand = new Command<string>(async (sender) => await shortcut_Tapped(sender)   );
             viewModel.ViewTileCommand = new Command<MarketingTile>(marketingTile_Tapped);
             viewModel.ViewAlertCommand = new Command<AppAlert>(alert_Tapped);
+            foreach (var alertList in new[] { crititalAlertsBlock, warningAlertsBlock, infoAlertsBlock })
+                BindableLayout.SetItemTemplate(alertList, CreateAlertTemplate());
 
             BindingContext = viewModel;
 
@@ -194,10 +193,10 @@ namespace ValsaNo.Views.Home
 
         private async void ShowDelivery(Dictionary<string, string> deliveryServices)
         {
-            if (deliveryServices.Count == 1)
+            if ((deliveryServices?.Count ?? 0) <= 1)
             {
 
-                var deliveryURL = deliveryServices.Values.FirstOrDefault();
+                var deliveryURL = deliveryServices?.Values.FirstOrDefault();
 
 
                 if (string.IsNullOrWhiteSpace(deliveryURL))
@@ -242,7 +241,7 @@ namespace ValsaNo.Views.Home
 
         protected void buttonDevTools_Clicked(object sender, EventArgs e)
         {
-            PresentPage(new DevToolsPage());
+            PresentPage(new DevToolsPage(), true);
         }
 
         protected async override void OnAppearing()

@@ -9,6 +9,8 @@ namespace ValsaNo.Views.Loyalty
     {
         private sealed partial class go
         {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 var root = new StackLayout

@@ -21,9 +21,6 @@ namespace ValsaNo.Views.Loyalty
                 var cell = new ViewCell();
                 var image = new FFImageLoading.Forms.CachedImage
                 {
-                    //Use Binding to specify ImagePath to fill the data inside the image controls from ViewModel
-                    Source = new Binding("badgeImageUrl"),
-
                     LoadingPlaceholder = "blankBadge.png",
                     ErrorPlaceholder = "blankBadge.png",
                     HeightRequest = (double)Application.Current.Resources["IconM"],
@@ -31,6 +28,9 @@ namespace ValsaNo.Views.Loyalty
                     HorizontalOptions = LayoutOptions.Center,
                     VerticalOptions = LayoutOptions.Center
                 };
+
+                //Use Binding to specify ImagePath to fill the data inside the image controls from ViewModel
+                image.SetBinding(FFImageLoading.Forms.CachedImage.SourceProperty, "badgeImageUrl");
 
                 var tap = new TapGestureRecognizer();
                 tap.Tapped += viewAllBadges_Tapped;

@@ -24,7 +24,6 @@ namespace ValsaNo.Views.Loyalty
 
                 var labelIcon = new Label()
                 {
-                    FontFamily = ((string)this.Resources["Antonio"]),
                     FontSize = ((double)this.Resources["FontSizeXL"]),
                     HorizontalOptions = LayoutOptions.Center,
                     VerticalOptions = LayoutOptions.Center
@@ -32,13 +31,14 @@ namespace ValsaNo.Views.Loyalty
                 Grid.SetRow(labelIcon, 0);
                 Grid.SetColumn(labelIcon, 0);
                 labelIcon.SetBinding(Label.TextProperty, new Binding("progressMax"));
+                labelIcon.SetDynamicResource(Label.FontFamilyProperty, "Antonio");
                 labelIcon.SetDynamicResource(Label.TextColorProperty, "ZENVARIXTan");
                 labelIcon.SetBinding(Label.IsVisibleProperty, new Binding("isUpcoming"));
                 innerGrid.Children.Add(labelIcon);
 
                 mainaStack.Children.Add(innerGrid);
 
-                var innerFrameStack = new StackLayout() { Margin = ((Thickness)this.Resources["Spacing0_5x"]), Orientation = StackOrientation.Vertical, Spacing = (double)this.Resources["Spacing0x"], HorizontalOptions = LayoutOptions.FillAndExpand };
+                var innerFrameStack = new StackLayout() { Margin = ((double)this.Resources["Spacing0_5x"]), Orientation = StackOrientation.Vertical, Spacing = (double)this.Resources["Spacing0x"], HorizontalOptions = LayoutOptions.FillAndExpand };
 
                 var labelInnerFrameDesc = new Label() { Style = ((Style)this.Resources["SectionHeaderTitle"]) };
                 labelInnerFrameDesc.SetBinding(Label.TextProperty, new Binding("rewardName"));

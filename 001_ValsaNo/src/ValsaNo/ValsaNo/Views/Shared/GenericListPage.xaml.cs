@@ -35,7 +35,7 @@ namespace ValsaNo.Views.Shared
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            if (Navigation.ModalStack?.Contains(Parent) ?? false)
+            if (!isModal && (Navigation.ModalStack?.Contains(Parent) ?? false))
             {
                 isModal = true;
                 var closeModalButton = new ToolbarItem

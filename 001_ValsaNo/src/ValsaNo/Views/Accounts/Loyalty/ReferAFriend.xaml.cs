@@ -17,7 +17,7 @@ namespace ValsaNo.Views.Loyalty
             InitializeComponent();
             BindingContext = viewModel = new ReferAFriendViewModel();
 
-            loyaltyDependentItem = "and participate in the Refer-A-Friend program.";
+            loyaltyDependentItem = "and participate in the Refer-A-Friend program";
         }
 
         public async void buttonSendInvite_Clicked(object sender, EventArgs e)

@@ -52,9 +52,6 @@ namespace ValsaNo.Views.Shared.Modals
             => new EmailAddressAttribute().IsValid(
                 (input as Entry)?.Text ?? string.Empty);
 
-        static bool IsValidPhone(VisualElement input)
-            => (((SfMaskedEdit)input).Value as string ?? string.Empty).Length == 10;
-
         static bool IsValidPassword(VisualElement input)
             => ((input as Entry)?.Text ?? string.Empty).Length >= 8;
 

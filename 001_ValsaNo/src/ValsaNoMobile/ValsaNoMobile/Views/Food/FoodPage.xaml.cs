@@ -6,8 +6,6 @@ using ValsaNo.Models;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ValsaNo.Views.SpecialCheckout;
-using ValsaNo.Db;
 
 using Syncfusion.DataSource.Extensions;
 using Sync = Syncfusion.ListView.XForms;
@@ -56,17 +54,12 @@ namespace ValsaNo.Views.Food
         {
             if (args.AddedItems.Count > 0)
             {
-                if (isTransitioning)
+                FoodItem item = args.AddedItems[0] as FoodItem;
+                if (isTransitioning || item == null)
                 {
                     return;
                 }
                 isTransitioning = true;
-
-                FoodItem item = args.AddedItems[0] as FoodItem;
-                if (item == null)
-                {
-                    return;
-                }
 
                 await Navigation.PushAsync(new FoodDetailPage(new FoodDetailViewModel(item)));
                 listViewFood.SelectedItem = null;

@@ -33,7 +33,7 @@ namespace ValsaNo.Views.Locations
             distanceIconLabel.Text = "\uF1B9";
             distanceIconLabel.SetDynamicResource(Label.FontFamilyProperty, "FontAwesomeSolid");
             distanceIconLabel.SetBinding(VisualElement.IsVisibleProperty,
-                new Binding("BindingContext.LocationAvailable", source: this.FindByName<object>("BrowseLocationsPage")));
+                new Binding("BindingContext.LocationAvailable", source: BrowseLocationsPage));
             header.Children.Add(distanceIconLabel);
 
             var distanceLabel = new Label();
@@ -41,7 +41,7 @@ namespace ValsaNo.Views.Locations
             distanceLabel.Margin = (Thickness)GetStaticResource("locationMargin2");
             distanceLabel.SetBinding(Label.TextProperty, "storeDistanceString");
             distanceLabel.SetBinding(VisualElement.IsVisibleProperty,
-                new Binding("BindingContext.LocationAvailable", source: this.FindByName<object>("BrowseLocationsPage")));
+                new Binding("BindingContext.LocationAvailable", source: BrowseLocationsPage));
             header.Children.Add(distanceLabel);
             content.Children.Add(header);
 
@@ -131,7 +131,7 @@ namespace ValsaNo.Views.Locations
             setCurrentButton.Clicked += buttonSetCurrent_Clicked;
             setCurrentButton.SetBinding(Button.CommandParameterProperty, "storeId");
             setCurrentButton.SetBinding(Button.TextProperty,
-                new Binding("BindingContext.ButtonText", source: this.FindByName<object>("BrowseLocationsPage")));
+                new Binding("BindingContext.ButtonText", source: BrowseLocationsPage));
             setCurrentButton.SetBinding(VisualElement.IsVisibleProperty,
                 new Binding("isCurrentStore", converter: (IValueConverter)GetStaticResource("inverse")));
             actions.Children.Add(setCurrentButton);
@@ -153,7 +153,7 @@ namespace ValsaNo.Views.Locations
             checkLabel.Margin = new Thickness(0);
             checkLabel.VerticalOptions = LayoutOptions.Center;
             checkLabel.Text = "\uF00C";
-            checkLabel.FontFamily = (string)GetStaticResource("FontAwesomeSolid");
+            checkLabel.SetDynamicResource(Label.FontFamilyProperty, "FontAwesomeSolid");
             currentStoreRow.Children.Add(checkLabel);
 
             var currentStoreLabel = new Label();

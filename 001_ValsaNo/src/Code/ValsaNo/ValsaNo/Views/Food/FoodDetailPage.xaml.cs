@@ -2,7 +2,6 @@ using ValsaNo.ViewModels;
 using ValsaNo.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ValsaNo.Resx;
 
 namespace ValsaNo.Views.Food
 {
@@ -17,7 +16,7 @@ namespace ValsaNo.Views.Food
 
             BindingContext = this.viewModel = viewModel;
 
-            var nutrition = viewModel.FoodItem.nutrition;
+            var nutrition = viewModel.FoodItem?.nutrition;
             if (nutrition == null || (string.IsNullOrWhiteSpace(nutrition.caloriesTotal) && string.IsNullOrWhiteSpace(nutrition.fatTotal) && string.IsNullOrWhiteSpace(nutrition.carbsTotal)))
             {
                 gridNutritionInformation.IsVisible = false;

@@ -1,65 +1,9 @@
-using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ValsaNo.Views.Shared.Modals
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class PatchNotesPage : PopupPage
+    public partial class PatchNotesPage
     {
-        private bool isCurrentPatchNotes;
-
-        public PatchNotesPage()
-        {
-            InitializeComponent();
-            noteList.ItemSelected += OnSelectionChanged_PatchNote;
-        }
-
-        private void OnSelectionChanged_PatchNote(object sender, SelectedItemChangedEventArgs e)
-        {
-            if (e?.SelectedItem is null)
-            {
-                return;
-            }
-
-            var patchNotes = e.SelectedItem as PatchNotes;
-            if (patchNotes.isCurrentPatch != true)
-            {
-                PatchNotes.IsCurrentPatchNotes = false;
-                Navigation.PushAsync( new PatchNotesPage());
-                ((ListView) sender).SelectedItem = null;
-            }
-        }
-
-        protected override void OnAppearing()
-        {
-            base.OnAppearing();
-
-            if (isCurrentPatchNotes)
-            {
-                popupContent.IsVisible = true;                
-                notesContent.IsVisible = true;
-                historyList.IsVisible = false;
-            }
-            else
-            {
-                popupContent.IsVisible = true;
-                notesContent.IsVisible = false;
-                historyList.IsVisible = true;
-                DisableLayout(popupContent);
-            }
-        }
-
-        protected override bool OnBackButtonPressed()
-        {
-            if (!this.isCurrentPatchNotes)
-            {
-                this.isCurrentPatchNotes = true;
-            }
-
-            return false;
-        }
-
         private object FindResource(string key)
         {
             if (Resources != null && Resources.TryGetValue(key, out var value))
@@ -109,7 +53,7 @@ namespace ValsaNo.Views.Shared.Modals
                 var content = new StackLayout
                 {
                     HorizontalOptions = LayoutOptions.Fill,
-                    Margin = (Thickness)FindResource("Spacing1_5x")
+                    Margin = new Thickness((double)FindResource("Spacing1_5x"))
                 };
                 content.Children.Add(noteRow);
                 content.Children.Add(subPoints);

@@ -9,14 +9,11 @@ using Xamarin.Forms.Xaml;
 
 namespace ValsaNo.Views.Shared.Modals
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class PatchNotesPage : PopupPage
+    public partial class PatchNotesPage
     {
-	    		
-        public PatchNotesPage()
-        {
-	        InitializeComponent();
-        }
+        PatchNotesPage PatchNotesPopup;
+        StackLayout popupContent, notesContent, listContent;
+        ListView noteList, historyList;
 
         private void InitializeComponent()
         {
@@ -87,7 +84,7 @@ namespace ValsaNo.Views.Shared.Modals
 			};
 			noteStyle.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = Application.Current.Resources["FontSizeBody"] });
 			noteStyle.Setters.Add(new Setter { Property = Label.FontFamilyProperty, Value = Application.Current.Resources["RobotoBold"] });
-			noteList.Resources.Add("NoteStyle", noteStyle);
+			Resources.Add("NoteStyle", noteStyle);
 
 			var subNoteStyle = new Style(typeof(Label))
 			{
@@ -95,7 +92,7 @@ namespace ValsaNo.Views.Shared.Modals
 			};
 			subNoteStyle.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = Application.Current.Resources["FontSizeS"] });
 			subNoteStyle.Setters.Add(new Setter { Property = Label.FontFamilyProperty, Value = Application.Current.Resources["RobotoLight"] });
-			noteList.Resources.Add("SubNoteStyle", subNoteStyle);
+			Resources.Add("SubNoteStyle", subNoteStyle);
 
 			var noteBullet = new Style(typeof(Label))
 			{
@@ -106,7 +103,7 @@ namespace ValsaNo.Views.Shared.Modals
 			noteBullet.Setters.Add(new Setter { Property = Label.TextProperty, Value = "\uF111" });
 			noteBullet.Setters.Add(new Setter { Property = View.MarginProperty, Value = new Thickness((double)Application.Current.Resources["Spacing1x"]) });
 			noteBullet.Setters.Add(new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.Center });
-			noteList.Resources.Add("NoteBullet", noteBullet);
+			Resources.Add("NoteBullet", noteBullet);
 
 			var subNoteBullet = new Style(typeof(Label))
 			{
@@ -114,67 +111,16 @@ namespace ValsaNo.Views.Shared.Modals
 			};
 			subNoteBullet.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = Application.Current.Resources["FontSizeTinyLabel"] });
 			subNoteBullet.Setters.Add(new Setter { Property = Label.FontFamilyProperty, Value = Application.Current.Resources["FontAwesome"] });
-			noteList.Resources.Add("SubNoteBullet", subNoteBullet);
+			Resources.Add("SubNoteBullet", subNoteBullet);
 
 			var subNoteMargin = new Thickness
 			{
 				Left = (double)Application.Current.Resources["Spacing2x"],
 				Top = (double)Application.Current.Resources["Spacing0x"]
 			};
-			noteList.Resources.Add("SubNoteMargin", subNoteMargin);
+			Resources.Add("SubNoteMargin", subNoteMargin);
 
-			DataTemplate noteDataTemplate = new DataTemplate(() =>
-			{
-				var sb = new StackLayout() {
-					Style = (Style)Application.Current.Resources["NoteListContent"]
-				};
-				var cell = new ViewCell {View = sb};
-
-				var sublabel = new Label
-				{
-					Style = (Style) noteList.Resources["NoteStyle"]
-				};
-				sublabel.SetBinding(Label.TextProperty, new Binding("title"));
-				sb.Children.Add(sublabel);
-
-				var sublist = new ListView
-				{
-					HasUnevenRows = true,
-					SelectionMode = ListViewSelectionMode.None,
-					VerticalScrollBarVisibility = ScrollBarVisibility.Never,
-					SeparatorColor = Color.Transparent,
-					BackgroundColor = Color.Transparent,
-					Margin = new Thickness(0),
-				};
-				sublist.SetBinding(ItemsView<Cell>.ItemsSourceProperty, new Binding("subs"));
-				
-				DataTemplate subDataTemplate = new DataTemplate(() =>
-				{
-					var subsb = new StackLayout() {Orientation = StackOrientation.Horizontal};
-					var subcell = new ViewCell {View = subsb};
-
-					var bullet = new Label
-					{
-						Style = (Style) noteList.Resources["SubNoteBullet"],
-					};
-					subsb.Children.Add(bullet);
-
-					var subNoteLabel = new Label
-					{
-						Style = (Style) noteList.Resources["SubNoteStyle"],
-					};
-					subNoteLabel.SetBinding(Label.TextProperty, new Binding("title"));
-					subsb.Children.Add(subNoteLabel);
-
-					subsb.Margin = (Thickness) noteList.Resources["SubNoteMargin"];
-					return subcell;
-				});
-				sublist.ItemTemplate = subDataTemplate;
-				sb.Children.Add(sublist);
-
-				return cell;
-			});
-			noteList.ItemTemplate = noteDataTemplate;
+			noteList.ItemTemplate = CreateNoteCellTemplate();
 
 			frontButtonFrame.Content = noteList;
 			notesContent.Children.Add(frontButtonFrame);
@@ -200,27 +146,7 @@ namespace ValsaNo.Views.Shared.Modals
 			historyList.BackgroundColor = Color.Transparent;
 			historyList.SeparatorColor = Color.Transparent;
 			historyList.Margin = new Thickness(0);
-			DataTemplate historyDataTemplate = new DataTemplate(() =>
-			{
-				var sb = new StackLayout() {
-					Style = (Style)Application.Current.Resources["NoteListContent"]
-				};
-				var cell = new ViewCell
-				{
-					View = sb
-				};
-
-				var label = new Label
-				{
-					Style = (Style) noteList.Resources["NoteStyle"],
-					FontSize = (double) Application.Current.Resources["FontSizeS"]
-				};
-				label.SetBinding(Label.TextProperty, new Binding("versionTitle"));
-				sb.Children.Add(label);
-
-				return cell;
-			});
-			historyList.ItemTemplate = historyDataTemplate;
+			historyList.ItemTemplate = CreatePatchNoteTemplate();
 			listContent.Children.Add(historyList);
 			
 			popupContent.Children.Add(notesContent);
@@ -233,19 +159,17 @@ namespace ValsaNo.Views.Shared.Modals
 			
 			dismissBtn.Style = (Style)Application.Current.Resources["BorderedButtonLarge"];
 			dismissBtn.Text = "CLOSE";
-			dismissBtn.SetBinding(VisualElement.IsVisibleProperty, "ShowButton");
 			dismissBtn.Clicked += Dismiss_Clicked;
 			contentWrapper.Children.Add(dismissBtn);
+
+			var versionsBtn = new Button { Style = (Style)Application.Current.Resources["BorderedButtonLarge"] };
+			versionsBtn.SetBinding(Button.TextProperty, "ToggleListText");
+			versionsBtn.Clicked += Versions_Clicked;
+			contentWrapper.Children.Add(versionsBtn);
 			
 			popupContent.Children.Add(contentWrapper);
 	        
 	        Content = popupContent; // parent container for the entire popup
-        }
-
-        private async void Dismiss_Clicked(object sender, EventArgs e)
-        {
-	        Scale = 1;
-	        await PopupNavigation.Instance.PopAsync();
         }
 
         #region Overrides

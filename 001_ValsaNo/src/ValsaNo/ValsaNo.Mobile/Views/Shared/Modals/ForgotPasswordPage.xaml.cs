@@ -35,8 +35,8 @@ namespace ValsaNo.Views.Shared.Modals
             isTransitioning = true;
 
             highlightElement(
-                buttonSubject: buttonReset,
-                onVisualFeedbackComplete: new List<Task>
+                button: buttonReset,
+                transition: new List<Task>
                 {
                     Task.Run(async () =>
                     {
@@ -46,7 +46,7 @@ namespace ValsaNo.Views.Shared.Modals
                             {
                                 await DisplayPopup(
                                     message: "You must enter your email address or loyalty card number to reset the account password.",
-                                    cancel: "OK"
+                                    buttonText: "OK"
                                 );
 
                             });
@@ -61,8 +61,8 @@ namespace ValsaNo.Views.Shared.Modals
                                 {
                                     await DisplayPopup(
                                         message: "The password reset request has been sent, please check your email for more details.",
-                                        cancel: "OK",
-                                        onDisplayComplete: () =>
+                                        buttonText: "OK",
+                                        dismissCallback: () =>
                                         {
                                             Device.BeginInvokeOnMainThread(async () =>
                                             {
@@ -84,7 +84,7 @@ namespace ValsaNo.Views.Shared.Modals
                                         {
                                             await DisplayPopup(
                                                 message: "Bad password reset request, ensure you supplied an email address or account number.",
-                                                cancel: "OK"
+                                                buttonText: "OK"
                                             );
 
                                         });
@@ -97,7 +97,7 @@ namespace ValsaNo.Views.Shared.Modals
                                             {
                                                 await DisplayPopup(
                                                     message: "We weren't able to find your email address, try using your loyalty account number.",
-                                                    cancel: "OK"
+                                                    buttonText: "OK"
                                                 );
 
                                             });
@@ -109,7 +109,7 @@ namespace ValsaNo.Views.Shared.Modals
                                                 await DisplayPopup(
                                                     message: apiEx.ErrorResponse?.userMessage ??
                                                         "We weren't able to find your account.  You may try again with different details, or register a new account.",
-                                                    cancel: "OK"
+                                                    buttonText: "OK"
                                                 );
 
                                             });
@@ -121,7 +121,7 @@ namespace ValsaNo.Views.Shared.Modals
                                         {
                                             await DisplayPopup(
                                                 message: "Unable to reset the password on the entered account at this time, please try again later.",
-                                                cancel: "OK"
+                                                buttonText: "OK"
                                             );
                                         });
                                         break;
@@ -135,7 +135,7 @@ namespace ValsaNo.Views.Shared.Modals
                                 {
                                     await DisplayPopup(
                                         message: "Unable to reset the password on the entered account at this time, please try again later.",
-                                        cancel: "OK"
+                                        buttonText: "OK"
                                     );
                                 });
                             }

@@ -1,78 +1,54 @@
 using System;
-using ValsaNo.Views.Shared;
+using System.Collections.Generic;
+using ValsaNo.Models;
+using ValsaNo.Views.Shared.Modals;
 using ValsaNo.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ValsaNo.Models;
-using ValsaNo.Lib;
-using ValsaNo.Helpers;
 
 namespace ValsaNo.Views.Loyalty
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LoyaltyRewardsPage : ZENVARIXLoyaltyContentPage<LoyaltyRewardsViewModel>
     {
-		public LoyaltyRewardsPage()
+        public LoyaltyRewardsPage()
         {
-            try
-            {
-                InitializeComponent();
-                listViewRewards.ItemTapped += ZENVARIXLoyaltyContentPage_ItemTapped;
-                BackgroundColor = APIConstants.GetZENVARIXBackgorund;
+            InitializeComponent();
 
-                listViewRewards.ItemTemplate = new DataTemplate (() =>
-                {
-                    var categoryLabel = new Label { Style = (Style)Application.Current.Resources ["SectionHeaderTitle"] };
-                    categoryLabel.SetBinding(Label.TextProperty, "category");
+            //The reward cells read the app level sizes and styles through the page resources
+            Resources.MergedDictionaries.Add(Application.Current.Resources);
+            loyaltyDependentItem = "your rewards";
+            BindingContext = new LoyaltyRewardsViewModel() { MainLayout = mainLayout };
 
-                    return new ViewCell
-                    {
-                        View = new StackLayout
-                        {
-                            Style = (Style)Application.Current.Resources ["ListGroupHeader"],
-                            Children =
-                            {
-                                categoryLabel,
-                                new BoxView { Style = (Style)Application.Current.Resources ["SectionHeaderUnderline"] }
-                            }
-                        }
-                    };
-                });
-
-                if (iOSSettings.IphoneX)
-                {
-                    legalFooter.IsVisible = false;
-                    iPhoneXfooterOffset.IsVisible = true;
-                    legalFooterRow.Height = 35;
-                }
-            }
-            catch(Exception e)
-            {
-                ZENVARIXExceptionHandler.HandleException(e);
-                DisplayAlert(APIConstants.Msg_ZENVARIXTitle, APIConstants.Msg_GenericError, APIConstants.Ok);
-            }
-
+            listViewRewards.ItemTemplate = LoadDataTemplate();
         }
 
-        public LoyaltyRewardsPage(LoyaltyRewardsProductDetail productDetail): this()
+        protected override void OnAppearing()
         {
-            try
+            base.OnAppearing();
+
+            //First load once signed in, later loads come from pull to refresh and sign in
+            if (UserAuthority.Current.IsLoggedIn && !ViewModel.IsInitialized && !ViewModel.IsBusy)
             {
-                ViewModel.ProductDetail = productDetail;
-                ViewModel.ProductApplicableLocationsCommand.Execute(productDetail.ProductDetail);
-            }
-            catch (Exception e)
-            {
-                ZENVARIXExceptionHandler.HandleException(e);
-                DisplayAlert(APIConstants.Msg_ZENVARIXTitle, APIConstants.Msg_GenericError, APIConstants.Ok);
+                ViewModel.RefreshListCommand.Execute(false);
             }
         }
-        public async void OnEditProfileClicked(object o, EventArgs e)
-        {
-			RegisterPageLog();
 
-            LoyaltyMain loyaltyMain = await ViewModel.GetLoyaltyMain();
-            await Navigation.PushModalAsync(new LoyaltyRegistrationInputPage(loyaltyMain), false);
+        public void editProfile_Selected(object sender, EventArgs e)
+        {
+            PresentPage(new ProfilePage(false), true, new HighlightableElementModel()
+            {
+                labels = new List<Label>() { editProfileButton },
+                fgHighlight = (Color)Application.Current.Resources["Fg"]
+            });
+        }
+
+        public void historyButton_Tapped(object sender, EventArgs e)
+        {
+            PresentPage(new LoyaltyHistoryPage(), false, new HighlightableElementModel()
+            {
+                frames = new List<Frame>() { historyButton }
+            });
         }
     }
 }

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 using ValsaNo.Models;
 using ValsaNo.Services;
-using ValsaNo.Views.Account;
 
 namespace ValsaNo.Views.Shared.Modals
 {
@@ -23,6 +22,7 @@ namespace ValsaNo.Views.Shared.Modals
         {
             base.OnAppearing();
 
+            switchServer.Toggled -= switchServerToggled;
             loadLocationDetails();
             loadLoyaltyMemberDetails();
             loadServerDetails();
@@ -32,8 +32,16 @@ namespace ValsaNo.Views.Shared.Modals
 
         protected async void buttonClose_Clicked(object sender, EventArgs e)
         {
+            await Close();
+        }
+
+        // the page is pushed onto the home page's stack, or shown modally
+        async System.Threading.Tasks.Task Close()
+        {
             if (Navigation.ModalStack.Count > 0)
                 await Navigation.PopModalAsync();
+            else if (Navigation.NavigationStack.Count > 1)
+                await Navigation.PopAsync();
         }
 
         #region Location Section
@@ -116,8 +124,7 @@ namespace ValsaNo.Views.Shared.Modals
             Preferences.Set("DevMode", false, "Settings");
             MessagingCenter.Send(Application.Current, "DevModeChanged", false);
 
-            if (Navigation.ModalStack.Count > 0)
-                Navigation.PopModalAsync();
+            Close();
         }
         #endregion
 

@@ -42,9 +42,9 @@ namespace ValsaNo.Views.Shared.Modals
 
         private async void ViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {            
-            if (e.PropertyName == "LoginResults")
+            if (e.PropertyName == "LoginResults" && this.viewModel.LoginResults != LoyaltyAuthResult.Pending)
             {
-                this.activityOverlay?.DismissPopup(animate: true, force: false); // Remove Loading Overlay
+                this.activityOverlay?.DismissPopup(true, false); // Remove Loading Overlay
 
                 switch (this.viewModel.LoginResults)
                 {
@@ -112,7 +112,7 @@ namespace ValsaNo.Views.Shared.Modals
             {
                 async Task DisplayActivityOverlay()
                 {
-                    this.activityOverlay = await this.DisplayPopup(PopupType.Loading, "Logging you in...", "GOT IT!", hideButton: true);
+                    this.activityOverlay = await this.DisplayPopup(PopupType.Loading, "Logging you in...", "GOT IT!");
                 }
 
                 await MainThread.InvokeOnMainThreadAsync(DisplayActivityOverlay);

@@ -36,7 +36,6 @@ namespace ValsaNo.Views.Shared.Modals
             if(viewModel.ShowList)
             {
                 viewModel.SetNoteCommand.Execute(viewModel.ActiveNote);
-                noteList.ItemsSource = viewModel.ActiveNote.points;
             }
             else
                 viewModel.ShowListCommand.Execute(null);

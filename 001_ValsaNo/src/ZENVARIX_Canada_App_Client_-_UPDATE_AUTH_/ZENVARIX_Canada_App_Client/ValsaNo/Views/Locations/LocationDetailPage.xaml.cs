@@ -5,9 +5,6 @@ using System.Threading.Tasks;
 using Microsoft.AppCenter.Crashes;
 using ValsaNo.Models;
 using ValsaNo.ViewModels;
-using ValsaNo.Views.Home;
-using ValsaNo.Views.Orders;
-using ValsaNo.Views.Shared.Behaviors;
 using ValsaNo.Views.Shared.Modals;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -106,7 +103,7 @@ namespace ValsaNo.Views.Locations
                     }
                     else
                     {
-                        throw new NotSupportedException();
+                        await CopyDetail(viewModel.Store.email, "Email address copied!");
                     }
                 }
                 catch (Exception ex)
@@ -156,18 +153,18 @@ namespace ValsaNo.Views.Locations
                     return;
                 }
 
-                highlightElement(tasks: new List<Task>() { Task.Run(() => {
+                highlightElement(button: senderButton, transition: new List<Task>() { Task.Run(() => {
                     Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
                     {
                         await Browser.OpenAsync(deliveryURL);
                     });
-                }) }, element: senderButton);
+                }) });
                 return;
             }
 
 
-            PresentPage(new DeliverySelectionPage(viewModel.Store.deliveryServices),
-                        highlightControl: new HighlightableElementModel() { buttons = new List<Button>() { senderButton } });
+            PresentPage(new DeliverySelectionPage(viewModel.Store.deliveryServices), true,
+                        highlightAction: new HighlightableElementModel() { buttons = new List<Button>() { senderButton } });
         }
 
         /// <summary>
@@ -177,7 +174,7 @@ namespace ValsaNo.Views.Locations
         protected void buttonTakeaway_Clicked(object sender, EventArgs e)
         {
             if (!(sender is Button senderButton)) return;
-            highlightElement(element: senderButton, @finally: DisplayOrdering);
+            highlightElement(button: senderButton, callback: DisplayOrdering);
         }
 
         /// <summary>
@@ -188,7 +185,7 @@ namespace ValsaNo.Views.Locations
         {
             if (!(sender is Button senderButton)) return;
 
-            highlightElement(tasks: new List<Task>() { Task.Run(() => {
+            highlightElement(button: senderButton, transition: new List<Task>() { Task.Run(() => {
                 try
                 {
                     viewModel.SetCurrentStore();
@@ -206,7 +203,7 @@ namespace ValsaNo.Views.Locations
                         await DisplayPopup($"Unable to set {viewModel.Store.storeName} as you store at this time.");
                     });
                 }
-            })}, element: senderButton);
+            })});
         }
 
         /// <summary>
@@ -225,7 +222,7 @@ namespace ValsaNo.Views.Locations
         /// </summary>
         private void activateShortcut(Button sender, Action shortcut)
         {
-           highlightElement(tasks: new List<Task>() { Task.Run(shortcut) }, element: sender);
+           highlightElement(button: sender, transition: new List<Task>() { Task.Run(shortcut) });
         }
 
         #endregion
@@ -257,7 +254,7 @@ namespace ValsaNo.Views.Locations
                     },
                     acceptCalback = () =>
                     {
-                        PresentPage(new LoginPage(DisplayLoyaltyOrdering), highlightControl: new HighlightableElementModel { runParallel = false });
+                        PresentPage(new LoginPage(DisplayLoyaltyOrdering), true, highlightAction: new HighlightableElementModel { runParallel = false });
                     }
                 });
             });

@@ -11,6 +11,8 @@ namespace ValsaNo.Views.Alcohol
     {
         private sealed partial class AlcoholItemTemplate
         {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 var cell = new ViewCell();

@@ -1,30 +1,16 @@
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using ValsaNo.Models;
 using ValsaNo.Views;
 using ValsaNo.Converters;
-using ValsaNo.Service.FoodService;
-using ValsaNo.Service.ScheduleService;
-using ValsaNo.Models.PinguAPI;
 using FFImageLoading.Forms;
-
-using ValsaNo.ViewModels.Base;
 
 namespace ValsaNo.Views.Food
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FoodDetailPage : ZENVARIXContentPage
     {
         StackLayout layoutNutritionInformation;
         Grid gridNutritionInformation;
-
-        public FoodResult FoodItem  { get; set; }
-
-        public FoodDetailPage(FoodResult foodItem)
-        {
-            InitializeComponent();
-        }
 
         object FindStaticResource(string key)
         {
@@ -244,7 +230,7 @@ namespace ValsaNo.Views.Food
             var caloriesValue = new Label { Style = (Style)FindStaticResource("valueStyle") };
             Grid.SetRow(caloriesValue, 1);
             Grid.SetColumn(caloriesValue, 1);
-            caloriesValue.SetBinding(Label.TextProperty, "FoodItem.nutrition.caloriesTotal", stringFormat: "{0}g");
+            caloriesValue.SetBinding(Label.TextProperty, "FoodItem.nutrition.caloriesTotal");
             caloriesValue.SetBinding(VisualElement.IsVisibleProperty, "FoodItem.nutrition.caloriesTotal", converter: detectString);
             gridNutritionInformation.Children.Add(caloriesValue);
 

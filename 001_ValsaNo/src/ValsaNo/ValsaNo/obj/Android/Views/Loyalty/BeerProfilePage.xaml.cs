@@ -18,6 +18,13 @@ namespace ValsaNo.Views.Loyalty
 		public BeerProfilePage()
 		{
 			InitializeComponent();
+			LoadDataTemplate();
+			Resources["leaderboardItem"] = new DataTemplate(() => new go { parentValues = new object[] { this } }.LoadDataTemplate());
+			BindableLayout.SetItemTemplate(leaderboardCarousel, new DataTemplate(() => new LeaderboardTemplate { parentValues = new object[] { this } }.LoadDataTemplate()));
+			BindableLayout.SetItemTemplate(leaderboardDots, CreateDotTemplate());
+			BindableLayout.SetItemTemplate(listViewChallenges, LoadChallengeTemplate());
+			BindableLayout.SetItemTemplate(listViewBeers, CreateBeerSectionHeaderTemplate());
+			BindableLayout.SetItemTemplate(listViewStyles, new DataTemplate(LoadStyleTemplate));
 
 			BindingContext = viewModel = new BeerProfileViewModel(MainLayout);
 			ViewModel.ViewStyleCommand = new Command<StyleString>(style => listViewStyles_onItemSelected(style));

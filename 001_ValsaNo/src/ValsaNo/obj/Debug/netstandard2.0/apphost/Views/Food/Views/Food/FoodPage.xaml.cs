@@ -11,6 +11,10 @@ namespace ValsaNo.Views.Food {
     
     public partial class FoodPage : ValsaNo.Views.ZENVARIXLocationContentPage<ValsaNo.ViewModels.FoodViewModel, ValsaNo.Models.FoodItem, ValsaNo.Models.FoodItem> {
         
+        private SfListView listViewFood;
+        private GridLayout gridLayout;
+        private ScrollView noResultsPane;
+
         private void InitializeComponent() {
             ResourceDictionary __resources = new ResourceDictionary();
             Resources = __resources;
@@ -145,7 +149,7 @@ namespace ValsaNo.Views.Food {
                 VerticalOptions = LayoutOptions.Start,
                 HorizontalTextAlignment = TextAlignment.Center
             };
-            noResultsLabel.Margin = (Thickness)LookupStaticResource("Spacing3x");
+            noResultsLabel.Margin = new Thickness((double)LookupStaticResource("Spacing3x"));
             noResultsLabel.SetDynamicResource(Label.FontFamilyProperty, "RobotoMedium");
             noResultsLabel.FontSize = (double)LookupStaticResource("FontSizeL");
             noResultsLabel.SetBinding(Label.TextProperty, new Binding("NoResultsLanguage"));

@@ -1,0 +1,6 @@
+namespace ValsaNo.ViewModels
+{
+    public class BeerCoupleProfileViewModel : BaseViewModel
+    {
+    }
+}
