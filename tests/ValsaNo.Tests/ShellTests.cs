@@ -9,9 +9,9 @@ namespace ValsaNo.Tests
         [Fact]
         public async Task StartShowsTheHomeTilesAlertsAndTheMenu()
         {
-            string home = await Shows("Summer Stout Challenge");
-            Assert.Contains("ZENVARIX Gives Back", home);
-            Assert.Contains("Holiday Hours", home);
+            await Shows("Summer Stout Challenge");
+            await Shows("ZENVARIX Gives Back");
+            await Shows("Holiday Hours");
 
             string faq = await Menu("Customer Support", "Using the App");
             Assert.Contains("ZENVARIX Rewards FAQ", faq);
