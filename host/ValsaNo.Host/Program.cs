@@ -1,6 +1,6 @@
 // The platform's part of ValsaNo, as the Android activity is on a phone: it starts Forms and the app,
 // and prints the page on screen after each step. Lines on standard input act as a finger would:
-//   menu | tap <text> | type <placeholder or n>=<text> | back | rotate landscape|portrait | shake | sleep | resume | dump | quit
+//   menu | tap <text> | hold <text> | type <placeholder or n>=<text> | back | rotate landscape|portrait | shake | sleep | resume | dump | quit
 using System;
 using System.Linq;
 using System.Numerics;
@@ -18,7 +18,18 @@ namespace ValsaNo.Host
             Forms.Init();
             var app = new App();
             app.SendStart();
+            DeviceDisplay.MainDisplayInfoChanged -= Turned;
+            DeviceDisplay.MainDisplayInfoChanged += Turned;
             return app;
+        }
+
+        // The phone was turned: the page on screen is laid out again at the turned size.
+        static void Turned(object sender, DisplayInfoChangedEventArgs e)
+        {
+            Page page = Screen.Current;
+            double longSide = Math.Max(page.Width, page.Height), shortSide = Math.Min(page.Width, page.Height);
+            bool landscape = e.DisplayInfo.Orientation == DisplayOrientation.Landscape;
+            page.Layout(new Rectangle(0, 0, landscape ? longSide : shortSide, landscape ? shortSide : longSide));
         }
     }
 
@@ -37,6 +48,7 @@ namespace ValsaNo.Host
                 switch (parts[0])
                 {
                     case "tap": if (!Screen.Tap(arg)) Console.WriteLine($"nothing shows '{arg}'"); break;
+                    case "hold": if (!Screen.Hold(arg, 4000)) Console.WriteLine($"no button shows '{arg}'"); break;
                     case "type":
                         string[] kv = arg.Split(new[] { '=' }, 2);
                         if (!Screen.Type(kv[0], kv.Length > 1 ? kv[1] : "")) Console.WriteLine($"no entry '{kv[0]}'");
@@ -48,17 +60,17 @@ namespace ValsaNo.Host
                     case "sleep": app.SendSleep(); break;
                     case "resume": app.SendResume(); break;
                     case "dump": break;
-                    default: Console.WriteLine("menu | tap <text> | type <placeholder or n>=<text> | back | rotate landscape|portrait | shake | sleep | resume | dump | quit"); continue;
+                    default: Console.WriteLine("menu | tap <text> | hold <text> | type <placeholder or n>=<text> | back | rotate landscape|portrait | shake | sleep | resume | dump | quit"); continue;
                 }
                 Settle();
                 Console.WriteLine(Screen.Dump());
             }
         }
 
-        // The back button: the top popup, else the top modal, else the top page of the navigation stack.
+        // The back button: the top popup handles it or is closed, else the top modal, else the top page of the navigation stack.
         public static void Back()
         {
-            if (PopupNavigation.Instance.PopupStack.Any()) PopupNavigation.Instance.PopAsync();
+            if (PopupNavigation.Instance.PopupStack.Any()) { if (!PopupNavigation.Instance.PopupStack.Last().SendBackButtonPressed()) PopupNavigation.Instance.PopAsync(); }
             else if (Application.Current.MainPage.Navigation.ModalStack.Any()) Application.Current.MainPage.Navigation.PopModalAsync();
             else if (Screen.Current.Navigation.NavigationStack.Count > 1) Screen.Current.Navigation.PopAsync();
         }

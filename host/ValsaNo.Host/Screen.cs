@@ -3,9 +3,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.DataSource.Extensions;
 using Syncfusion.ListView.XForms;
+using Syncfusion.SfNavigationDrawer.XForms;
+using Syncfusion.XForms.MaskedEdit;
+using Syncfusion.XForms.TextInputLayout;
 using Xamarin.Forms;
 
 namespace ValsaNo.Host
@@ -33,6 +37,7 @@ namespace ValsaNo.Host
             Page page = Current;
             if (page == null) return "(nothing on screen)";
             text.AppendLine($"== {(string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title)} ==");
+            if (page.ToolbarItems.Any()) text.AppendLine(string.Join(" ", page.ToolbarItems.Select(t => $"[{Name(t)}]")));
             foreach (string line in Rows(page).Select(Line).Where(l => !string.IsNullOrWhiteSpace(l) && l != "- ")) text.AppendLine(line);
             return text.ToString();
         }
@@ -42,7 +47,7 @@ namespace ValsaNo.Host
         {
             foreach (Element child in root.LogicalChildren.ToList())
             {
-                if (child is VisualElement v && !v.IsVisible) continue;
+                if (Hidden(child)) continue;
                 if (child is Cell || root is SfListView || !string.IsNullOrEmpty(Own(child))) yield return child;
                 else foreach (Element e in Rows(child)) yield return e;
             }
@@ -61,7 +66,7 @@ namespace ValsaNo.Host
             if (own != null) yield return own;
             foreach (Element child in e.LogicalChildren.ToList())
             {
-                if (child is VisualElement v && !v.IsVisible) continue;
+                if (Hidden(child)) continue;
                 foreach (string t in Texts(child)) yield return t;
             }
         }
@@ -72,12 +77,19 @@ namespace ValsaNo.Host
             {
                 case Label l: return (l.Text ?? l.FormattedText?.ToString())?.Trim();
                 case Button b: return $"[{b.Text}]";
-                case Entry en: return $"<{en.Placeholder}: {(en.IsPassword ? new string('*', en.Text?.Length ?? 0) : en.Text)}>";
+                case ImageButton ib: return $"[{(ib.Source as FileImageSource)?.File}]";
+                case Xamarin.Forms.GoogleMaps.Map map: return string.Join("\n", map.Pins.Select(p => $"(pin) {p.Label}"));
+                case Entry en: return $"<{en.Placeholder}: {(en.IsPassword ? new string('*', en.Text?.Length ?? 0) : en.Text)}>{Error(en)}";
+                case SfMaskedEdit m: return $"<{m.Watermark}: {m.Value}>{Error(m)}";
                 case Editor ed: return $"<{ed.Text}>";
                 case Switch s: return s.IsToggled ? "(on)" : "(off)";
+                case WebView w when w.Source is HtmlWebViewSource h: return Regex.Replace(Regex.Match(h.Html ?? "", "<body>(.*)</body>", RegexOptions.Singleline).Groups[1].Value, @"(?:<[^>]+>|\s)+", " ").Trim();
                 default: return null;
             }
         }
+
+        // An input layout shows its error text under the input it holds.
+        static string Error(View input) => input.Parent is SfTextInputLayout l && l.HasError ? " " + l.ErrorText : "";
 
         // The first visible element, row first, whose text holds the given words.
         public static Element Find(string words, Element root = null)
@@ -85,7 +97,7 @@ namespace ValsaNo.Host
             root = root ?? Current;
             foreach (Element child in root.LogicalChildren.ToList())
             {
-                if (child is VisualElement v && !v.IsVisible) continue;
+                if (Hidden(child)) continue;
                 if (Texts(child).Any(t => t != null && t.IndexOf(words, StringComparison.OrdinalIgnoreCase) >= 0))
                     return Find(words, child) ?? child;
             }
@@ -96,12 +108,16 @@ namespace ValsaNo.Host
         public static bool Tap(string words)
         {
             Element target = Find(words);
+            ToolbarItem tool = Current.ToolbarItems.FirstOrDefault(t => Name(t)?.IndexOf(words, StringComparison.OrdinalIgnoreCase) >= 0);
+            if (tool != null && (target == null || string.Equals(tool.Text, words, StringComparison.OrdinalIgnoreCase))) { tool.Activate(); return true; }
             for (Element e = target; e != null; e = e.Parent)
             {
                 switch (e)
                 {
                     case Button b: b.SendClicked(); return true;
                     case ImageButton ib: ib.SendClicked(); return true;
+                    case Xamarin.Forms.GoogleMaps.Map map when map.Pins.FirstOrDefault(p => p.Label?.IndexOf(words, StringComparison.OrdinalIgnoreCase) >= 0) is var pin && pin != null:
+                        map.SendPinClicked(pin); map.SendInfoWindowClicked(pin); return true;   // the pin, then its info window
                     case Switch s: s.IsToggled = !s.IsToggled; return true;
                     case Cell c when c.Parent is ListView lv: lv.SendItemTapped(c.BindingContext); return true;
                     case View row when row.Parent is SfListView sf && row.BindingContext is GroupResult group: sf.TapGroupHeader(group); return true;
@@ -109,6 +125,7 @@ namespace ValsaNo.Host
                     case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
                         view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
                         return true;
+                    case InputView input: input.Focus(); return true;
                 }
             }
             return false;
@@ -117,11 +134,28 @@ namespace ValsaNo.Host
         // Types into the entry whose placeholder holds the words, or the n-th entry on screen (from 1).
         public static bool Type(string placeholder, string text)
         {
-            var entries = All(Current).OfType<InputView>().Where(i => i.IsVisible).ToList();
-            InputView entry = int.TryParse(placeholder, out int n) ? entries.ElementAtOrDefault(n - 1)
-                : entries.FirstOrDefault(i => (i as Entry)?.Placeholder?.IndexOf(placeholder, StringComparison.OrdinalIgnoreCase) >= 0);
+            var entries = All(Current).OfType<View>().Where(i => (i is InputView || i is SfMaskedEdit) && i.IsVisible).ToList();
+            View entry = int.TryParse(placeholder, out int n) ? entries.ElementAtOrDefault(n - 1)
+                : entries.FirstOrDefault(i => ((i as Entry)?.Placeholder ?? (i as SfMaskedEdit)?.Watermark)?.IndexOf(placeholder, StringComparison.OrdinalIgnoreCase) >= 0);
             if (entry == null) return false;
-            entry.Text = text;
+            if (entry is SfMaskedEdit masked) masked.Value = text; else ((InputView)entry).Text = text;
+            return true;
+        }
+
+        // Not shown: an invisible view, a closed drawer, or the content an open drawer covers.
+        static bool Hidden(Element e) => e is VisualElement v && !v.IsVisible || e.Parent is SfNavigationDrawer d && d.IsOpen == (e == d.ContentView);
+
+        // A toolbar item shows its text, or else its icon.
+        static string Name(ToolbarItem t) => string.IsNullOrEmpty(t.Text) ? (t.IconImageSource as FileImageSource)?.File : t.Text;
+
+        // Holds a finger on the button that shows the words for the given time, then lifts it.
+        public static bool Hold(string words, int ms)
+        {
+            if (!(Find(words) is Button b)) return false;
+            b.SendPressed();
+            System.Threading.Thread.Sleep(ms);
+            b.SendReleased();
+            b.SendClicked();
             return true;
         }
 

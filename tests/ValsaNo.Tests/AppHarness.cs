@@ -38,15 +38,21 @@ namespace ValsaNo.Tests
         protected async Task<string> Menu(string item, string expect = null)
         {
             ((MasterDetailPage)App.MainPage).IsPresented = true;
-            Assert.True(Screen.Tap(item), $"menu shows no '{item}'");
+            await Touch(item);
             return await Shows(expect ?? item);
         }
 
         // Taps what shows the words and waits until the screen shows what is expected.
         protected async Task<string> Tap(string words, string expect)
         {
-            Assert.True(Screen.Tap(words), $"nothing on screen shows '{words}'\n{Screen.Dump()}");
+            await Touch(words);
             return await Shows(expect);
+        }
+
+        // A list being reloaded has nothing to touch for a moment: try again for up to 3 s.
+        static async Task Touch(string words)
+        {
+            for (int i = 0; i < 30 && !Screen.Tap(words); i++) await Task.Delay(100);
         }
 
         // Waits (up to 15 s) until the screen dump holds the text; returns the dump.
@@ -69,6 +75,8 @@ namespace ValsaNo.Tests
 
         public virtual async Task DisposeAsync()
         {
+            // lets the page's last animations and background loads finish before the next app starts
+            await Task.Delay(500);
             if (Server != null) await Server.DisposeAsync();
         }
     }

@@ -37,6 +37,13 @@ namespace Xamarin.Forms
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
         public bool IsBusy { get => (bool)GetValue(IsBusyProperty); set => SetValue(IsBusyProperty, value); }
         public IList<ToolbarItem> ToolbarItems => _toolbarItems;
+
+        // Toolbar items are not logical children, yet take their dynamic resources (icons) from the page.
+        internal override void OnResourcesChanged()
+        {
+            base.OnResourcesChanged();
+            foreach (var t in _toolbarItems) t.ResourcesChangedDeep();
+        }
         public bool HasAppeared { get; private set; }
 
         public event EventHandler Appearing;

@@ -171,7 +171,9 @@ namespace Xamarin.Forms
 
         public static double GetNamedSize(NamedSize size, Element targetElement) => GetNamedSize(size, targetElement?.GetType());
 
-        public static void BeginInvokeOnMainThread(Action action) => action();
+        // One main thread: what is sent to it runs one at a time.
+        static readonly object MainThreadLock = new object();
+        public static void BeginInvokeOnMainThread(Action action) { lock (MainThreadLock) action(); }
 
         public static Task InvokeOnMainThreadAsync(Action action) { action(); return Task.CompletedTask; }
 

@@ -155,7 +155,7 @@ namespace ValsaNo.Views
                 }
             }
 
-            Page newPage = MenuPages[menuItem];
+            MenuPages.TryGetValue(menuItem, out Page newPage);
 
             if(menuItem == MenuItemType.Beer && Device.RuntimePlatform == Device.iOS)
             {

@@ -138,9 +138,10 @@ namespace ValsaNo
 
         public async Task<LoyaltyAuthResult> LoginAsync(LoyaltyAuthLoginRequest loginDetails)
         {
+            LoyaltyToken response = null;
             try
             {
-                var response = await service.LoyaltyLoginAsync(loginDetails);
+                response = await service.LoyaltyLoginAsync(loginDetails);
                 this.setNewToken(response);
                 this.setAppCenterProperties(response.cardNumber);
 
@@ -150,7 +151,8 @@ namespace ValsaNo
             }
             catch (ApiResponseException ex)
             {
-                if (ex.ErrorResponse?.statusCode == HttpStatusCode.Unauthorized)
+                if (response != null) this.LogoutAsync(); // the token was kept but the profile could not be had: not signed in
+                if (response == null && ex.ErrorResponse?.statusCode == HttpStatusCode.Unauthorized)
                 {
                     return await Task.FromResult(LoyaltyAuthResult.InvalidCredentials);
                 }
@@ -161,6 +163,7 @@ namespace ValsaNo
             }
             catch (Exception ex)
             {
+                if (response != null) this.LogoutAsync();
                 return await Task.FromResult(LoyaltyAuthResult.Unknown);
             }
 

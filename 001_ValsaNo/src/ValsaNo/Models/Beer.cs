@@ -21,7 +21,7 @@ namespace ValsaNo.Models
         public int originId { get; set; }
         public bool isNewArrival { get; set; }
         public bool isLastCall { get; set; }
-        public bool givesBack { get; set; }
+        public bool giveBackBeer { get; set; }
         public DateTime? lastLoyaltyPurchase { get; set; }
         public int ratingState { get; set; }
         public List<Package> packages { get; set; } = new List<Package>();

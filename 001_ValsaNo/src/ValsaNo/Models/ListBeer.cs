@@ -31,7 +31,7 @@ namespace ValsaNo.Models
             thumbsUp = beer.ratingState > 0;
             thumbsDown = beer.ratingState < 0;
             detailLine = string.Join(" | ", new[] { beer.style, $"{beer.abv:0.#}% ABV", beer.originName }.Where(s => !string.IsNullOrWhiteSpace(s)));
-            giveBackBeer = beer.givesBack;
+            giveBackBeer = beer.giveBackBeer;
             isNewArrival = beer.isNewArrival;
             isLastCall = beer.isLastCall;
 

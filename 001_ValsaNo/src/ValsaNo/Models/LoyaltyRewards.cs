@@ -20,7 +20,7 @@ namespace ValsaNo.Models
         public double progress { get; set; }
         public double progressMax { get; set; }
         public string uom { get; set; }
-        public string expiration { get; set; }
+        public DateTime? expiration { get; set; }
         public bool isUpcoming { get; set; }
 
         public double progressFraction => progressMax > 0 ? Math.Min(1, progress / progressMax) : 0;

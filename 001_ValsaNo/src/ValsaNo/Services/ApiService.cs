@@ -14,7 +14,7 @@ namespace ValsaNo.Services
   /// <typeparam name="T">The type of the Refit interface.</typeparam>
   public class ApiService<T> : IApiService<T>, IDisposable
   {
-    private readonly Lazy<T> _background;
+    private Lazy<T> _background;
     private readonly Dictionary<Priority, System.Net.Http.HttpClient> _clients
     = new Dictionary<Priority, System.Net.Http.HttpClient>();
     private const string _debugCategory = "API";
@@ -22,8 +22,8 @@ namespace ValsaNo.Services
     private const string _headerNameClientId = "client-id";
     private const string _headerNameTelemetry = "x-context";
     private const string _headerNameInstallationId = "x-install-id";
-    private readonly Lazy<T> _speculative;
-    private readonly Lazy<T> _userInitiated;
+    private Lazy<T> _speculative;
+    private Lazy<T> _userInitiated;
 
 
     public ApiService(bool requiresAuth = false)
@@ -61,7 +61,15 @@ namespace ValsaNo.Services
         return Refit.RestService.For<T>(httpClient, new Refit.RefitSettings() { ContentSerializer = new Refit.NewtonsoftJsonContentSerializer() });
       }
 
-      // Instanitate each of the clients on demand.
+      this.createClient = createClient;
+      makeClients();
+    }
+
+    private Func<Priority, T> createClient;
+
+    // Instanitate each of the clients on demand.
+    private void makeClients()
+    {
       _userInitiated = new Lazy<T>(() => createClient(Priority.UserInitiated));
       _background = new Lazy<T>(() => createClient(Priority.Background));
       _speculative = new Lazy<T>(() => createClient(Priority.Speculative));
@@ -107,8 +115,9 @@ namespace ValsaNo.Services
     /// <param name="serverUrl">Server URL.</param>
     public void UpdateServerEndpoint(string serverUrl = null)
     {
-      foreach (var client in _clients)
-        client.Value.BaseAddress = new Uri(Xamarin.Essentials.Preferences.Get("UseDevServer", false, "Settings") ? ValsaNo.App.Configuration.CellarAPIEndPointDev : ValsaNo.App.Configuration.CellarAPIEndPoint);
+      // a client that has sent a request keeps its address: new ones are made on demand for the chosen server
+      _clients.Clear();
+      makeClients();
     }
 
     public void Dispose()

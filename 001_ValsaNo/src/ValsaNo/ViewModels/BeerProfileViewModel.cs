@@ -338,6 +338,8 @@ namespace ValsaNo.ViewModels
                 NoChallenges = "Unable to load challenges";
             }
 
+            Device.BeginInvokeOnMainThread(() =>
+            {
             if (loyaltyChallenges?.Count() > 0)
             {
                 Challenges = loyaltyChallenges.Where(lc => lc.state.ToLower().Contains("completed"))
@@ -359,6 +361,7 @@ namespace ValsaNo.ViewModels
 
             OnPropertyChanged(nameof(challengeCollection));
             ChallengesRefreshing = false;
+            });
         }
 
         private async Task BuildBeerLists(bool forceRefresh)
@@ -379,6 +382,10 @@ namespace ValsaNo.ViewModels
                     beers = await loyaltyService.GetBeersAsync(false);
                 }
 
+                if (beers?.Count() > 0) beers = await ApplyBeerRatings(beers, forceRefresh);
+
+                Device.BeginInvokeOnMainThread(() =>
+                {
                 NoBeers = "No recent beers found";
                 NoStyles = "No styles ordered";
                 beerCollection.Clear();
@@ -386,8 +393,6 @@ namespace ValsaNo.ViewModels
 
                 if (beers?.Count() > 0)
                 {
-                    beers = await ApplyBeerRatings(beers, forceRefresh);
-
                     var lastBeers = beers?.Where(b => b.lastLoyaltyPurchase != null)?.OrderByDescending(b => b.lastLoyaltyPurchase)?.Take(5);
 
                     if (lastBeers?.Count() > 0)
@@ -414,11 +419,11 @@ namespace ValsaNo.ViewModels
                         }
                     }
                 }
+                });
             }
             catch
             {
-                beerCollection.Clear();
-                styleCollection.Clear();
+                Device.BeginInvokeOnMainThread(() => { beerCollection.Clear(); styleCollection.Clear(); });
                 NoBeers = "Unable to load recent beers";
                 NoStyles = "Unable to load ordered styles";
                 if (!App.currentNetworkState)

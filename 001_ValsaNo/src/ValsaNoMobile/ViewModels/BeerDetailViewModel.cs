@@ -42,7 +42,7 @@ namespace ValsaNo.ViewModels
         public Beer Beer
         {
             get { return this.beer; }
-            set { SetProperty(ref this.beer, value); }
+            set { SetProperty(ref this.beer, value); OnPropertyChanged(nameof(HasPackages)); }
         }
 
         private string loadingText = "Loading Beer Details...";

@@ -76,7 +76,7 @@ namespace ValsaNo.Views.Loyalty
 
                 var progressLabelsStackHolder = new StackLayout() { VerticalOptions = LayoutOptions.StartAndExpand, HorizontalOptions = LayoutOptions.StartAndExpand, Orientation = StackOrientation.Horizontal };
                 var labelInnerFrameValuesClaimedNotUpcomingExpiration = new Label() { Style = ((Style)this.Resources["SectionHeaderSubTitle"]), HorizontalOptions = LayoutOptions.Start, FontSize = (double)this.Resources["FontSizeS"], TranslationY = (double)this.Resources["Spacing-1x"], TranslationX = (double)this.Resources["Spacing1x"] };
-                labelInnerFrameValuesClaimedNotUpcomingExpiration.SetBinding(Label.TextProperty, new Binding("expiration"));
+                labelInnerFrameValuesClaimedNotUpcomingExpiration.SetBinding(Label.TextProperty, new Binding("expiration", stringFormat: "Expires {0:MMM d, yyyy}"));
 
                 progressLabelsStackHolder.SetBinding(StackLayout.IsVisibleProperty, new Binding("isUpcoming", converter: ((IValueConverter)this.Resources["inverse"])));
                 progressLabelsStackHolder.Children.Add(labelInnerFrameValuesClaimedNotUpcomingExpiration);

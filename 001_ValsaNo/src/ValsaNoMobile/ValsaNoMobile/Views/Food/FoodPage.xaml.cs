@@ -34,6 +34,7 @@ namespace ValsaNo.Views.Food
             });
 
             locationDependentItem = "food menu";
+            locationRequired = viewModel.IsLocationFood;
             if(Device.RuntimePlatform == "iOS")
             {
                 viewModel.viewUpdatedCommand = new Command(() =>
