@@ -62,10 +62,23 @@ namespace ValsaNo.Tests
             for (int i = 0; i < 150; i++)
             {
                 dump = Screen.Dump();
-                if (dump.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0) return dump;
+                if (dump.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0) return await Settled(dump);
                 await Task.Delay(100);
             }
             throw new Xunit.Sdk.XunitException($"screen never showed '{text}':\n{dump}");
+        }
+
+        // The rest of a page loads after its first text: waits until the screen stays the same for 0.4 s (3 s at most).
+        static async Task<string> Settled(string dump)
+        {
+            for (int same = 0, i = 0; same < 4 && i < 30; i++)
+            {
+                await Task.Delay(100);
+                string now = Screen.Dump();
+                same = now == dump ? same + 1 : 0;
+                dump = now;
+            }
+            return dump;
         }
 
         protected async Task SignIn(string user = "jane@zenvarix.example", string password = "Hoppy2024!")

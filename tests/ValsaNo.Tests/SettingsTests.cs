@@ -132,8 +132,8 @@ namespace ValsaNo.Tests
                 await HoldLogin(4500);
                 Assert.True(Setting("DevMode", false));
 
-                string tools = await Tap("icon_dev", "Dev Tools");
-                Assert.Contains("Lat: 29.76", tools);
+                string tools = await Tap("icon_dev", "Lat: 29.76");
+                Assert.Contains("Dev Tools", tools);
                 Assert.Contains("No member signed in", tools);
                 Assert.DoesNotContain("Store ID: -1", tools);
                 await Tap("Clear Location", "Store ID: -1");
