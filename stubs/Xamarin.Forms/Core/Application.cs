@@ -74,7 +74,6 @@ namespace Xamarin.Forms
     {
         static Application _current;
         Page _mainPage;
-        ResourceDictionary _resources;
         readonly List<Page> _modals = new List<Page>();
 
         public Application() { _current = this; }
@@ -107,25 +106,7 @@ namespace Xamarin.Forms
         public Task SavePropertiesAsync() => Task.CompletedTask;
 
         public bool IsResourcesCreated => _resources != null;
-        public ResourceDictionary Resources
-        {
-            get
-            {
-                if (_resources == null) { _resources = new ResourceDictionary(); _resources.ValuesChanged += OnOwnResourcesChanged; }
-                return _resources;
-            }
-            set
-            {
-                if (_resources == value) return;
-                if (_resources != null) _resources.ValuesChanged -= OnOwnResourcesChanged;
-                _resources = value;
-                if (_resources != null) _resources.ValuesChanged += OnOwnResourcesChanged;
-                OnPropertyChanged();
-                ResourcesChangedDeep();
-            }
-        }
-
-        void OnOwnResourcesChanged(object sender, EventArgs e) => ResourcesChangedDeep();
+        public ResourceDictionary Resources { get => OwnResources; set => OwnResources = value; }
 
         public override IEnumerable<Element> LogicalChildren => (_mainPage == null ? Enumerable.Empty<Element>() : new Element[] { _mainPage }).Concat(_modals);
 

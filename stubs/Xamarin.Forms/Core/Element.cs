@@ -59,6 +59,28 @@ namespace Xamarin.Forms
             return base.TryGetResource(key, out value);
         }
 
+        // The Resources of pages, views and the application.
+        internal ResourceDictionary _resources;
+        internal ResourceDictionary OwnResources
+        {
+            get
+            {
+                if (_resources == null) { _resources = new ResourceDictionary(); _resources.ValuesChanged += OnOwnResourcesChanged; }
+                return _resources;
+            }
+            set
+            {
+                if (_resources == value) return;
+                if (_resources != null) _resources.ValuesChanged -= OnOwnResourcesChanged;
+                _resources = value;
+                if (_resources != null) _resources.ValuesChanged += OnOwnResourcesChanged;
+                OnPropertyChanged("Resources");
+                ResourcesChangedDeep();
+            }
+        }
+
+        void OnOwnResourcesChanged(object sender, EventArgs e) => ResourcesChangedDeep();
+
         // Re-resolves dynamic resources and implicit styles of this element and everything below it.
         internal void ResourcesChangedDeep()
         {

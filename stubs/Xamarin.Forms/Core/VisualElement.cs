@@ -45,7 +45,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty TabIndexProperty = P<int>(nameof(TabIndex));
         public static readonly BindableProperty IsFocusedProperty = P<bool>(nameof(IsFocused));
 
-        ResourceDictionary _resources;
         Style _applied;
         double _x, _y, _width = -1, _height = -1;
 
@@ -116,25 +115,7 @@ namespace Xamarin.Forms
         }
 
         public bool IsResourcesCreated => _resources != null;
-        public ResourceDictionary Resources
-        {
-            get
-            {
-                if (_resources == null) { _resources = new ResourceDictionary(); _resources.ValuesChanged += OnOwnResourcesChanged; }
-                return _resources;
-            }
-            set
-            {
-                if (_resources == value) return;
-                if (_resources != null) _resources.ValuesChanged -= OnOwnResourcesChanged;
-                _resources = value;
-                if (_resources != null) _resources.ValuesChanged += OnOwnResourcesChanged;
-                OnPropertyChanged();
-                ResourcesChangedDeep();
-            }
-        }
-
-        void OnOwnResourcesChanged(object sender, EventArgs e) => ResourcesChangedDeep();
+        public ResourceDictionary Resources { get => OwnResources; set => OwnResources = value; }
 
         internal override void OnResourcesChanged()
         {
