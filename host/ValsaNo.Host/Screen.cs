@@ -45,7 +45,7 @@ namespace ValsaNo.Host
         // Each row is a line of the dump: a list row or cell is one line, any other text is its own line.
         public static IEnumerable<Element> Rows(Element root)
         {
-            foreach (Element child in root.LogicalChildren.ToList())
+            foreach (Element child in Children(root))
             {
                 if (Hidden(child)) continue;
                 if (child is Cell || root is SfListView || !string.IsNullOrEmpty(Own(child))) yield return child;
@@ -64,7 +64,7 @@ namespace ValsaNo.Host
         {
             string own = Own(e);
             if (own != null) yield return own;
-            foreach (Element child in e.LogicalChildren.ToList())
+            foreach (Element child in Children(e))
             {
                 if (Hidden(child)) continue;
                 foreach (string t in Texts(child)) yield return t;
@@ -95,7 +95,7 @@ namespace ValsaNo.Host
         public static Element Find(string words, Element root = null)
         {
             root = root ?? Current;
-            foreach (Element child in root.LogicalChildren.ToList())
+            foreach (Element child in Children(root))
             {
                 if (Hidden(child)) continue;
                 if (Texts(child).Any(t => t != null && t.IndexOf(words, StringComparison.OrdinalIgnoreCase) >= 0))
@@ -159,6 +159,14 @@ namespace ValsaNo.Host
             return true;
         }
 
-        public static IEnumerable<Element> All(Element root) => root.LogicalChildren.ToList().SelectMany(c => new[] { c }.Concat(All(c)));
+        // The app changes its lists from background work while the screen is read: copy the children again then.
+        static List<Element> Children(Element e)
+        {
+            for (int i = 0; ; i++)
+                try { return e.LogicalChildren.ToList(); }
+                catch (InvalidOperationException) when (i < 20) { System.Threading.Thread.Sleep(10); }
+        }
+
+        public static IEnumerable<Element> All(Element root) => Children(root).SelectMany(c => new[] { c }.Concat(All(c)));
     }
 }

@@ -82,7 +82,7 @@ namespace ValsaNo.Tests
             Screen.Type("Password", "Password1");
             Screen.Type("Confirm", "Password1");
             await Tap("Home Store", "SELECT AS HOME STORE");
-            await Tap("Riverside", "<Home Store: ZENVARIX Riverside>");
+            await Tap("Riverside", "<Home Store: Riverside>");
             await Tap("[REGISTER]", "Welcome to the ZENVARIX Rewards program!");
             await Tap("GREAT", "Al Ale");
         }
@@ -185,7 +185,7 @@ namespace ValsaNo.Tests
             Screen.Type("Confirm", "Password1");
             Screen.Type("MM/DD/YYYY", "");
             await Tap("Home Store", "SELECT AS HOME STORE");
-            await Tap("Midtown", "<Home Store: ZENVARIX Midtown>");
+            await Tap("Midtown", "<Home Store: Midtown>");
             await Tap("[REGISTER]", "An account already exists for this email address.");
             Assert.False(UserAuthority.Current.IsLoggedIn);
         }

@@ -57,18 +57,18 @@ namespace ValsaNo.Tests
         public async Task SwipingTheLeaderboardMovesBetweenHomeAndGlobalBoards()
         {
             await OpenProfile();
-            await Shows("ZENVARIX Riverside Leaderboard");
+            await Shows("Riverside Leaderboard");
             SwipeLeaderboard(-400);
             await Shows("Global Leaderboard");
             SwipeLeaderboard(400);
-            await Shows("ZENVARIX Riverside Leaderboard");
+            await Shows("Riverside Leaderboard");
         }
 
         [Fact]
         public async Task StatsAndStylesDrillDownToTheirLists()
         {
             await OpenProfile();
-            await Tap("Locations", "ZENVARIX Old Town");
+            await Tap("Locations", "Old Town");
             Back();
             await Tap("Unique Beers", "Unique Beers Tried");
             await Shows("Weissbrau Hefeweizen");

@@ -62,7 +62,7 @@ namespace ValsaNo.Tests
         {
             string list = await FindABeer("Midtown", "Agave Lager");
             Assert.DoesNotContain("$", list);
-            await Menu("Locations", "ZENVARIX Riverside");
+            await Menu("Locations", "Riverside");
             await Tap("Riverside", "[DIRECTIONS]");
             Assert.True(Screen.Tap("SET AS CURRENT STORE"));
             await Menu("Find a Beer", "Riverside Beers");
@@ -210,7 +210,7 @@ namespace ValsaNo.Tests
         public async Task AStoreTheServerNoLongerHasShowsTheServersMessage()
         {
             Preferences.Set("CurrentStoreID", 99, "CurrentStore");
-            Preferences.Set("CurrentStoreName", "ZENVARIX Uptown", "CurrentStore");
+            Preferences.Set("CurrentStoreName", "Uptown", "CurrentStore");
             await Menu("Find a Beer", "We couldn't find a store with the id 99.");
         }
 

@@ -12,8 +12,8 @@ namespace ValsaNo.Tests
         {
             var service = new StoreService();
             var stores = (await service.GetStoresAsync()).ToList();
-            Assert.Contains(stores, s => s.storeName == "ZENVARIX Riverside");
-            Assert.DoesNotContain(stores, s => s.storeName == "ZENVARIX Montreal");
+            Assert.Contains(stores, s => s.storeName == "Riverside");
+            Assert.DoesNotContain(stores, s => s.storeName == "Montreal");
 
             await Server.StopAsync();
             var again = (await new StoreService().GetStoresAsync()).Select(s => s.storeId);

@@ -64,10 +64,10 @@ namespace ValsaNo.Tests
             string menu = await Shows("60000 1234 50001");
             Assert.Contains("Jane Porter", menu);
             Assert.Contains("Choose a Location", menu);
-            await Store("ZENVARIX Riverside");
+            await Store("Riverside");
             await Menu("Food", "Lunch & Dinner");
             ((MasterDetailPage)App.MainPage).IsPresented = true;
-            Assert.Contains("ZENVARIX Riverside", await Shows("Edit Profile"));
+            Assert.Contains("Riverside", await Shows("Edit Profile"));
             await Tap("Settings", "SIGN OUT");
             await Tap("SIGN OUT", "Sign In / Register");
         }
@@ -96,7 +96,7 @@ namespace ValsaNo.Tests
         [Fact]
         public async Task OrderOnlineOffersSignInThenOpensTheMembersOrderLink()
         {
-            await Store("ZENVARIX Riverside");
+            await Store("Riverside");
             await Tap("START AN ORDER", "Would you like to have your order delivered?");
             await Tap("I'LL PICK UP", "Would you like to sign in to your loyalty account?");
             await Tap("LOG IN/SIGN UP", "Loyalty Member Login");
@@ -109,7 +109,7 @@ namespace ValsaNo.Tests
         [Fact]
         public async Task OrderingWithoutSignInOpensTheStoresPlainLink()
         {
-            await Store("ZENVARIX Riverside");
+            await Store("Riverside");
             await Tap("START AN ORDER", "Would you like to have your order delivered?");
             await Tap("I'LL PICK UP", "Would you like to sign in");
             Assert.True(Screen.Tap("NO THANKS"));
@@ -123,7 +123,7 @@ namespace ValsaNo.Tests
             await Tap("GOT IT", "START AN ORDER");
             await Tap("START AN ORDER", "Online Ordering is not currently available at this location.");
             await Tap("GOT IT", "ORDER NOW");
-            await Store("ZENVARIX Midtown");
+            await Store("Midtown");
             Assert.True(Screen.Tap("ORDER NOW"));
             await Opened("https://grubhub.example/restaurant/zenvarix-midtown");
         }
@@ -132,9 +132,9 @@ namespace ValsaNo.Tests
         public async Task GivesBackAsksForAStoreThenShowsOnlyItsDrafts()
         {
             await Tap("SEE THE DRAFTS", "You must have a location selected");
-            await Tap("YES PLEASE", "ZENVARIX Riverside");
-            string drafts = await Tap("ZENVARIX Riverside", "Bayou Bend IPA");
-            Assert.Contains("ZENVARIX Riverside Beers", drafts);
+            await Tap("YES PLEASE", "Riverside");
+            string drafts = await Tap("Riverside", "Bayou Bend IPA");
+            Assert.Contains("Riverside Beers", drafts);
             Assert.DoesNotContain("Old Mill Porter", drafts);
         }
 

@@ -76,11 +76,11 @@ namespace ValsaNo.Tests
         public async Task MapShowsPinsAndTappingOneOpensThatStore()
         {
             await Menu("Locations", "Montreal");
-            string map = await Tap("icon_map", "(pin) ZENVARIX Montreal");
-            Assert.Contains("(pin) ZENVARIX Riverside", map);
+            string map = await Tap("icon_map", "(pin) Montreal");
+            Assert.Contains("(pin) Riverside", map);
             Assert.Contains("icon_list", map);
             string detail = await Tap("Montreal", "514-555-0163");
-            Assert.Contains("== ZENVARIX Montreal ==", detail);
+            Assert.Contains("== Montreal ==", detail);
         }
 
         [Fact]
@@ -92,21 +92,21 @@ namespace ValsaNo.Tests
             await Tap("GOT IT", "Locations");
             Server = CellarServer.Start(EndPoint);
             Pull();
-            await Shows("ZENVARIX Riverside");
+            await Shows("Riverside");
         }
 
         [Fact]
         public async Task PickerFromTheMenuSetsTheCurrentStoreAndStorePagesReload()
         {
-            await Menu("Choose a Location", "ZENVARIX Midtown");
+            await Menu("Choose a Location", "Midtown");
             await Tap("Midtown", "HomePage");
             Assert.Equal(2, App.currentStoreId);
-            await Menu("Find a Beer", "ZENVARIX Midtown Beers");
+            await Menu("Find a Beer", "Midtown Beers");
 
             ((MasterDetailPage)App.MainPage).IsPresented = true;
-            await Tap("ZENVARIX Midtown", "ZENVARIX Riverside");
-            await Tap("Riverside", "ZENVARIX Riverside Beers");
-            Assert.Equal("ZENVARIX Riverside", Preferences.Get("CurrentStoreName", "", "CurrentStore"));
+            await Tap("Midtown", "Riverside");
+            await Tap("Riverside", "Riverside Beers");
+            Assert.Equal("Riverside", Preferences.Get("CurrentStoreName", "", "CurrentStore"));
         }
 
         [Fact]
@@ -114,7 +114,7 @@ namespace ValsaNo.Tests
         {
             await Detail("Old Town", "512-555-0119");
             Screen.Tap("DIRECTIONS");
-            await Until(() => Xamarin.Essentials.Map.LastOptions?.Name == "Taproom Hall ZENVARIX Old Town", "no directions");
+            await Until(() => Xamarin.Essentials.Map.LastOptions?.Name == "Taproom Hall Old Town", "no directions");
             Assert.Equal(30.2672, Xamarin.Essentials.Map.LastLocation.Latitude);
             Screen.Tap("CALL");
             await Until(() => Launcher.LastUri == "tel:512-555-0119", "no call");
@@ -128,10 +128,10 @@ namespace ValsaNo.Tests
         public async Task SetAsCurrentStoreFromTheDetailPage()
         {
             await Detail("Old Town", "512-555-0119");
-            await Tap("SET AS CURRENT STORE", "ZENVARIX Old Town is now your current store.");
+            await Tap("SET AS CURRENT STORE", "Old Town is now your current store.");
             Assert.Equal(3, App.currentStoreId);
             ((MasterDetailPage)App.MainPage).IsPresented = true;
-            await Shows("ZENVARIX Old Town");
+            await Shows("Old Town");
         }
 
         [Fact]
@@ -170,12 +170,12 @@ namespace ValsaNo.Tests
         [Fact]
         public async Task NearbyStorePromptOnResumeChangesTheStore()
         {
-            await Menu("Choose a Location", "ZENVARIX Midtown");
+            await Menu("Choose a Location", "Midtown");
             await Tap("Midtown", "HomePage");
             Environment.SetEnvironmentVariable("VALSANO_GPS", Houston);
             App.SendSleep();
             App.SendResume();
-            await Shows("Would you like to change your current store to ZENVARIX Riverside now?");
+            await Shows("Would you like to change your current store to Riverside now?");
             await Tap("CHANGE IT!", "HomePage");
             Assert.Equal(1, App.currentStoreId);
         }
@@ -183,7 +183,7 @@ namespace ValsaNo.Tests
         [Fact]
         public async Task NearbyStorePromptOnlyWhenTheCurrentStoreIsFarAndAnotherNear()
         {
-            await Menu("Choose a Location", "ZENVARIX Riverside");
+            await Menu("Choose a Location", "Riverside");
             await Tap("Riverside", "HomePage");
             Environment.SetEnvironmentVariable("VALSANO_GPS", Houston);
             App.SendResume();                                             // the current store is near
@@ -195,7 +195,7 @@ namespace ValsaNo.Tests
 
             Environment.SetEnvironmentVariable("VALSANO_GPS", "32.78,-96.80");
             App = HostStart.Start();                                      // at start, the current store far and Midtown near
-            await Shows("change your current store to ZENVARIX Midtown now?");
+            await Shows("change your current store to Midtown now?");
             await Tap("NOT NOW", "HomePage");
             Assert.Equal(1, App.currentStoreId);
         }

@@ -27,7 +27,7 @@ namespace ValsaNo.Tests
             await Tap(store, "DIRECTIONS");
             Assert.True(Screen.Tap("SET AS CURRENT STORE"));
             ((MasterDetailPage)App.MainPage).IsPresented = true;
-            await Shows("ZENVARIX " + store + "\n");
+            await Shows(store + "\n");
         }
 
         // Tap and Menu as the base does, but touching again when the finger landed while a list was being rebuilt.

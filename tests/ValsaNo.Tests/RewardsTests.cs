@@ -28,8 +28,8 @@ namespace ValsaNo.Tests
         [Fact]
         public async Task RewardsLoadOnSignInWithGroupsExpiryAndTheStoresLegalText()
         {
-            await Menu("Locations", "ZENVARIX Riverside");
-            await Tap("ZENVARIX Riverside", "riverside@zenvarix.example");
+            await Menu("Locations", "Riverside");
+            await Tap("Riverside", "riverside@zenvarix.example");
             Assert.True(Screen.Tap("SET AS CURRENT STORE"));
             await Menu("My Rewards", "must be signed into your loyalty account to view your rewards");
             await Tap("GOT IT", "Loyalty Member Login");
@@ -89,9 +89,9 @@ namespace ValsaNo.Tests
             Environment.SetEnvironmentVariable("VALSANO_GPS", "29.76,-95.36");
             await SignIn();
             Turn(DisplayOrientation.Landscape);
-            await Shows("ZENVARIX Riverside");
+            await Shows("Riverside");
 
-            await Tap("CHECK IN", "Show this code to your server at ZENVARIX Riverside");
+            await Tap("CHECK IN", "Show this code to your server at Riverside");
             string card = await Tap("GOT IT", "Check In code expires in 1:5");
             string code = Regex.Match(card, @"^[A-Z0-9]{6}\r?$", RegexOptions.Multiline).Value.Trim();
             Assert.NotEmpty(code);
@@ -111,9 +111,9 @@ namespace ValsaNo.Tests
             await SignIn();
             Turn(DisplayOrientation.Landscape);
             await Shows("CHOOSE LOCATION");
-            await Tap("CHOOSE LOCATION", "ZENVARIX Midtown");
-            string page = await Tap("ZENVARIX Midtown", "[CHECK IN]");
-            Assert.Contains("ZENVARIX Midtown", page);
+            await Tap("CHOOSE LOCATION", "Midtown");
+            string page = await Tap("Midtown", "[CHECK IN]");
+            Assert.Contains("Midtown", page);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace ValsaNo.Tests
             string faq = await Menu("Customer Support", "Using the App");
             Assert.Contains("ZENVARIX Rewards FAQ", faq);
             await Menu("Gift Cards");
-            await Menu("Locations", "ZENVARIX Midtown");
+            await Menu("Locations", "Midtown");
         }
     }
 }
