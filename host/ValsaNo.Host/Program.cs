@@ -2,6 +2,7 @@
 // and prints the page on screen after each step. Lines on standard input act as a finger would:
 //   menu | tap <text> | hold <text> | type <placeholder or n>=<text> | back | rotate landscape|portrait | shake | sleep | resume | dump | quit
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Numerics;
 using System.Threading;
@@ -15,6 +16,8 @@ namespace ValsaNo.Host
     {
         public static App Start()
         {
+            // A phone always has a region; a machine with none (the invariant culture) gets the chain's, en-US.
+            if (CultureInfo.CurrentCulture.Name == "") CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = new CultureInfo("en-US");
             Forms.Init();
             var app = new App();
             app.SendStart();

@@ -54,7 +54,7 @@ namespace ValsaNo.Tests
             string mains = await Tap("Mains", "Cellar Burger");
             Assert.DoesNotContain("Smoked Wings", mains);
             string detail = await Tap("Cellar Burger", "Food Details");
-            Assert.Contains("15.50", detail);
+            Assert.Contains("$15.50", detail);
             Assert.Contains("1240", detail);
         }
 
