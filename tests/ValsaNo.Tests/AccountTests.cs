@@ -25,6 +25,19 @@ namespace ValsaNo.Tests
             return await Shows(text);
         }
 
+        // Fills the registration form with a valid member and picks the home store through the store picker.
+        async Task FillRegistration(string first, string last, string email, string store)
+        {
+            Screen.Type("First", first);
+            Screen.Type("Last", last);
+            Screen.Type("Email", email);
+            Screen.Type("Phone", "5551234567");
+            Screen.Type("Password", "Password1");
+            Screen.Type("Confirm", "Password1");
+            await Tap("Home Store", "SELECT AS HOME STORE");
+            await Tap(store, $"<Home Store: {store}>");
+        }
+
         // A fresh Cellar API stand-in whose access tokens live the given seconds (the app renews 180 s early).
         async Task RestartServer(string tokenSeconds = null)
         {
@@ -39,12 +52,6 @@ namespace ValsaNo.Tests
         {
             await Task.Delay(300);
             await base.DisposeAsync();
-        }
-
-        static async Task Until(Func<bool> condition)
-        {
-            for (int i = 0; i < 150 && !condition(); i++) await Task.Delay(100);
-            Assert.True(condition());
         }
 
         [Fact]
@@ -75,14 +82,7 @@ namespace ValsaNo.Tests
         {
             await Menu("Sign In", "Enter Email Address");
             await Tap("REGISTER NOW", "Referral Code");
-            Screen.Type("First", "Al");
-            Screen.Type("Last", "Ale");
-            Screen.Type("Email", "al@ale.example");
-            Screen.Type("Phone", "5551234567");
-            Screen.Type("Password", "Password1");
-            Screen.Type("Confirm", "Password1");
-            await Tap("Home Store", "SELECT AS HOME STORE");
-            await Tap("Riverside", "<Home Store: Riverside>");
+            await FillRegistration("Al", "Ale", "al@ale.example", "Riverside");
             await Tap("[REGISTER]", "Welcome to the ZENVARIX Rewards program!");
             await Tap("GREAT", "Al Ale");
         }
@@ -177,15 +177,8 @@ namespace ValsaNo.Tests
                 "Password must be at least 8 characters long", "Passwords do not match", "You must select a home store", "You must be at least 18 years old" })
                 Assert.Contains(error, page);
 
-            Screen.Type("First", "Jane");
-            Screen.Type("Last", "Again");
-            Screen.Type("Email", "jane@zenvarix.example");
-            Screen.Type("Phone", "5551234567");
-            Screen.Type("Password", "Password1");
-            Screen.Type("Confirm", "Password1");
             Screen.Type("MM/DD/YYYY", "");
-            await Tap("Home Store", "SELECT AS HOME STORE");
-            await Tap("Midtown", "<Home Store: Midtown>");
+            await FillRegistration("Jane", "Again", "jane@zenvarix.example", "Midtown");
             await Tap("[REGISTER]", "An account already exists for this email address.");
             Assert.False(UserAuthority.Current.IsLoggedIn);
         }

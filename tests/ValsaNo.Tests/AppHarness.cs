@@ -81,6 +81,22 @@ namespace ValsaNo.Tests
             return dump;
         }
 
+        // Waits (up to 15 s) until the condition holds.
+        protected static async Task Until(Func<bool> done, string what = null)
+        {
+            for (int i = 0; i < 150 && !done(); i++) await Task.Delay(100);
+            Assert.True(done(), what);
+        }
+
+        // Waits (up to 15 s) until the screen no longer shows the text; returns the screen.
+        protected static async Task<string> Gone(string text)
+        {
+            for (int i = 0; i < 150 && Screen.Dump().Contains(text); i++) await Task.Delay(100);
+            string dump = Screen.Dump();
+            Assert.DoesNotContain(text, dump);
+            return dump;
+        }
+
         protected async Task SignIn(string user = "jane@zenvarix.example", string password = "Hoppy2024!")
         {
             Assert.Equal(LoyaltyAuthResult.Success, await UserAuthority.Current.LoginAsync(user, password));

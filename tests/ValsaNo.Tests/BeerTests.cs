@@ -25,14 +25,6 @@ namespace ValsaNo.Tests
             return list;
         }
 
-        static async Task<string> Gone(string text)
-        {
-            for (int i = 0; i < 150 && Screen.Dump().Contains(text); i++) await Task.Delay(100);
-            string dump = Screen.Dump();
-            Assert.DoesNotContain(text, dump);
-            return dump;
-        }
-
         // Loads still running (a profile's sections, a list) finish before the server goes.
         public override async Task DisposeAsync()
         {

@@ -42,11 +42,7 @@ namespace ValsaNo.Tests
             await Shows("SEE THE DRAFTS");
         }
 
-        static async Task Opened(string url)
-        {
-            for (int i = 0; i < 100 && Browser.LastUri != url; i++) await Task.Delay(100);
-            Assert.Equal(url, Browser.LastUri);
-        }
+        static Task Opened(string url) => Until(() => Browser.LastUri == url, $"{url} not opened, {Browser.LastUri} was");
 
         static void SignInOnPage()
         {

@@ -31,12 +31,6 @@ namespace ValsaNo.Tests
             await base.DisposeAsync();
         }
 
-        static async Task Until(Func<bool> done, string what)
-        {
-            for (int i = 0; i < 100 && !done(); i++) await Task.Delay(100);
-            Assert.True(done(), what);
-        }
-
         // A pull on whichever list is on screen: the store list, or the empty pane in its place.
         static void Pull()
         {

@@ -30,26 +30,13 @@ namespace ValsaNo.Tests
             await Shows(store + "\n");
         }
 
-        // Tap and Menu as the base does, but touching again when the finger landed while a list was being rebuilt.
-        new async Task<string> Tap(string words, string expect)
-        {
-            for (int i = 0; i < 30 && !Screen.Tap(words); i++) await Task.Delay(100);
-            return await Shows(expect);
-        }
-
-        new async Task<string> Menu(string item, string expect)
-        {
-            ((MasterDetailPage)App.MainPage).IsPresented = true;
-            return await Tap(item, expect);
-        }
-
         [Fact]
         public async Task FoodMenusOpenOneCategoryAtATimeAndAnItemsDetail()
         {
             string menus = await AtStore("Food", "Brunch");
             Assert.Contains("Lunch & Dinner", menus);
             await Tap("Lunch & Dinner", "Mains");
-            await Closed("Smoked Wings");
+            await Gone("Smoked Wings");   // the list opens its groups while it fades in, then closes them
             await Tap("Starters", "Smoked Wings");
             string mains = await Tap("Mains", "Cellar Burger");
             Assert.DoesNotContain("Smoked Wings", mains);
@@ -63,7 +50,7 @@ namespace ValsaNo.Tests
         {
             await AtStore("Food", "Lunch & Dinner", "Midtown");
             await Tap("Lunch & Dinner", "Starters");
-            await Closed("Loaded Nachos");
+            await Gone("Loaded Nachos");
             string starters = await Tap("Starters", "Loaded Nachos");
             Assert.DoesNotContain("11.00", starters);
             string detail = await Tap("Loaded Nachos", "Food Details");
@@ -76,7 +63,7 @@ namespace ValsaNo.Tests
         {
             await SetStore("Riverside");
             await Menu("Wine & Spirits", "Red Wine");
-            await Closed("Riverbend Cabernet");
+            await Gone("Riverbend Cabernet");
             string whites = await Tap("White Wine", "Coastline Sauvignon Blanc");
             Assert.DoesNotContain("Reserve Chardonnay", whites);
             string spirits = await Tap("Spirits", "Old Cask Bourbon");
@@ -151,13 +138,6 @@ namespace ValsaNo.Tests
             await Server.StopAsync();
             Screen.All(Screen.Current).OfType<ListView>().Single().BeginRefresh();
             await Shows("network error");
-        }
-
-        // Waits until the list has closed its groups (it opens them while it fades in).
-        static async Task Closed(string item)
-        {
-            for (int i = 0; i < 100 && Screen.Dump().Contains(item); i++) await Task.Delay(100);
-            Assert.DoesNotContain(item, Screen.Dump());
         }
 
         // Waits for the one event the app adds to the calendar.

@@ -26,11 +26,7 @@ namespace ValsaNo.Tests
             toggle.IsToggled = !toggle.IsToggled;
         }
 
-        static async Task Gone<T>()
-        {
-            for (int i = 0; i < 50 && PopupNavigation.Instance.PopupStack.OfType<T>().Any(); i++) await Task.Delay(100);
-            Assert.Empty(PopupNavigation.Instance.PopupStack.OfType<T>());
-        }
+        static Task Gone<T>() => Until(() => !PopupNavigation.Instance.PopupStack.OfType<T>().Any(), typeof(T).Name + " still open");
 
         // The hidden gesture: "dev" as the user name, no password, a finger held on LOGIN.
         async Task HoldLogin(int ms)
