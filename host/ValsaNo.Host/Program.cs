@@ -7,6 +7,7 @@ using System.Linq;
 using System.Numerics;
 using System.Threading;
 using Rg.Plugins.Popup.Services;
+using ValsaNo.Views.Shared.Modals;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
@@ -23,16 +24,46 @@ namespace ValsaNo.Host
             app.SendStart();
             DeviceDisplay.MainDisplayInfoChanged -= Turned;
             DeviceDisplay.MainDisplayInfoChanged += Turned;
+            held = DeviceDisplay.MainDisplayInfo.Orientation;
+            locked = DisplayOrientation.Unknown;
+            // as the Android activity does: the login page locks the screen to portrait while it is up
+            MessagingCenter.Subscribe<LoginPage, DisplayOrientation>(app, MessageNames.SetScreenOrientation, (page, orientation) =>
+            {
+                locked = orientation;
+                Show();
+            });
             return app;
         }
 
-        // The phone was turned: the page on screen is laid out again at the turned size.
+        // How the phone is held, and the orientation the app locked the screen to (Unknown: none).
+        static DisplayOrientation held, locked;
+
+        // The phone is turned: the screen follows unless the app locked it.
+        public static void Rotate(DisplayOrientation orientation)
+        {
+            held = orientation;
+            Show();
+        }
+
+        static void Show()
+        {
+            DisplayOrientation shown = locked == DisplayOrientation.Unknown ? held : locked;
+            if (DeviceDisplay.MainDisplayInfo.Orientation != shown) DeviceDisplay.SetOrientation(shown);
+        }
+
+        // The screen turned: the main page, each page it shows, and every modal and popup page are laid out at the turned size.
         static void Turned(object sender, DisplayInfoChangedEventArgs e)
         {
-            Page page = Screen.Current;
-            double longSide = Math.Max(page.Width, page.Height), shortSide = Math.Min(page.Width, page.Height);
             bool landscape = e.DisplayInfo.Orientation == DisplayOrientation.Landscape;
-            page.Layout(new Rectangle(0, 0, landscape ? longSide : shortSide, landscape ? shortSide : longSide));
+            var size = new Rectangle(0, 0, landscape ? Page.ScreenHeight : Page.ScreenWidth, landscape ? Page.ScreenWidth : Page.ScreenHeight);
+            Page main = Application.Current.MainPage;
+            foreach (Page page in new[] { main }.Concat(main.Navigation.ModalStack).Concat(PopupNavigation.Instance.PopupStack)) LayOut(page, size);
+        }
+
+        static void LayOut(Page page, Rectangle size)
+        {
+            page.Layout(size);
+            foreach (Page shown in page.ShownChildren) LayOut(shown, size);
         }
     }
 
@@ -58,7 +89,7 @@ namespace ValsaNo.Host
                         break;
                     case "menu": ((MasterDetailPage)app.MainPage).IsPresented = true; break;
                     case "back": Back(); break;
-                    case "rotate": DeviceDisplay.SetOrientation(arg == "landscape" ? DisplayOrientation.Landscape : DisplayOrientation.Portrait); break;
+                    case "rotate": HostStart.Rotate(arg == "landscape" ? DisplayOrientation.Landscape : DisplayOrientation.Portrait); break;
                     case "shake": Accelerometer.Raise(new Vector3(3, 3, 3)); break;
                     case "sleep": app.SendSleep(); break;
                     case "resume": app.SendResume(); break;

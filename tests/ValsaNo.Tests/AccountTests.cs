@@ -125,6 +125,20 @@ namespace ValsaNo.Tests
         }
 
         [Fact]
+        public async Task TheGateAsksAgainAfterASignOutAndBackingOutOfItsLoginGoesHome()
+        {
+            await Menu("Refer-A-Friend", "to view and participate in the Refer-A-Friend program");
+            await Tap("GOT IT", "Enter Email Address");
+            await LogIn("jane@zenvarix.example", "Hoppy2024!", "SEND INVITE");
+            await Menu("Settings", "SIGN OUT");
+            await Tap("SIGN OUT", "logged out of your loyalty account");
+            await Menu("Refer-A-Friend", "to view and participate in the Refer-A-Friend program");
+            await Tap("GOT IT", "Enter Email Address");
+            ValsaNo.Host.Program.Back();
+            await Shows("SIGN IN OR JOIN");
+        }
+
+        [Fact]
         public async Task LoginShowsItsMessagesForEmptyFieldsAndAWrongPassword()
         {
             await Menu("Sign In", "Enter Email Address");

@@ -119,9 +119,11 @@ namespace ValsaNo.Tests
         }
 
         [Fact]
-        public async Task SetAsCurrentStoreFromTheDetailPage()
+        public async Task OnlyAnOpenStoreIsSetAsCurrentFromTheDetailPage()
         {
-            await Detail("Old Town", "512-555-0119");
+            Assert.DoesNotContain("SET AS CURRENT STORE", await Detail("Lakeside", "Coming Spring"));
+            ValsaNo.Host.Program.Back();
+            await Tap("Old Town", "512-555-0119");
             await Tap("SET AS CURRENT STORE", "Old Town is now your current store.");
             Assert.Equal(3, App.currentStoreId);
             ((MasterDetailPage)App.MainPage).IsPresented = true;

@@ -13,7 +13,7 @@ namespace ValsaNo.Tests
     {
         static string Day(int days, string format) => DateTime.Today.AddDays(days).ToString(format);
 
-        static void Turn(DisplayOrientation orientation) => DeviceDisplay.SetOrientation(orientation);
+        static void Turn(DisplayOrientation orientation) => HostStart.Rotate(orientation);
 
         // Turns the phone back and lets taps still animating (popup buttons) end before the next app starts.
         public override async Task DisposeAsync()
@@ -102,15 +102,13 @@ namespace ValsaNo.Tests
         }
 
         [Fact]
-        public async Task CheckInOffersSignInWhenSignedOutAndAStoreWhenNoneIsKnown()
+        public async Task CheckInSignsInFromTheCardThenOffersAStoreWhenNoneIsKnown()
         {
             Turn(DisplayOrientation.Landscape);
-            await Shows("SIGN IN TO CHECK IN");
-            Turn(DisplayOrientation.Portrait);
-
-            await SignIn();
-            Turn(DisplayOrientation.Landscape);
-            await Shows("CHOOSE LOCATION");
+            await Tap("SIGN IN TO CHECK IN", "Loyalty Member Login");
+            Screen.Type("1", "jane@zenvarix.example");
+            Screen.Type("2", "Hoppy2024!");
+            await Tap("LOGIN", "CHOOSE LOCATION");
             await Tap("CHOOSE LOCATION", "Midtown");
             string page = await Tap("Midtown", "[CHECK IN]");
             Assert.Contains("Midtown", page);

@@ -54,6 +54,22 @@ namespace ValsaNo.Tests
         }
 
         [Fact]
+        public async Task TheChosenTextSizeScalesThePagesTextAtTheNextStart()
+        {
+            static double Size() => ((Label)Screen.Find("Automatic")).FontSize;
+            await Menu("Settings", "Text Size");
+            double automatic = Size();
+            foreach (string size in new[] { "Large", "Small" })
+            {
+                await Tap(size, "The App must be restarted");
+                await Tap("GOT IT!", "Text Size");
+                App = HostStart.Start();
+                await Menu("Settings", "Text Size");
+                Assert.True(size == "Large" ? Size() > automatic : Size() < automatic, size);
+            }
+        }
+
+        [Fact]
         public async Task ThemeSwitchSwapsTheThemeAndShowsTheSavedChoice()
         {
             ZENVARIXThemes? sent = null;

@@ -82,6 +82,9 @@ namespace ValsaNo.Views {
                     });
                 }
             }
+            else {
+                loginModalDisplayed = false;
+            }
         }
     }
 }

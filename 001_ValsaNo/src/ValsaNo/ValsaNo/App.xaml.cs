@@ -22,6 +22,7 @@ using Store = ValsaNo.Models.Store;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Threading;
 
@@ -109,6 +110,18 @@ namespace ValsaNo
         public App()
         {
             InitializeComponent();
+
+            // the text size chosen in Settings: Automatic keeps the default sizes
+            int uiSize = Preferences.Get(PreferenceKeySettings.UISize.ToString(), -1, PreferenceKeyShareName.Settings.ToString());
+            if (uiSize > 0)
+            {
+                double scale = new[] { 0.85, 1.0, 1.2 }[uiSize - 1];
+                Resources["Scale"] = scale;
+                foreach (string key in Resources.Keys.Where(k => k.StartsWith("FontSize")).ToList())
+                {
+                    Resources[key] = (double)Resources[key] * scale;
+                }
+            }
 
             Task<bool> _configLoadTask = Task.Run(async () =>
             {
