@@ -10,14 +10,6 @@ namespace ValsaNo.Tests
 {
     public class AccountTests : AppHarness
     {
-        // The login page's entries carry no placeholder: the first is the e-mail/card, the second the password.
-        async Task<string> LogIn(string user, string password, string expect)
-        {
-            Screen.Type("1", user);
-            Screen.Type("2", password);
-            return await Tap("LOGIN", expect);
-        }
-
         // Opens the side menu (without tapping an item) and waits for the text.
         async Task<string> MenuShows(string text)
         {

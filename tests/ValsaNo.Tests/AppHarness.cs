@@ -97,6 +97,14 @@ namespace ValsaNo.Tests
             return dump;
         }
 
+        // The login page's entries carry no placeholder: the first is the e-mail/card, the second the password.
+        protected async Task<string> LogIn(string user, string password, string expect)
+        {
+            Screen.Type("1", user);
+            Screen.Type("2", password);
+            return await Tap("LOGIN", expect);
+        }
+
         protected async Task SignIn(string user = "jane@zenvarix.example", string password = "Hoppy2024!")
         {
             Assert.Equal(LoyaltyAuthResult.Success, await UserAuthority.Current.LoginAsync(user, password));

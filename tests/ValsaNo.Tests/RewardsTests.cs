@@ -33,10 +33,7 @@ namespace ValsaNo.Tests
             Assert.True(Screen.Tap("SET AS CURRENT STORE"));
             await Menu("My Rewards", "must be signed into your loyalty account to view your rewards");
             await Tap("GOT IT", "Loyalty Member Login");
-            Screen.Type("1", "jane@zenvarix.example");
-            Screen.Type("2", "Hoppy2024!");
-
-            string page = await Tap("LOGIN", "Available Rewards");
+            string page = await LogIn("jane@zenvarix.example", "Hoppy2024!", "Available Rewards");
             foreach (string text in new[] { "Jane Porter", "60000 1234 50001", "3 Tokens", "Upcoming Rewards",
                                             "Free Pint | A pint on us | 1840 | / | 2000 | points",
                                             $"Birthday Burger | Happy birthday! | Expires {Day(21, "MMM d, yyyy")}",
@@ -106,9 +103,7 @@ namespace ValsaNo.Tests
         {
             Turn(DisplayOrientation.Landscape);
             await Tap("SIGN IN TO CHECK IN", "Loyalty Member Login");
-            Screen.Type("1", "jane@zenvarix.example");
-            Screen.Type("2", "Hoppy2024!");
-            await Tap("LOGIN", "CHOOSE LOCATION");
+            await LogIn("jane@zenvarix.example", "Hoppy2024!", "CHOOSE LOCATION");
             await Tap("CHOOSE LOCATION", "Midtown");
             string page = await Tap("Midtown", "[CHECK IN]");
             Assert.Contains("Midtown", page);
