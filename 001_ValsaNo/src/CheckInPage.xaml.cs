@@ -259,6 +259,7 @@ namespace ValsaNo.Views.CheckIn
 				{
 					codeLoading.IsVisible = false;
 					checkInButton.IsVisible = true;
+					checkInButton.Opacity = 1;
 
 					if(code != null && code.userMessage != null)
 					{

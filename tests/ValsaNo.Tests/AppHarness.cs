@@ -42,6 +42,15 @@ namespace ValsaNo.Tests
             return await Shows(expect ?? item);
         }
 
+        // Makes the store current from its page under Locations, as a guest would.
+        protected async Task SetCurrentStore(string store)
+        {
+            await Menu("Locations", store);
+            await Tap(store, "[DIRECTIONS]");
+            await Touch("SET AS CURRENT STORE");
+            await Until(() => App.currentStoreName == store, store);   // its popup closes itself
+        }
+
         // Taps what shows the words and waits until the screen shows what is expected.
         protected async Task<string> Tap(string words, string expect)
         {

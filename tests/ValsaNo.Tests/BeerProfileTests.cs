@@ -54,10 +54,17 @@ namespace ValsaNo.Tests
         }
 
         [Fact]
-        public async Task SwipingTheLeaderboardMovesBetweenHomeAndGlobalBoards()
+        public async Task SwipingTheLeaderboardMovesBetweenBoardsAndAReloadKeepsTheBoard()
         {
-            await OpenProfile();
+            await SignIn();
+            await SetCurrentStore("Midtown");
+            await Menu("Beer Profile", "Midtown Leaderboard");
+            await Loaded();
+            SwipeLeaderboard(-400);
             await Shows("Riverside Leaderboard");
+            await SignIn();
+            await Task.Delay(1500);   // the profile reloads for the member signed in, then settles its carousel
+            Assert.Contains("Riverside Leaderboard", await Loaded());
             SwipeLeaderboard(-400);
             await Shows("Global Leaderboard");
             SwipeLeaderboard(400);

@@ -54,9 +54,7 @@ namespace ValsaNo.Tests
         {
             string list = await FindABeer("Midtown", "Agave Lager");
             Assert.DoesNotContain("$", list);
-            await Menu("Locations", "Riverside");
-            await Tap("Riverside", "[DIRECTIONS]");
-            Assert.True(Screen.Tap("SET AS CURRENT STORE"));
+            await SetCurrentStore("Riverside");
             await Menu("Find a Beer", "Riverside Beers");
             Assert.Contains("Farmhouse Mystery | Saison | 6.5% ABV | Unknown | 750ml Bottle | $16.00", await Shows("Farmhouse Mystery"));
         }
@@ -150,6 +148,24 @@ namespace ValsaNo.Tests
         }
 
         [Fact]
+        public async Task AnOfflineShakeFindsNoBeerAndASignOutAfterItStillWorks()
+        {
+            await SignIn();
+            await SetCurrentStore("Riverside");
+            Connectivity.SetNetworkAccess(NetworkAccess.None);
+            try
+            {
+                Accelerometer.Raise(new System.Numerics.Vector3(3, 3, 3));
+                await Shows("GOT IT");
+                for (int quiet = 0; quiet < 4; await Task.Delay(500))   // the offline popup closes the page; each failed load shows its own
+                    quiet = Screen.Tap("GOT IT") ? 0 : quiet + 1;
+            }
+            finally { Connectivity.SetNetworkAccess(NetworkAccess.Internet, ConnectionProfile.WiFi); }
+            await Menu("Settings", "SIGN OUT");
+            await Tap("SIGN OUT", "You've been logged out of your loyalty account");
+        }
+
+        [Fact]
         public async Task SignedInTheListShowsRatingsAndADislikeIsSavedOnTheServer()
         {
             await SignIn();
@@ -173,6 +189,11 @@ namespace ValsaNo.Tests
             await Tap("SAVE NOTE", "Beer Details");
             using var http = Member();
             Assert.Contains("Piney, would order again.", await http.GetStringAsync(EndPoint + "/Loyalty/Beers/101/TastingNotes"));
+
+            // A note that cannot be loaded is not offered blank for saving over the stored one.
+            Connectivity.SetNetworkAccess(NetworkAccess.None);
+            try { Assert.DoesNotContain("SAVE NOTE", await Tap("Tasting Notes", "unable to load the tasting note")); }
+            finally { Connectivity.SetNetworkAccess(NetworkAccess.Internet, ConnectionProfile.WiFi); }
         }
 
         [Fact]

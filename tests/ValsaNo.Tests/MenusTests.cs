@@ -20,12 +20,10 @@ namespace ValsaNo.Tests
             return await Tap(store, expect);
         }
 
-        // Makes the store the current one from its page in Locations.
+        // Makes the store the current one from its page in Locations, then waits for the menu to name it.
         async Task SetStore(string store)
         {
-            await Menu("Locations", store);
-            await Tap(store, "DIRECTIONS");
-            Assert.True(Screen.Tap("SET AS CURRENT STORE"));
+            await SetCurrentStore(store);
             ((MasterDetailPage)App.MainPage).IsPresented = true;
             await Shows(store + "\n");
         }

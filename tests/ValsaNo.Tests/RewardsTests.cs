@@ -28,9 +28,7 @@ namespace ValsaNo.Tests
         [Fact]
         public async Task RewardsLoadOnSignInWithGroupsExpiryAndTheStoresLegalText()
         {
-            await Menu("Locations", "Riverside");
-            await Tap("Riverside", "riverside@zenvarix.example");
-            Assert.True(Screen.Tap("SET AS CURRENT STORE"));
+            await SetCurrentStore("Riverside");
             await Menu("My Rewards", "must be signed into your loyalty account to view your rewards");
             await Tap("GOT IT", "Loyalty Member Login");
             string page = await LogIn("jane@zenvarix.example", "Hoppy2024!", "Available Rewards");
@@ -107,6 +105,12 @@ namespace ValsaNo.Tests
             await Tap("CHOOSE LOCATION", "Midtown");
             string page = await Tap("Midtown", "[CHECK IN]");
             Assert.Contains("Midtown", page);
+
+            // A check-in that gets no code gives the button back.
+            Connectivity.SetNetworkAccess(NetworkAccess.None);
+            await Tap("CHECK IN", "Unable to check in with local store");
+            await Tap("GOT IT", "[CHECK IN]");
+            Assert.Equal(1, ((Button)Screen.Find("CHECK IN")).Opacity);
         }
     }
 }

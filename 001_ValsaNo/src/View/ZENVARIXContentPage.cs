@@ -36,12 +36,12 @@ namespace ValsaNo.Views {
 
             isTransitioning = true;
 
-            Action transition = async () => {
+            Func<Task> transition = async () => {
                 if (Device.RuntimePlatform == Device.Android) {
                     await Task.Delay(100);
                 }
 
-                Device.BeginInvokeOnMainThread(async () => {
+                await Device.InvokeOnMainThreadAsync(async () => {
                     if (isModal) {
                         await Navigation.PushModalAsync(new NavigationPage(newPage));
                     }

@@ -54,6 +54,7 @@ namespace ValsaNo.Views
                 // This is an attempt to stop the page from rendering states below the locations page.
                 if (Navigation.ModalStack.Count > 0) {
                     if (Device.RuntimePlatform == Device.Android && (Navigation.ModalStack[0] as NavigationPage).CurrentPage is LocationsPage) {
+                        ((NavigationPage)Navigation.ModalStack[0]).CurrentPage.Disappearing -= ZENVARIXLocationContentPage_Disappearing;
                         ((NavigationPage)Navigation.ModalStack[0]).CurrentPage.Disappearing += ZENVARIXLocationContentPage_Disappearing;
                     }
                 }

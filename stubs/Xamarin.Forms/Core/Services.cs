@@ -175,7 +175,9 @@ namespace Xamarin.Forms
         static readonly object MainThreadLock = new object();
         public static void BeginInvokeOnMainThread(Action action) { lock (MainThreadLock) action(); }
 
-        public static Task InvokeOnMainThreadAsync(Action action) { action(); return Task.CompletedTask; }
+        public static Task InvokeOnMainThreadAsync(Action action) { BeginInvokeOnMainThread(action); return Task.CompletedTask; }
+
+        public static Task InvokeOnMainThreadAsync(Func<Task> funcTask) { Task task; lock (MainThreadLock) task = funcTask(); return task; }
 
         public static void OpenUri(Uri uri)
         {

@@ -74,7 +74,7 @@ namespace ValsaNo.ViewModels
             }
             catch (ApiServiceException)
             {
-
+                return baseCollection; // keep the menu on screen when the reload fails
             }
 
             var selectedMenu =

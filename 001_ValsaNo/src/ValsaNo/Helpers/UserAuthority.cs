@@ -42,7 +42,7 @@ namespace ValsaNo
                 if (_token == null)
                 {
                     var getToken = SecureStorage.GetAsync(SecureStorageKeyNames.Token);
-                    getToken.Wait();
+                    try { getToken.Wait(); } catch (AggregateException) { }
 
                     if (getToken.Status == TaskStatus.RanToCompletion)
                     {

@@ -30,6 +30,11 @@ namespace ValsaNo.Models
     {
         public int page { get; set; }
 
+        public LeaderboardPageIndicator()
+        {
+            PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(IsSelected)) OnPropertyChanged(nameof(DotColor)); };
+        }
+
         public Color DotColor => ResourceColor(IsSelected ? "Accent" : "BgOverlay2", Color.Default);
     }
 }

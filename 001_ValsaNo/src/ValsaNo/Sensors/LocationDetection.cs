@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Services;
 using ValsaNo.Models;
@@ -80,7 +81,9 @@ namespace ValsaNo.Sensors
             )
         {
             if
-                (DateTime
+                (sensorEnabled
+                    &&
+                    DateTime
                         .Now
                     -
                     lastPresentation
@@ -404,8 +407,15 @@ namespace ValsaNo.Sensors
                                       true,
                                       false));
                     
-                    lastPopup =
-                        page;
+                    if
+                        (Interlocked
+                             .CompareExchange
+                                 (ref lastPopup,
+                                  page,
+                                  null)
+                         !=
+                         null)
+                        return;
 
 
                     await Task.Delay(delay);

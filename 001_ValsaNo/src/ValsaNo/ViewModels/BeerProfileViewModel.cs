@@ -428,6 +428,8 @@ namespace ValsaNo.ViewModels
                 NoStyles = "Unable to load ordered styles";
                 if (!App.currentNetworkState)
                 {
+                    BeersRefreshing = false;
+                    StylesRefreshing = false;
                     throw new System.Net.WebException();
                 }
             }
@@ -683,7 +685,7 @@ namespace ValsaNo.ViewModels
 
                 if(pageIndicators != null && pageIndicators.Count > 0)
                 {
-                    pageIndicators.FirstOrDefault(pi => pi.IsSelected).IsSelected = false;
+                    pageIndicators.FirstOrDefault(pi => pi.IsSelected)?.IsSelected = false;
                     pageIndicators[index].IsSelected = true;
                     pageIndicators = new ObservableCollection<LeaderboardPageIndicator>(pageIndicators);
 
@@ -704,7 +706,7 @@ namespace ValsaNo.ViewModels
                 ActiveLeaderboard = "Leaderboards";
                 if (pageIndicators != null && pageIndicators.Count > 0)
                 {
-                    pageIndicators.FirstOrDefault(pi => pi.IsSelected).IsSelected = false;
+                    pageIndicators.FirstOrDefault(pi => pi.IsSelected)?.IsSelected = false;
                 }
             }
         }

@@ -100,7 +100,7 @@ namespace ValsaNo.ViewModels
 
             var broadcastOptions = new Command<IEnumerable<BeerFilterOption>>(async (options) =>
             {
-                await Task.Run(() =>
+                await Device.InvokeOnMainThreadAsync(() =>
                 {
                     FilterOptionCollection = options;
                     OnPropertyChanged(nameof(FilterOptionCollection));

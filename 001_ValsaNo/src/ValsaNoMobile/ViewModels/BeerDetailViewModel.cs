@@ -87,6 +87,7 @@ namespace ValsaNo.ViewModels
 
             MessagingCenter.Subscribe<UserAuthority>(this, "LoyaltyUserLoggedOut", (sender) =>
             {
+                if (this.Beer == null) return;
                 this.Beer.ratingState = 0;
                 OnPropertyChanged("Beer");
             });
@@ -108,7 +109,7 @@ namespace ValsaNo.ViewModels
 
                 MessagingCenter.Subscribe<ShakeDetector, Vector3>(this, "ShakeGestureTriggered", async (sender, accels) =>
                 {
-                    Beer = await getRandomBeer();
+                    Beer = await getRandomBeer() ?? Beer;
                     if (Beer == null)
                     {
                         Device.BeginInvokeOnMainThread(async () =>

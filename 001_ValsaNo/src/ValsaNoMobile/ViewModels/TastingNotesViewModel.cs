@@ -39,7 +39,12 @@ namespace ValsaNo.ViewModels
                 var tastingNote = await loyaltyService.GetTastingNote(beerId);
                 Notes = tastingNote?.notes ?? string.Empty;
             }
-            catch { }
+            catch
+            {
+                // the note stays hidden, so a save cannot replace the stored note with a blank one
+                await DisplayPopup("We are unable to load the tasting note at this time, please try again later.");
+                return;
+            }
             IsBusy = false;
         }
 

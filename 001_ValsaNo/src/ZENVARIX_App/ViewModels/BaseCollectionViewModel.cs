@@ -164,7 +164,7 @@ namespace ValsaNo.ViewModels
             catch (ApiResponseException e)
             {
                 NetworkError = true;
-                networkErrorString = e.ErrorResponse.userMessage;
+                networkErrorString = string.IsNullOrWhiteSpace(e.ErrorResponse.userMessage) ? networkErrorString : e.ErrorResponse.userMessage;
                 baseCollection = Enumerable.Empty<T>();
             }
             catch (ApiServiceException e)
@@ -190,6 +190,11 @@ namespace ValsaNo.ViewModels
             }
             catch (WebException e)
             {
+                baseCollection = Enumerable.Empty<T>();
+            }
+            catch (Exception e)
+            {
+                NetworkError = true;
                 baseCollection = Enumerable.Empty<T>();
             }
             try

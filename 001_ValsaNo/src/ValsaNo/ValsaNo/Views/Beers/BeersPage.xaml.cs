@@ -18,7 +18,8 @@ namespace ValsaNo.Views.Beers
                 ColumnDefinitions =
                 {
                     new ColumnDefinition{Width = (double)findResource("FontSizeXXL")},
-                    new ColumnDefinition{Width = new GridLength(1, GridUnitType.Star)}
+                    new ColumnDefinition{Width = new GridLength(1, GridUnitType.Star)},
+                    new ColumnDefinition{Width = GridLength.Auto}
                 },
                 RowDefinitions =
                 {

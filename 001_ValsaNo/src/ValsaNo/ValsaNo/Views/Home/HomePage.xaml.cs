@@ -312,6 +312,7 @@ namespace ValsaNo.Views.Home
                 infoAlertsBlock
             };
             var animations = new List<Task>();
+            blocksShown = true;
 
             Device.BeginInvokeOnMainThread(() =>
             {
@@ -328,7 +329,6 @@ namespace ValsaNo.Views.Home
             // need to pause so it doesnt fade in immediately
             await Task.Delay(100);
             await Task.WhenAll(animations);
-            blocksShown = true;
 
         }
 

@@ -35,9 +35,9 @@ namespace ValsaNo.Models
         {
             if (memberBadge == null || memberBadge.badgeId != badgeId) return;
             currentProgress = memberBadge.currentProgress;
-            foreach (LoyaltyMemberBadgeLevel badgeLevel in memberBadge.levels)
+            foreach (LoyaltyMemberBadgeLevel badgeLevel in memberBadge.levels ?? Enumerable.Empty<LoyaltyMemberBadgeLevel>())
             {
-                LoyaltyBadgeLevel badge = levels.SingleOrDefault(l => l.badgeLevel == badgeLevel.badgeLevel);
+                LoyaltyBadgeLevel badge = levels?.SingleOrDefault(l => l.badgeLevel == badgeLevel.badgeLevel);
                 if (badge != null) badge.achievedOn = badgeLevel.achievedOn;
             }
         }

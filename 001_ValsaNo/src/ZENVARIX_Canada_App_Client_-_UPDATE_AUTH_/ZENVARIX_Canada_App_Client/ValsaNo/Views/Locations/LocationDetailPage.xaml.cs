@@ -220,7 +220,7 @@ namespace ValsaNo.Views.Locations
         /// <summary>
         /// Highlights the shortcut button while running the shortcut action.
         /// </summary>
-        private void activateShortcut(Button sender, Action shortcut)
+        private void activateShortcut(Button sender, Func<Task> shortcut)
         {
            highlightElement(button: sender, transition: new List<Task>() { Task.Run(shortcut) });
         }

@@ -200,6 +200,8 @@ namespace ValsaNo.Views.Loyalty
                 default:
                     var nextLeaderboard = viewModel.currentLeaderboard;
                     var vAdjustment = lastX + (0.25 * lastV);
+                    lastX = 0;
+                    lastV = 0;
                     if (Math.Abs(vAdjustment) > leaderboardCarousel.Width / 2)
                     {
                         if (vAdjustment > 0 && viewModel.currentLeaderboard > 0) nextLeaderboard = --viewModel.currentLeaderboard;
