@@ -177,7 +177,7 @@ namespace Xamarin.Forms
 
         public static Task InvokeOnMainThreadAsync(Action action) { BeginInvokeOnMainThread(action); return Task.CompletedTask; }
 
-        public static Task InvokeOnMainThreadAsync(Func<Task> funcTask) { Task task; lock (MainThreadLock) task = funcTask(); return task; }
+        public static Task InvokeOnMainThreadAsync(Func<Task> funcTask) { Task task = null; BeginInvokeOnMainThread(() => task = funcTask()); return task; }
 
         public static void OpenUri(Uri uri)
         {
