@@ -1,80 +1,92 @@
-using ValsaNo.Converters;
+using System;
+using System.Timers;
+using MonkeyCache;
+using MonkeyCache.SQLite;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Syncfusion.ListView.XForms;
+using Syncfusion.DataSource.Extensions;
+using AdvancedTimer.Forms.Plugin.Abstractions;
+using Xamarin.Essentials;
 using ValsaNo.Models;
 using ValsaNo.ViewModels;
-using Xamarin.Forms;
+using ValsaNo.Services;
+
 
 namespace ValsaNo.Views.Alcohol
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AlcoholPage : ZENVARIXLocationContentPage<AlcoholViewModel, AlcoholItem, AlcoholItem>
     {
-        private object FindResource(string key)
+
+        AlcoholViewModel viewModel { get; set; }
+
+        GroupResult expandedGroup { get; set; }
+
+        public AlcoholPage()
         {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
+            InitializeComponent();
+            listViewAlcohol.GroupHeaderTemplate = new DataTemplate(LoadGroupHeaderTemplate);
+            listViewAlcohol.ItemTemplate = new DataTemplate(new AlcoholItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
+
+            BindingContext = viewModel = new AlcoholViewModel(listViewAlcohol);
+
+            locationDependentItem = "wine and spirits";
+
+            if (Device.RuntimePlatform == "iOS")
+            {
+                viewModel.viewUpdatedCommand = new Command(() =>
+                {
+                    if (viewModel.listEmpty == true)
+                    {
+                        Device.BeginInvokeOnMainThread(() =>
+                        {
+                            noResultsPane.ScrollToAsync(0, 0, false);
+                        });
+                    }
+                });
+            }
         }
 
-        private object LoadGroupHeaderTemplate()
+
+        protected async void listViewAlcohol_onItemSelected(object sender, ItemSelectionChangingEventArgs args)
         {
-            var cell = new ViewCell();
-
-            var headerLayout = new FlexLayout
+            if (args.AddedItems.Count > 0)
             {
-                Direction = FlexDirection.Column,
-                Margin = (Thickness)FindResource("alcoholHeaderMargin")
-            };
-            headerLayout.Resources.Add("getAlcoholCategoryName", new AlcoholCategoryNameConverter());
-            headerLayout.Resources.Add("invertBool", new InvertBooleanConverter());
+                AlcoholItem category = args.AddedItems[0] as AlcoholItem;
+                if (isTransitioning == true || category == null)
+                {
+                    return;
+                }
 
-            var titleRow = new StackLayout
+                isTransitioning = true;
+
+                await Navigation.PushAsync(new AlcoholDetailPage(new AlcoholDetailViewModel(category)));
+
+                listViewAlcohol.SelectedItem = null;
+            }
+        }
+
+
+        protected void listViewAlcohol_onGroupExpanding(object sender, GroupExpandCollapseChangingEventArgs e)
+        {
+            if (e.Groups.Count > 0)
             {
-                Orientation = StackOrientation.Horizontal
-            };
-            var headerTitleMargin = new Thickness((double)FindResource("Spacing1x"), 0d, 0d, 0d);
-            titleRow.Resources.Add("headerTitleMargin", headerTitleMargin);
+                GroupResult group = e.Groups[0];
 
-            var titleLabel = new Label
-            {
-                Style = (Style)FindResource("SectionHeaderTitle"),
-                Margin = headerTitleMargin
-            };
-            titleLabel.SetBinding(Label.TextProperty, new Binding("Key", converter: (IValueConverter)headerLayout.Resources["getAlcoholCategoryName"]));
-            titleRow.Children.Add(titleLabel);
+                if (this.expandedGroup == null || group.Key != this.expandedGroup.Key)
+                {
+                    foreach (GroupResult eachGroup in listViewAlcohol.DataSource.Groups)
+                    {
+                        if (group.Key != eachGroup.Key)
+                            this.listViewAlcohol.CollapseGroup(eachGroup);
+                    }
 
-            var collapsedArrow = new Label
-            {
-                Style = (Style)FindResource("CellActionArrow"),
-                HorizontalOptions = LayoutOptions.End,
-                VerticalOptions = LayoutOptions.End,
-                Margin = new Thickness((double)FindResource("Spacing1x")),
-                FontSize = (double)FindResource("FontSizeL"),
-                Rotation = 0d
-            };
-            collapsedArrow.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsExpand", converter: (IValueConverter)headerLayout.Resources["invertBool"]));
-            titleRow.Children.Add(collapsedArrow);
+                    this.expandedGroup = group;
 
-            var expandedArrow = new Label
-            {
-                Style = (Style)FindResource("CellActionArrow"),
-                HorizontalOptions = LayoutOptions.End,
-                VerticalOptions = LayoutOptions.End,
-                Margin = new Thickness((double)FindResource("Spacing1x")),
-                FontSize = (double)FindResource("FontSizeL"),
-                Rotation = 90d
-            };
-            expandedArrow.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsExpand"));
-            titleRow.Children.Add(expandedArrow);
-
-            headerLayout.Children.Add(titleRow);
-
-            var underline = new BoxView
-            {
-                Style = (Style)FindResource("SectionHeaderUnderline")
-            };
-            headerLayout.Children.Add(underline);
-
-            cell.View = headerLayout;
-            return cell;
+                    this.listViewAlcohol.ExpandGroup(this.expandedGroup);
+                }
+            }
         }
     }
 }

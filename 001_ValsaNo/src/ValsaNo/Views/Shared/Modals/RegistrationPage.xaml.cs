@@ -1,81 +1,158 @@
 using System;
+using System.Collections.Generic;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Newtonsoft.Json;
+using System.Threading.Tasks;
+using ValsaNo.Models;
+using ValsaNo.ViewModels;
+using ValsaNo.Views.Locations;
 using System.ComponentModel.DataAnnotations;
 using System.Globalization;
-using Syncfusion.XForms.MaskedEdit;
-using ValsaNo.Models;
-using Xamarin.Forms;
 
 namespace ValsaNo.Views.Shared.Modals
 {
-    public partial class RegistrationPage
-        : ZENVARIXContentPage
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class RegistrationPage : ZENVARIXContentPage
     {
-        #region Change subscriptions
+        LoyaltyRegistrationViewModel viewModel;
+        List<EntryForm> formInputs;
+        int? homeStoreId;
 
-        void SubscribeFirstNameChanged(EventHandler<EventArgs> eh)
-            => regFName.TextChanged += (s, e) => eh(s, e);
-
-        void SubscribeLastNameChanged(EventHandler<EventArgs> eh)
-            => regLName.TextChanged += (s, e) => eh(s, e);
-
-        void SubscribeEmailChanged(EventHandler<EventArgs> eh)
-            => regEmail.TextChanged += (s, e) => eh(s, e);
-
-        void SubscribePhoneChanged(EventHandler<EventArgs> eh)
-            => regPhone.ValueChanged += (s, e) => eh(s, e);
-
-        void SubscribePasswordChanged(EventHandler<EventArgs> eh)
-            => regPW.TextChanged += (s, e) => eh(s, e);
-
-        void SubscribePasswordConfirmChanged(EventHandler<EventArgs> eh)
-            => regPWConfirm.TextChanged += (s, e) => eh(s, e);
-
-        void SubscribeHomeChanged(EventHandler<EventArgs> eh)
-            => regHome.TextChanged += (s, e) => eh(s, e);
-
-        void SubscribeDOBiOSChanged(EventHandler<EventArgs> eh)
-            => regDOBiOS.DateSelected += (s, e) => eh(s, e);
-
-        void SubscribeDOBAndroidChanged(EventHandler<EventArgs> eh)
-            => regDOBAndroid.ValueChanged += (s, e) => eh(s, e);
-
-        #endregion Change subscriptions
-
-        async void ShowRegistrationResponse(ProfileSaveResponse response)
+        public RegistrationPage()
         {
-            await DisplayRegistrationResponse(response);
+            
+            InitializeComponent();
+            regHome.Focused += homeControl_focused;
+
+            formInputs = new List<EntryForm> {
+                new EntryForm("regFName", this, "Please Enter your First Name.", EntryForm.validateBasicEntry(), SubscribeFirstNameChanged),
+                new EntryForm("regLName", this, "Please Enter your Last Name.", EntryForm.validateBasicEntry(), SubscribeLastNameChanged),
+                new EntryForm("regEmail", this, "Please Enter a valid email address", IsValidEmail, SubscribeEmailChanged),
+                new EntryForm("regPhone", this, "Please Enter your phone number.", EntryForm.validateCompleteMaskedEntry(), SubscribePhoneChanged),
+                new EntryForm("regPW", this, "Password must be at least 8 characters long", IsValidPassword, SubscribePasswordChanged),
+                new EntryForm("regPWConfirm", this, "Passwords do not match", ValidatePasswordConfirm, SubscribePasswordConfirmChanged),
+                new EntryForm("regHome", this, "You must select a home store", EntryForm.validateBasicEntry(), SubscribeHomeChanged)
+            };
+
+            if (Device.RuntimePlatform == Device.iOS)
+            {
+                formInputs.Add(new EntryForm("regDOBiOS", this, "You must be at least 18 years old to register.", IsValidDOB, SubscribeDOBiOSChanged, true));
+            }
+            else
+            {
+                formInputs.Add(new EntryForm("regDOBAndroid", this, "You must be at least 18 years old to register.", IsValidMaskedDOB, SubscribeDOBAndroidChanged, true));
+            }
+            BindingContext = viewModel = new LoyaltyRegistrationViewModel();
+            viewModel.RegistrationResponseCommand = new Command<ProfileSaveResponse>(ShowRegistrationResponse);
         }
 
-        #region Validators
-
-        static bool IsValidEmail(VisualElement input)
-            => new EmailAddressAttribute().IsValid(
-                (input as Entry)?.Text ?? string.Empty);
-
-        static bool IsValidPassword(VisualElement input)
-            => ((input as Entry)?.Text ?? string.Empty).Length >= 8;
-
-        bool ValidatePasswordConfirm(VisualElement input)
-            => (input as Entry)?.Text == regPW.Text;
-
-        static bool IsValidDOB(VisualElement input)
-            => (input as DatePicker).Date < DateTime.Now.AddYears(-18);
-
-        static bool IsValidMaskedDOB(VisualElement input)
+        protected void homeControl_focused(object sender, System.EventArgs e)
         {
-            if (DateTime.TryParseExact(
-                ((SfMaskedEdit)input).Value as string,
-                "MM/dd/yyyy",
-                new CultureInfo("en-US"),
-                DateTimeStyles.None,
-                out DateTime dateTime))
+            // only want to trigger this from the control itself as it needs to be focusable
+            regHome.Unfocus();
+            PresentPage(new LocationsPage(LocationsPageMode.Picker, "SELECT AS HOME STORE", new Command<Store>(store =>
             {
-                return dateTime < DateTime.Now.AddYears(-18);
+                homeStoreId = store.id;
+                regHome.Text = store.storeName;
+            })), true, null);
+        }
+
+
+        async void buttonCancel_Clicked(object sender, System.EventArgs e)
+        {
+            if (Navigation.ModalStack.Count > 0)
+            {
+                await Navigation.PopModalAsync();
+            }
+        }
+
+        async void buttonRegister_Clicked(object sender, EventArgs e)
+        {
+            if (!App.currentNetworkState)
+            {
+                // Need network connection to save profile / register, no cached option here.
+                await DisplayPopup("A network connection is required to register a new rewards account."); return;
             }
 
-            return false;
+
+            var profile = BuildProfile();
+            var validated = ValidateProfile(profile);
+            if (validated)
+            {
+                // Trigger registration request now that error checking is complete
+                viewModel.Register?.Execute(profile);
+            }
         }
 
-        #endregion Validators
+        RegistrationProfile BuildProfile()
+        {
+            var profile = new RegistrationProfile
+            {
+                cardNumber = regCard.Value as string,
+                firstName = regFName.Text?.Trim(),
+                lastName = regLName.Text?.Trim(),
+                emailAddress = regEmail.Text?.Trim(),
+                phoneNumber = regPhone.Value as string,
+                homeStoreId = homeStoreId,
+                password = regPW.Text?.Trim(),
+                referalCode = regRefer.Text?.Trim()
+            };
+
+            if (Device.RuntimePlatform == Device.iOS)
+            {
+                profile.birthday = regDOBiOS.Date;
+            }
+            else
+            {
+                if (DateTime.TryParseExact(regDOBAndroid.Value as string, "MM/dd/yyyy", new CultureInfo("en-US"), DateTimeStyles.None, out var date))
+                {
+                    profile.birthday = date;
+                }
+                else
+                {
+                    profile.birthday = null;
+                }
+            }
+
+            return profile;
+        }
+        bool ValidateProfile(RegistrationProfile profile)
+        {
+            var valid = true;
+            formInputs.ForEach(input => {
+                if (!input.checkInput()) valid = false;
+            });
+
+            return valid;
+        }
+
+        async Task DisplayRegistrationResponse(ProfileSaveResponse response)
+        {
+            if (response == null)
+            {
+                await DisplayPopup("Something went wrong trying to register your account, please try again later");
+                return;
+            }
+
+            if (response.success)
+            {
+                await DisplayPopup("Success!\n\nWelcome to the ZENVARIX Rewards program!", "GREAT!", () =>
+                {
+                    Device.BeginInvokeOnMainThread(async () =>
+                    {
+                        if (Navigation.ModalStack.Count > 0)
+                        {
+                            await Navigation.PopModalAsync();
+                        }
+                    });
+                });
+            }
+            else
+            {
+                await DisplayPopup(response.message);
+            }
+        }
     }
 }
