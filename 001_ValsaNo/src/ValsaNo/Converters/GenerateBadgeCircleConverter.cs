@@ -144,7 +144,7 @@ namespace ValsaNo.Converters
         {
             //rotate into scale-100 reference
             double start100 = (start + 270) % 360;
-            Scale s = new Scale
+            return new Scale
             {
                 StartAngle = start100,
                 SweepAngle = size,
@@ -154,7 +154,6 @@ namespace ValsaNo.Converters
                 ShowTicks = false,
                 RimColor = color
             };
-            return s;
         }
 
         static GaugeAnnotation getNewAnnotation(GaugeAnnotation sourceAnnotation, string title, double angle)
