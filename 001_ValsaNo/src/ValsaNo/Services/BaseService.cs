@@ -155,7 +155,7 @@ namespace ValsaNo.Services {
                 var expire = Barrel.Current.GetExpiration(cacheName);
                 if (expire != null && expire.Value > DateTime.UtcNow) {
                     try {
-                        response = new ServiceResponse<T>() {
+                        return new ServiceResponse<T>() {
                             CacheDetails = new ServiceCacheDetails() {
                                 FromCache = true,
                                 CacheKey = cacheName,
@@ -165,8 +165,6 @@ namespace ValsaNo.Services {
 
                             Response = Barrel.Current.Get<T>(cacheName)
                         };
-
-                        return response;
 
                     } catch (Exception e) {
                         Crashes.TrackError(e, new System.Collections.Generic.Dictionary<string, string>() {
