@@ -84,16 +84,16 @@ namespace ValsaNo
             {
                 try
                 {
-                    string _cacheJson = Preferences.Get("CurrentStoreCache", default(string), "CurrentStore");
+                    string _cacheJson = Preferences.Get("CurrentStoreCache", null, "CurrentStore");
                     if (string.IsNullOrWhiteSpace(_cacheJson))
                     {
-                        return default;
+                        return null;
                     }
                     return JsonConvert.DeserializeObject<Store>(_cacheJson);
                 }
                 catch
                 {
-                    return default;
+                    return null;
                 }
             }
         }
@@ -296,7 +296,7 @@ namespace ValsaNo
             Preferences.Set("CurrentStoreID", store?.storeId ?? -1, "CurrentStore");
             Preferences.Set("CurrentStoreName", store?.storeName ?? "PriveNo", "CurrentStore");
             Preferences.Set("CurrentStorePrices", store?.displayPrices ?? true, "CurrentStore");
-            Preferences.Set("CurrentStoreLegal", store?.legalText ?? null, "CurrentStore");
+            Preferences.Set("CurrentStoreLegal", store?.legalText, "CurrentStore");
             Preferences.Set("CurrentStoreCache", JsonConvert.SerializeObject(store), "CurrentStore");
             if (sameStore) return;
 
