@@ -177,9 +177,9 @@ namespace ValsaNo
 
                     if (fromThreeX.CurrentLocation != null)
                     {
-                        int _sId = -1;
-                        int.TryParse(fromThreeX.CurrentLocation.storeId, out _sId);
-                        Preferences.Set("CurrentStoreID", _sId, "CurrentStore");
+                        int storeId = -1;
+                        int.TryParse(fromThreeX.CurrentLocation.storeId, out storeId);
+                        Preferences.Set("CurrentStoreID", storeId, "CurrentStore");
                         Preferences.Set("CurrentStoreName", fromThreeX.CurrentLocation.storeName ?? string.Empty, "CurrentStore");
                         Preferences.Set("CurrentStorePrices", fromThreeX.CurrentLocation.displayPrices ?? true, "CurrentStore");
                     }
@@ -233,15 +233,15 @@ namespace ValsaNo
             {
                 // user has changed store id, refresh the tile count for the new store
                 // this will either make a network call (because a store has been set this install) or get it from the device cache
-                MainTabBar _ux = App.Current.MainPage as MainTabBar;
-                if (_ux == null) return;
-                TapTileService _ts = new TapTileService();
+                MainTabBar tabBar = App.Current.MainPage as MainTabBar;
+                if (tabBar == null) return;
+                TapTileService tileService = new TapTileService();
 
-                _ts.GetTapTileCount(tileRefresh: true);
+                tileService.GetTapTileCount(tileRefresh: true);
 
-                _ts.SetTileOnUX(_ux.TabDrafts, "Taps");
-                _ts.SetTileOnUX(_ux.TabPastGoods, "Popular");
-                _ts.SetTileOnUX(_ux.TabCurrentGoods, "");
+                tileService.SetTileOnUX(tabBar.TabDrafts, "Taps");
+                tileService.SetTileOnUX(tabBar.TabPastGoods, "Popular");
+                tileService.SetTileOnUX(tabBar.TabCurrentGoods, "");
             });
 
             // get store if there is one chosen, else do nothing
@@ -260,8 +260,8 @@ namespace ValsaNo
             {
                 try
                 {
-                    Store _s = await ss.GetStoreAsync(currentStoreId, true);
-                    Preferences.Set("CurrentStoreCache", JsonConvert.SerializeObject(_s), "CurrentStore");
+                    Store store = await ss.GetStoreAsync(currentStoreId, true);
+                    Preferences.Set("CurrentStoreCache", JsonConvert.SerializeObject(store), "CurrentStore");
                 }
                 catch
                 {
