@@ -280,7 +280,7 @@ namespace ValsaNo.Sensors
                 return;
             
             IEnumerable<Store>
-                storesAsync
+                stores
                     =
                     new
                         List
@@ -292,7 +292,7 @@ namespace ValsaNo.Sensors
                     null;
             try
             {
-                storesAsync
+                stores
                     =
                     await
                          storeService
@@ -311,7 +311,7 @@ namespace ValsaNo.Sensors
                  0)
                 currentStore
                     =
-                    storesAsync
+                    stores
                         .FirstOrDefault
                             (s
                                  =>
@@ -347,7 +347,7 @@ namespace ValsaNo.Sensors
                 var
                     store
                 in
-                storesAsync
+                stores
             )
                 if
                 (Xamarin
