@@ -37,8 +37,8 @@ namespace ValsaNo.Models
             currentProgress = memberBadge.currentProgress;
             foreach (LoyaltyMemberBadgeLevel badgeLevel in memberBadge.levels ?? Enumerable.Empty<LoyaltyMemberBadgeLevel>())
             {
-                LoyaltyBadgeLevel badge = levels?.SingleOrDefault(l => l.badgeLevel == badgeLevel.badgeLevel);
-                if (badge != null) badge.achievedOn = badgeLevel.achievedOn;
+                LoyaltyBadgeLevel level = levels?.SingleOrDefault(l => l.badgeLevel == badgeLevel.badgeLevel);
+                if (level != null) level.achievedOn = badgeLevel.achievedOn;
             }
         }
     }
