@@ -224,7 +224,7 @@ namespace ValsaNo.ViewModels
 
             try
             {
-                Scale scale = new Scale
+                return new Scale
                 {
                     StartAngle = startFix,
                     SweepAngle = size,
@@ -234,12 +234,10 @@ namespace ValsaNo.ViewModels
                     ShowTicks = false,
                     RimColor = color
                 };
-
-                return scale;
             }
             catch
             {
-                Scale scale = new Scale
+                return new Scale
                 {
                     StartAngle = startFix,
                     SweepAngle = size,
@@ -249,8 +247,6 @@ namespace ValsaNo.ViewModels
                     ShowTicks = false,
                     RimColor = color
                 };
-
-                return scale;
             }
         }
     }
