@@ -7,7 +7,7 @@ namespace ValsaNo.Views.Loyalty
 {
     public partial class BeerProfilePage : ZENVARIXLoyaltyContentPage<BeerProfileViewModel>
     {
-        private sealed partial class go
+        private sealed partial class LeaderboardItemTemplate
         {
             internal object[] parentValues;
 

@@ -19,7 +19,7 @@ namespace ValsaNo.Views.Loyalty
 		{
 			InitializeComponent();
 			LoadDataTemplate();
-			Resources["leaderboardItem"] = new DataTemplate(() => new go { parentValues = new object[] { this } }.LoadDataTemplate());
+			Resources["leaderboardItem"] = new DataTemplate(() => new LeaderboardItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate());
 			BindableLayout.SetItemTemplate(leaderboardCarousel, new DataTemplate(() => new LeaderboardTemplate { parentValues = new object[] { this } }.LoadDataTemplate()));
 			BindableLayout.SetItemTemplate(leaderboardDots, CreateDotTemplate());
 			BindableLayout.SetItemTemplate(listViewChallenges, LoadChallengeTemplate());
