@@ -21,20 +21,20 @@ namespace ValsaNo.Views.Loyalty
             tap.SetBinding ( TapGestureRecognizer.CommandParameterProperty , new Binding ( "." ) ) ;
             ret.GestureRecognizers.Add ( tap ) ;
 
-            var s2 = new StackLayout {
+            var header = new StackLayout {
                 Style = (Style) Application.Current.Resources[ "SectionHeader" ],
                 Padding = new Thickness ( (double) Application.Current.Resources[ "Spacing0x" ] )
             } ;
             {
-                Label l1 = new Label {
+                Label styleLabel = new Label {
                     Style = (Style) Application.Current.Resources[ "SectionHeaderTitle" ] ,
                     FontFamily = (string) Application.Current.Resources[ "RobotoMedium" ] ,
                     FontSize = (double) Application.Current.Resources[ "FontSizeBody" ] ,
                     VerticalOptions = LayoutOptions.Center
                 } ;
-                l1.SetBinding ( Label.TextColorProperty , new Binding ( "TextColor" ) ) ;
-                l1.SetBinding ( Label.TextProperty , new Binding ( "style" ) ) ;
-                s2.Children.Add ( l1 ) ;
+                styleLabel.SetBinding ( Label.TextColorProperty , new Binding ( "TextColor" ) ) ;
+                styleLabel.SetBinding ( Label.TextProperty , new Binding ( "style" ) ) ;
+                header.Children.Add ( styleLabel ) ;
 
                 Label icon = new Label {
                     Style = (Style) Application.Current.Resources[ "CellActionArrow" ] ,
@@ -44,15 +44,15 @@ namespace ValsaNo.Views.Loyalty
                     Margin = new Thickness ( (double) Application.Current.Resources[ "Spacing1x" ] )
                 } ;
                 icon.SetBinding ( Label.TextColorProperty , new Binding ( "TextColor" ) ) ;
-                s2.Children.Add ( icon ) ;
+                header.Children.Add ( icon ) ;
             }
-            ret.Children.Add ( s2 ) ;
+            ret.Children.Add ( header ) ;
 
-            BoxView bv1 = new BoxView {
+            BoxView underline = new BoxView {
                 Style = (Style) Application.Current.Resources[ "SectionHeaderUnderline" ]
             } ;
-            bv1.SetDynamicResource ( BoxView.ColorProperty , "BgOverlay2" ) ;
-            ret.Children.Add ( bv1 ) ;
+            underline.SetDynamicResource ( BoxView.ColorProperty , "BgOverlay2" ) ;
+            ret.Children.Add ( underline ) ;
 
             return ret ;
         }
