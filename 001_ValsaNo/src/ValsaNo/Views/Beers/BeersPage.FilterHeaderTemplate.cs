@@ -27,17 +27,17 @@ namespace ValsaNo.Views.Beers
                     return null;
                 }
 
-                var getLocationTapGesture = new TapGestureRecognizer();
-                getLocationTapGesture.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("filterTapped"));
-                getLocationTapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("BindingContext.RightSideFilters", source: findABeerPage));
+                var headerTapGesture = new TapGestureRecognizer();
+                headerTapGesture.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("filterTapped"));
+                headerTapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("BindingContext.RightSideFilters", source: findABeerPage));
 
-                var getLocation = new StackLayout()
+                var filterLayout = new StackLayout()
                 {
                     Spacing = 0,
                     HorizontalOptions = LayoutOptions.Fill,
-                    GestureRecognizers = { getLocationTapGesture }
+                    GestureRecognizers = { headerTapGesture }
                 };
-                getLocation.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsAvailable"));
+                filterLayout.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsAvailable"));
 
 
                 var headerCell = new StackLayout() { Style = (Style)FindResource("SectionHeader"), Margin = new Thickness(0), Padding = (Thickness)FindResource("sectionHeaderMargin"), Spacing = 0 };
@@ -48,7 +48,7 @@ namespace ValsaNo.Views.Beers
                     VerticalOptions = LayoutOptions.Center,
                 }.Invoke(c => c.SetBinding(Label.TextProperty, new Binding("name"))).Invoke(c => c.SetBinding(Label.TextColorProperty, new Binding("TextColor"))));
 
-                var headerUnderlineCell = new Frame
+                var selectedCountFrame = new Frame
                 {
                     Style = (Style)FindResource("BorderedFrame"),
                     Margin = (Thickness)FindResource("smallEndMargin"),
@@ -66,7 +66,7 @@ namespace ValsaNo.Views.Beers
                 }.Invoke(c => c.SetDynamicResource(Frame.BorderColorProperty, "Accent"))
                 .Invoke(c => c.SetBinding(VisualElement.IsVisibleProperty, new Binding("isActive")));
 
-                headerCell.Children.Add(headerUnderlineCell);
+                headerCell.Children.Add(selectedCountFrame);
                 headerCell.Children.Add(new Label
                 {
                     Style = (Style)FindResource("CellActionArrow"),
@@ -75,12 +75,12 @@ namespace ValsaNo.Views.Beers
                 }.Invoke(c => c.SetBinding(Label.TextColorProperty, new Binding("TitleColor"))));
 
 
-                getLocation.Children.Add(headerCell);
-                var cellTopBorder = new BoxView() { Style = (Style)FindResource("SectionHeaderUnderline") };
-                cellTopBorder.SetDynamicResource(BoxView.ColorProperty, "Accent");
-                getLocation.Children.Add(cellTopBorder);
+                filterLayout.Children.Add(headerCell);
+                var underline = new BoxView() { Style = (Style)FindResource("SectionHeaderUnderline") };
+                underline.SetDynamicResource(BoxView.ColorProperty, "Accent");
+                filterLayout.Children.Add(underline);
 
-                return getLocation;
+                return filterLayout;
 
             }
         }
