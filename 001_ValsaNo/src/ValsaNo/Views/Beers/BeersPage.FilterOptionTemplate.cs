@@ -19,7 +19,7 @@ namespace ValsaNo.Views.Beers {
             return Application.Current.Resources[key];
         }
 
-        private DataTemplate createBeerItemTemplate() {
+        private DataTemplate createFilterOptionTemplate() {
             return new DataTemplate(() => {
                 var itemLayout = new StackLayout {
                     Spacing = 0,
@@ -40,7 +40,7 @@ namespace ValsaNo.Views.Beers {
                     Padding = new Thickness(0)
                 };
 
-                var beerImage = new CachedImage {
+                var optionImage = new CachedImage {
                     CacheType = CacheType.All,
                     CacheDuration = TimeSpan.FromDays(90),
                     Style = (Style)this.findResource("filterImage"),
@@ -49,9 +49,9 @@ namespace ValsaNo.Views.Beers {
                     VerticalOptions = LayoutOptions.CenterAndExpand,
                     Aspect = Aspect.AspectFit
                 };
-                beerImage.SetBinding(CachedImage.SourceProperty, "imageUrl");
-                beerImage.SetBinding(VisualElement.IsVisibleProperty, "hasImage");
-                rowLayout.Children.Add(beerImage);
+                optionImage.SetBinding(CachedImage.SourceProperty, "imageUrl");
+                optionImage.SetBinding(VisualElement.IsVisibleProperty, "hasImage");
+                rowLayout.Children.Add(optionImage);
 
                 var nameLabel = new Label {
                     Style = (Style)this.findResource("SectionBodyText"),

@@ -34,7 +34,7 @@ namespace ValsaNo.Views.Beers
             InitializeComponent();
             listViewBeers.ItemTemplate = new DataTemplate(createBeerCell);
             filterList.ItemTemplate = new DataTemplate(() => new ViewCell { View = (View)new FilterHeaderTemplate { parentValues = new object[] { this } }.LoadDataTemplate() });
-            filterOptionsList.ItemTemplate = createBeerItemTemplate();
+            filterOptionsList.ItemTemplate = createFilterOptionTemplate();
 
             BindingContext = new BeersViewModel(pageMode, title, beerList, avalableFilters, listViewBeers);
             ViewModel.FilterToolbarItem = filterBeersToggle;
