@@ -78,11 +78,10 @@ namespace ValsaNo.Views.Food
                     Style = (Style)FindResource("SectionHeaderUnderline")
                 });
 
-                var content = new ViewCell
+                return new ViewCell
                 {
                     View = flexLayout
                 };
-                return content;
             }
 
             private object FindResource(string key) => root.LookupStaticResource(key);

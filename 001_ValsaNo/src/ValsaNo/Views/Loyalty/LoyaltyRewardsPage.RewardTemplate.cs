@@ -8,7 +8,7 @@ namespace ValsaNo.Views.Loyalty
     {
         DataTemplate LoadDataTemplate()
         {
-            var data = new DataTemplate(() =>
+            return new DataTemplate(() =>
             {
                 var cell = new ViewCell();
                 var mainaStack = new StackLayout() { Orientation = StackOrientation.Horizontal, Margin = ((Thickness)this.Resources["rewardMargin"]), Spacing = 0 };
@@ -86,7 +86,6 @@ namespace ValsaNo.Views.Loyalty
                 cell.View = mainaStack;
                 return cell;
             });
-            return data;
         }
     }
 }
