@@ -16,32 +16,32 @@ namespace ValsaNo.Views.Food {
         private ScrollView noResultsPane;
 
         private void InitializeComponent() {
-            ResourceDictionary __resources = new ResourceDictionary();
-            Resources = __resources;
+            ResourceDictionary resources = new ResourceDictionary();
+            Resources = resources;
 
             Thickness valueMargin = new Thickness(
                 (double)LookupStaticResource("Spacing1x"),
                 0,
                 (double)LookupStaticResource("Spacing1x"),
                 0);
-            __resources.Add("valueMargin", valueMargin);
+            resources.Add("valueMargin", valueMargin);
 
             Thickness foodHeaderMargin = new Thickness(
                 0,
                 (double)LookupStaticResource("Spacing1x"),
                 0,
                 (double)LookupStaticResource("Spacing2x"));
-            __resources.Add("foodHeaderMargin", foodHeaderMargin);
+            resources.Add("foodHeaderMargin", foodHeaderMargin);
 
             Style valueStyle = new Style(typeof(Label));
             valueStyle.BasedOn = (Style)LookupStaticResource("SectionBodyText");
             valueStyle.Setters.Add(new Setter { Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center });
             valueStyle.Setters.Add(new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.CenterAndExpand });
             valueStyle.Setters.Add(new Setter { Property = View.MarginProperty, Value = LookupStaticResource("valueMargin") });
-            __resources.Add("valueStyle", valueStyle);
+            resources.Add("valueStyle", valueStyle);
 
             InvertBooleanConverter inverse = new InvertBooleanConverter();
-            __resources.Add("inverse", inverse);
+            resources.Add("inverse", inverse);
 
             SetBinding(Page.TitleProperty, new Binding("Title"));
             SetDynamicResource(VisualElement.BackgroundColorProperty, "Bg");
