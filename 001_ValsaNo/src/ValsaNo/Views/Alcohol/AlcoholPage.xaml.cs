@@ -53,15 +53,15 @@ namespace ValsaNo.Views.Alcohol
         {
             if (args.AddedItems.Count > 0)
             {
-                AlcoholItem category = args.AddedItems[0] as AlcoholItem;
-                if (isTransitioning == true || category == null)
+                AlcoholItem item = args.AddedItems[0] as AlcoholItem;
+                if (isTransitioning == true || item == null)
                 {
                     return;
                 }
 
                 isTransitioning = true;
 
-                await Navigation.PushAsync(new AlcoholDetailPage(new AlcoholDetailViewModel(category)));
+                await Navigation.PushAsync(new AlcoholDetailPage(new AlcoholDetailViewModel(item)));
 
                 listViewAlcohol.SelectedItem = null;
             }
