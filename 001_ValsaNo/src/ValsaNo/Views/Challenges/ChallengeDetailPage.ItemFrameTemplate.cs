@@ -46,14 +46,14 @@ namespace ValsaNo.Views.Challenges
 				mainGrid.SetBinding(Grid.BackgroundColorProperty,
 					new Binding(path: "BgColor"));
 
-				mainGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength((double)(Application.Current.Resources as ResourceDictionary)["IconM"]) });
+				mainGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength((double)Application.Current.Resources["IconM"]) });
 				mainGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
-				mainGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength((double)(Application.Current.Resources as ResourceDictionary)["IconM"]) });
+				mainGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength((double)Application.Current.Resources["IconM"]) });
 
 				Label mainCount = new Label
 				{
 					Style = (Style)Application.Current.Resources["IconFont"],
-					FontSize = (double)(Application.Current.Resources as ResourceDictionary)["ActionArrowL"],
+					FontSize = (double)Application.Current.Resources["ActionArrowL"],
 					VerticalOptions = LayoutOptions.Center,
 					HorizontalOptions = LayoutOptions.Center
 				};
@@ -65,7 +65,7 @@ namespace ValsaNo.Views.Challenges
 					new Binding(path: "iconColor"));
 				mainCount.SetBinding(IsVisibleProperty,
 					new Binding(path: "multiComplete", mode: BindingMode.Default,
-						converter: (Application.Current.Resources as ResourceDictionary)["inverse"] as IValueConverter));
+						converter: Application.Current.Resources["inverse"] as IValueConverter));
 				mainGrid.Children.Add(mainCount);
 
 				// multiCount label
@@ -88,7 +88,7 @@ namespace ValsaNo.Views.Challenges
 				Frame multiCountIconFrame = new Frame
 				{
 					Style = (Style)Application.Current.Resources["BorderedFrame"],
-					Padding = (Thickness)(Application.Current.Resources as ResourceDictionary)["multiCountPadding"],
+					Padding = (Thickness)Application.Current.Resources["multiCountPadding"],
 					HorizontalOptions = LayoutOptions.Center,
 					CornerRadius = 15,
 					HasShadow = false
@@ -100,9 +100,9 @@ namespace ValsaNo.Views.Challenges
 
 				Label multiCountLabel = new Label
 				{
-					Style = (Style)(Application.Current.Resources as ResourceDictionary)["IconFont"],
-					FontSize = (double)(Application.Current.Resources as ResourceDictionary)["FontSizeL"],
-					FontFamily= (string)(Application.Current.Resources as ResourceDictionary)["AntonioBold"],
+					Style = (Style)Application.Current.Resources["IconFont"],
+					FontSize = (double)Application.Current.Resources["FontSizeL"],
+					FontFamily= (string)Application.Current.Resources["AntonioBold"],
 					VerticalOptions = LayoutOptions.Center,
 					HorizontalOptions = LayoutOptions.Center
 				};
@@ -139,8 +139,8 @@ namespace ValsaNo.Views.Challenges
 				// Action arrow
 				Label actionArrow = new Label
 				{
-					Style = (Application.Current.Resources as ResourceDictionary)["CellActionArrow"] as Style,
-					FontSize = (double)(Application.Current.Resources as ResourceDictionary)["ActionArrowL"],
+					Style = Application.Current.Resources["CellActionArrow"] as Style,
+					FontSize = (double)Application.Current.Resources["ActionArrowL"],
 					VerticalOptions = LayoutOptions.Center,
 					HorizontalOptions = LayoutOptions.Center
 				};
