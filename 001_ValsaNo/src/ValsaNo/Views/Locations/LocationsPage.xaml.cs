@@ -124,7 +124,7 @@ namespace ValsaNo.Views.Locations
 
 
             //Set map theme based on apps current theme
-            map.MapStyle = (bool)Preferences.Get(PreferenceKeySettings.LightTheme.ToString(), false, PreferenceKeyShareName.Settings.ToString()) ?
+            map.MapStyle = Preferences.Get(PreferenceKeySettings.LightTheme.ToString(), false, PreferenceKeyShareName.Settings.ToString()) ?
                     Xamarin.Forms.GoogleMaps.MapStyle.FromJson(lightMapStyle) : Xamarin.Forms.GoogleMaps.MapStyle.FromJson(darkMapStyle);
         }
 
