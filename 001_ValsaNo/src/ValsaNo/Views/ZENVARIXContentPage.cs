@@ -158,17 +158,17 @@ namespace ValsaNo.Views {
 
                 // Revert the colors.
                 foreach (VisualElement background in model.backgrounds) {
-                    background.BackgroundColor = (Color)bgOriginal;
+                    background.BackgroundColor = bgOriginal;
                 }
                 foreach (Label label in model.labels) {
-                    label.TextColor = (Color)fgOriginal;
+                    label.TextColor = fgOriginal;
                 }
                 foreach (Frame frame in model.frames) {
-                    frame.BorderColor = (Color)fgOriginal;
+                    frame.BorderColor = fgOriginal;
                 }
                 foreach (Button button in model.buttons) {
-                    button.BorderColor = (Color)fgOriginal;
-                    button.TextColor = (Color)fgOriginal;
+                    button.BorderColor = fgOriginal;
+                    button.TextColor = fgOriginal;
                 }
 
                 // Call the callback as required.
