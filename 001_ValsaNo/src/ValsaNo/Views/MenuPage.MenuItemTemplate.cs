@@ -7,7 +7,7 @@ namespace ValsaNo.Views
     {
         private DataTemplate MenuItemTemplate()
         {
-            DataTemplate dataTemplate = new DataTemplate(() =>
+            return new DataTemplate(() =>
             {
                 Label textLabel = new Label
                 {
@@ -42,15 +42,11 @@ namespace ValsaNo.Views
 
                 contentView.Children.Add(underline);
 
-                var cell = new ViewCell
+                return new ViewCell
                 {
                     View = contentView
                 };
-
-                return cell;
             });
-
-            return dataTemplate;
         }
     }
 }
