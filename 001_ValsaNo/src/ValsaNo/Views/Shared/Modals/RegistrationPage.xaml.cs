@@ -78,8 +78,7 @@ namespace ValsaNo.Views.Shared.Modals
 
 
             var profile = BuildProfile();
-            var validated = ValidateProfile(profile);
-            if (validated)
+            if (ValidateProfile(profile))
             {
                 // Trigger registration request now that error checking is complete
                 viewModel.Register?.Execute(profile);
