@@ -24,7 +24,7 @@ namespace ValsaNo.Views.Shared.Modals
 	        listContent = new StackLayout();
 	        historyList = new ListView();
 	        var headerLabel = new Label();
-	        var frontButtonFrame = new Frame();
+	        var noteListFrame = new Frame();
 	        var historyLabel = new Label();
 	        var contentWrapper = new StackLayout();
 	        var dismissBtn = new Button();
@@ -62,12 +62,12 @@ namespace ValsaNo.Views.Shared.Modals
 			headerLabel.Margin = new Thickness(0);
 			notesContent.Children.Add(headerLabel);
 			
-			frontButtonFrame.SetDynamicResource(VisualElement.BackgroundColorProperty, "Bg");
-			frontButtonFrame.Padding = new Thickness((double)Application.Current.Resources["Spacing1x"]);
-			frontButtonFrame.Margin = new Thickness((double)Application.Current.Resources["Spacing2x"]);
-			frontButtonFrame.VerticalOptions = LayoutOptions.FillAndExpand;
-			frontButtonFrame.HorizontalOptions = LayoutOptions.FillAndExpand;
-			frontButtonFrame.CornerRadius = 10;
+			noteListFrame.SetDynamicResource(VisualElement.BackgroundColorProperty, "Bg");
+			noteListFrame.Padding = new Thickness((double)Application.Current.Resources["Spacing1x"]);
+			noteListFrame.Margin = new Thickness((double)Application.Current.Resources["Spacing2x"]);
+			noteListFrame.VerticalOptions = LayoutOptions.FillAndExpand;
+			noteListFrame.HorizontalOptions = LayoutOptions.FillAndExpand;
+			noteListFrame.CornerRadius = 10;
 			noteList.SetBinding(ItemsView<Cell>.ItemsSourceProperty, new Binding("ActiveNote.points"));
 			
 			noteList.HasUnevenRows = true;
@@ -122,8 +122,8 @@ namespace ValsaNo.Views.Shared.Modals
 
 			noteList.ItemTemplate = CreateNoteCellTemplate();
 
-			frontButtonFrame.Content = noteList;
-			notesContent.Children.Add(frontButtonFrame);
+			noteListFrame.Content = noteList;
+			notesContent.Children.Add(noteListFrame);
 			
 			listContent.HorizontalOptions = LayoutOptions.CenterAndExpand;
 			listContent.VerticalOptions = LayoutOptions.CenterAndExpand;
