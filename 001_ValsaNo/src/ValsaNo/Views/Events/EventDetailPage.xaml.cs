@@ -37,7 +37,7 @@ namespace ValsaNo.Views.Events
                     font-family: Roboto;
                 }
             ";
-            HtmlWebViewSource t = new HtmlWebViewSource
+            HtmlWebViewSource descriptionSource = new HtmlWebViewSource
             {
                 Html = @"
                     <html>
@@ -59,7 +59,7 @@ namespace ValsaNo.Views.Events
                     </html>"
             };
             BindingContext = this.viewModel = viewModel;
-            webViewDescription.Source = t;
+            webViewDescription.Source = descriptionSource;
         }
 
         public EventDetailPage()
