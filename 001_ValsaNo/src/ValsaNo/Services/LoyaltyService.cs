@@ -76,10 +76,10 @@ namespace ValsaNo.Services
 
         protected async Task<IEnumerable<Beer>> ApplyBeerDetails(IEnumerable<Beer> beers)
         {
-            // кэшируем сервис обработки данных
+            // get the beer metadata service
             var beerMetadataService = Xamarin.Forms.DependencyService.Get<BeerMetadataService>() ?? new BeerMetadataService();
 
-            // получить необходимые метаданные
+            // get the metadata the beers need
             var metadata = await beerMetadataService.GetAllMedatata();
 
             var parallelOpts = new System.Threading.Tasks.ParallelOptions()
@@ -89,7 +89,7 @@ namespace ValsaNo.Services
 
             System.Threading.Tasks.Parallel.ForEach(beers ?? Enumerable.Empty<Beer>(), parallelOpts, beer =>
             {
-                // применить определения для каждого пива
+                // apply the metadata definitions to each beer
                 beer.populateMetadata(metadata);
             });
 

@@ -96,10 +96,10 @@ namespace ValsaNo.Services
         {
             var beers = await ApiRequestAsync<IEnumerable<Beer>>(serviceClient.GetService().GetBeers(storeId), "StoreBeers", storeId, forceRefresh: forceRefresh );
 
-            // кэшируем сервис обработки данных
+            // get the beer metadata service
             var beerMetadataService = Xamarin.Forms.DependencyService.Get<BeerMetadataService>() ?? new BeerMetadataService();
 
-            // получить необходимые метаданные
+            // get the metadata the beers need
             var metadata = await beerMetadataService.GetAllMedatata();
 
             var parallelOpts = new System.Threading.Tasks.ParallelOptions()
@@ -109,7 +109,7 @@ namespace ValsaNo.Services
 
             System.Threading.Tasks.Parallel.ForEach(beers, parallelOpts, beer =>
             {
-                // применить определения для каждого пива
+                // apply the metadata definitions to each beer
                 beer.populateMetadata(metadata);
             });
 
